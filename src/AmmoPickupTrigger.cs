@@ -1,0 +1,44 @@
+using Photon;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class AmmoPickupTrigger : WorldPickupTrigger {
+
+	public AmmoPickupTrigger() {
+
+		// Counts overlapping colliders per player so one player with several colliders gets ammo
+		// only once per entry.
+		playerContacts = new Dictionary<NetworkedPlayer, int>();
+	}
+
+	protected override void OnTriggerEnter(Collider other) {
+		NetworkedPlayer player;
+		// Only the local player's own view collects ammo, so each client handles its own pickups.
+		if (ColliderDictionaryManager.Instance.TryGet(other, out player) && player != null && player.photonView.isMine) {
+			if (playerContacts.ContainsKey(player)) {
+				playerContacts[player] = playerContacts[player] + 1;
+			}
+			else {
+				playerContacts.Add(player, 1);
+				player.TryGetAmmo(ammoPickup);
+			}
+		}
+	}
+
+	protected override void OnTriggerExit(Collider other) {
+		NetworkedPlayer player;
+		if (ColliderDictionaryManager.Instance.TryGet(other, out player) && player != null && player.photonView.isMine) {
+			// Exit removes the whole entry at once, so leaving with any collider resets the count
+			// and a later overlap grants ammo again.
+			playerContacts.Remove(player);
+		}
+	}
+
+	public void Enable() {
+		transform.localPosition = Vector3.zero;
+	}
+
+	public void Disable() {
+		transform.localPosition = Vector3.one * 1000f;
+	}
+}

@@ -1,0 +1,22 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class ArCullingSetup : MonoBehaviour
+{
+	// Use this for initialization
+	IEnumerator Start ()
+	{
+		yield return Util.WaitForSeconds(3.0f, 0.1f);
+
+		cullingMatrix = GetComponent<Camera>().cullingMatrix;
+		cullingMatrixSet = true;
+
+		Destroy(GetComponent<Camera>());
+	}
+
+	private void OnPreCull()
+	{
+		if (cullingMatrixSet) { arCamera.cullingMatrix = cullingMatrix; }
+	}
+}

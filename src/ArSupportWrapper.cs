@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public partial class ArSupportWrapper : MonoBehaviour {
+
+	// Ensure that the object is not destroyed so its components will run.
+	// Also, note the singleton setup, allowing access to this component from
+	// other objects without scene references.
+	void Awake() {
+		DontDestroyOnLoad(gameObject);
+		_instance = this;
+	}
+
+	void Start() {
+	}
+
+	public static ArSupportWrapper Instance() {
+		return _instance;
+	}
+
+	// The result is cached after it is determined.
+	public bool ArIsSupported() {
+		// The first result is kept for the rest of the session.
+		if(didCacheSupportResult) {
+			return cachedSupportResult;
+		}
+
+		bool isSupported = true;
+
+		// Always reports false as written.
+		isSupported = false;
+
+		didCacheSupportResult = true;
+		cachedSupportResult = isSupported;
+
+		return isSupported;
+	}
+
+	public void StartSession(bool start) {
+		arCoreManager.SetActive(start);
+	}
+
+	public void StartSurfaceDetection() {
+	}
+
+	public void StopSurfaceDetection() {
+	}
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class ClothingComparisonButton : MonoBehaviour
+{
+    private Image[] images
+    {
+        get
+        {
+            if (_images == null)
+            {
+                _images = base.GetComponentsInChildren<Image>(true);
+            }
+            return _images;
+        }
+    }
+
+    private ClothingSlot clothingSlot
+    {
+        get
+        {
+            if (_clothingSlot == null)
+            {
+                _clothingSlot = base.GetComponentInParent<ClothingSlot>();
+            }
+            return _clothingSlot;
+        }
+    }
+
+    private void Awake()
+    {
+        radialFill = selectionFill.GetComponentInChildren<Animator>();
+        Hide();
+    }
+
+    public void OnPress()
+    {
+        ClothingSlot componentInParent = base.GetComponentInParent<ClothingSlot>();
+        if (componentInParent != null)
+        {
+            comparedPickup = componentInParent.currentComparisonPickup;
+        }
+        base.GetComponent<Animator>().SetTrigger("Press");
+        if (NetworkedPlayer.myPlayer != null)
+        {
+            NetworkedPlayer.myPlayer.photonView.RPC("PickupOtherAnim", PhotonTargets.All, new object[0]);
+        }
+    }
+
+    public void SelectComparedClothing()
+    {
+        base.GetComponent<Animator>().SetBool("Active", false);
+        radialFill.SetBool("Active", false);
+        ClothingSlot componentInParent = base.GetComponentInParent<ClothingSlot>();
+        if (componentInParent != null)
+        {
+            componentInParent.SelectComparedClothing(comparedPickup);
+        }
+    }
+
+    public void Deactivate()
+    {
+    }
+
+    public void Hide()
+    {
+        if (isHidden)
+        {
+            return;
+        }
+        foreach (Image image in images)
+        {
+            image.gameObject.SetActive(false);
+        }
+        isHidden = true;
+    }
+
+    public void Show()
+    {
+        if (!isHidden)
+        {
+            return;
+        }
+        foreach (Image image in images)
+        {
+            image.gameObject.SetActive(true);
+        }
+        isHidden = false;
+    }
+}

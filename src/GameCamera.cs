@@ -1,0 +1,76 @@
+using UnityEngine;
+using UnityEngine.SpatialTracking;
+
+public partial class GameCamera : MonoBehaviour
+{
+	static GameCamera()
+	{
+		GameCamera.right = Vector3.zero;
+	}
+
+	public static Camera Instance()
+	{
+		return GameCamera.gameCamera;
+	}
+
+	public void TearDown()
+	{
+		if (this.cameraType == GameCamera.CameraType.ARKIT)
+		{
+			UnityARCameraManager.Instance().SetCamera(null);
+		}
+	}
+
+	/// <summary>
+	/// Only the camera matching the mode (ARCORE in AR, LEGACY otherwise) becomes the shared
+	/// instance.
+	/// </summary>
+	private void Awake()
+	{
+		if (GameController.arMode)
+		{
+			if (this.cameraType == GameCamera.CameraType.ARCORE)
+			{
+				GameCamera.gameCamera = base.gameObject.GetComponent<Camera>();
+			}
+		}
+		else if (this.cameraType == GameCamera.CameraType.LEGACY)
+		{
+			GameCamera.gameCamera = base.gameObject.GetComponent<Camera>();
+		}
+	}
+
+	private void Start()
+	{
+		if (GameController.arMode)
+		{
+			if (this.cameraType != GameCamera.CameraType.ARCORE)
+			{
+				// Untagging keeps a disabled camera from being found through the MainCamera tag.
+				base.gameObject.tag = "Untagged";
+				base.gameObject.SetActive(false);
+			}
+		}
+		else if (this.cameraType != GameCamera.CameraType.LEGACY)
+		{
+			base.gameObject.tag = "Untagged";
+			base.gameObject.SetActive(false);
+		}
+	}
+
+	private void Update()
+	{
+		// Flat directions are recomputed only when rotation changes; forward has y zeroed but is
+		// not renormalised, so a tilted camera gives shorter vectors.
+		if (base.transform.rotation != this.lastRotation)
+		{
+			this.forward = base.transform.forward;
+			this.forward.y = 0f;
+			this.back = -this.forward;
+			// Cross of forward and up gives the horizontal right-hand axis.
+			GameCamera.right = Vector3.Cross(this.forward, Vector3.up);
+			this.left = -GameCamera.right;
+			this.lastRotation = base.transform.rotation;
+		}
+	}
+}

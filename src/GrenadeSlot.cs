@@ -1,0 +1,52 @@
+public partial class GrenadeSlot : global::UnityEngine.MonoBehaviour {
+	private void Awake() {
+		animator = GetComponentsInChildren<global::UnityEngine.Animator>();
+	}
+
+	public void Populate(int count) {
+		// Clears a full radial so the slot can show the new count.
+		if (radialAnimator != null && radialAnimator.GetCurrentAnimatorStateInfo(0).IsName("RadialFull")) {
+			radialAnimator.SetTrigger("Clear");
+		}
+		// The equip sound plays only when the count rises, not on refills to the same value or on
+		// drops.
+		if (count > 0 && count > lastCount) {
+			global::SoundManager.PlaySound2D(global::GameSound.Gameplay_Equip_Weapon, 1f);
+		}
+		lastCount = count;
+	}
+
+	public void SetComparison(global::GrenadePickup forPickup) {
+		// With a null pickup, the animators are turned off only if a comparison was showing.
+		if (forPickup == null) {
+			if (currentComparisonPickup != null) {
+				global::UnityEngine.Animator[] array = animator;
+				foreach (global::UnityEngine.Animator anim in array) {
+					anim.SetBool("Active", false);
+				}
+			}
+		} else {
+			global::UnityEngine.Animator[] array2 = animator;
+			foreach (global::UnityEngine.Animator anim2 in array2) {
+				// Sets the flag only where it is not already set, so animators already active keep
+				// their state.
+				if (!anim2.GetBool("Active")) {
+					anim2.SetBool("Active", true);
+				}
+			}
+		}
+		currentComparisonPickup = forPickup;
+	}
+
+	public void SelectComparedGrenadePickup(global::GrenadePickup referencePickup) {
+	}
+
+	public void UseGrenade() {
+		// The error animation triggers only from idle, so repeated presses do not restart it
+		// mid-cooldown; the error sound always plays.
+		if (cooldownAnimator.GetCurrentAnimatorStateInfo(0).IsName("CooldownIdle")) {
+			cooldownAnimator.SetTrigger("Error");
+		}
+		global::SoundManager.PlaySound2D(global::GameSound.Menu_Error, 1f);
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class InfoAnimController : MonoBehaviour
+{
+    public static InfoAnimController Instance()
+    {
+        return infoAnimController;
+    }
+
+    void Awake ()
+    {
+        infoAnimController = this;
+    }
+
+    /// <summary>
+    /// Shows the text as given; ShowLocalizedInfo looks it up through Localizer first.
+    /// </summary>
+    public void ShowInfo(string s)
+    {
+        text.text = s;
+        anim.Play();
+    }
+
+    public void ShowLocalizedInfo(string id)
+    {
+        text.text = Localizer.String(id, false);
+        anim.Play();
+    }
+}

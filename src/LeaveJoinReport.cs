@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class LeaveJoinReport : MonoBehaviour {
+
+	public void SetContents(string name)
+	{
+		this.playerName.text = name;
+	}
+}

@@ -1,0 +1,36 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class LocalizedString : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+	{
+		// The legacy Text label is tried first, so the TMP label is used only when there is no
+		// Text component.
+		Text legacyLabel = GetComponent<Text> ();
+
+		if (legacyLabel != null)
+		{
+			string androidString = Localizer.String (id, allCaps);
+
+			// An empty lookup leaves the text set in the editor unchanged.
+			if (!string.IsNullOrEmpty(androidString))
+				legacyLabel.text = androidString;
+		}
+		else
+		{
+			TMP_Text meshProLabel = GetComponent<TMP_Text> ();
+
+			if (meshProLabel != null)
+			{
+				string androidString = Localizer.String (id, allCaps);
+
+				if (!string.IsNullOrEmpty(androidString))
+					meshProLabel.text = androidString;
+			}
+		}
+
+	}
+}

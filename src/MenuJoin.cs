@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds nothing to Menu; open, close and invite handling are the base behavior.
+/// </summary>
+public class MenuJoin : Menu
+{
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public partial class PlatformSpecificUI : MonoBehaviour
+{
+    // Use this for initialization
+    void Start ()
+    {
+        // The platform is fixed to ANDROID, so this object survives only if ANDROID is in its
+        // list.
+        Platform platform = Platform.ANDROID;
+
+        foreach(Platform p in supportedPlatforms)
+        {
+            if(p == platform)
+            {
+                return;
+            }
+        }
+
+        Destroy(gameObject);
+        return;
+	}
+}

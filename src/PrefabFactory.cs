@@ -1,0 +1,951 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class PrefabFactory : MonoBehaviour {
+
+    [System.Serializable]
+    public partial class PrefabEntry
+    {
+        public void SetSortString(string s)
+        {
+            sortString = s;
+        }
+
+        public int CompareTo(PrefabEntry other)
+        {
+            // Ordinal-by-culture string ordering; a null sortString on this entry throws, while a
+            // null on the other entry sorts first.
+            return sortString.CompareTo(other.sortString);
+        }
+    }
+
+    [System.Serializable]
+    public partial class OrganizedEntries
+    {
+        [System.Serializable]
+        public partial class ClothingList
+        {
+        }
+
+        [System.Serializable]
+        public partial class RarityList
+        {
+        }
+    }
+
+    [System.Serializable]
+    public partial class ClothingRarityTable
+    {
+        [System.Serializable]
+        public class Entry
+        {
+            public Clothing.Type type;
+            public float minArmorStat;
+            public float maxArmorStat;
+            public float minSpeedStat;
+            public float maxSpeedStat;
+        }
+
+        /// <summary>
+        /// Only BODY_ARMOR and LEG_ARMOR entries derive rarity from stats; any other type, or a
+        /// type with no table entry, keeps the descriptor's own rarity.
+        /// </summary>
+        public Rarity GetRarity(Clothing.ClothingComboDescriptor forDescriptor)
+        {
+            foreach (Entry e in entries)
+            {
+                if (e.type == forDescriptor.type)
+                {
+                    // InverseLerp clamps to 0..1, so stats outside the min/max band count as 0 or
+                    // 1. Example: min 10, max 30, stat 25 gives 0.75.
+                    float armorStatPerc = Mathf.InverseLerp(e.minArmorStat, e.maxArmorStat, forDescriptor.armorStat);
+                    float speedStatPerc = Mathf.InverseLerp(e.minSpeedStat, e.maxSpeedStat, forDescriptor.speedStat);
+
+                    switch (e.type)
+                    {
+                        case Clothing.Type.BODY_ARMOR:
+                        case Clothing.Type.LEG_ARMOR:
+                            // RARE needs one stat above rareCutoff and the other above
+                            // uncommonCutoff. Comparisons are strict, so a value exactly on a
+                            // cutoff falls to the lower tier.
+                            if ((armorStatPerc > rareCutoff && speedStatPerc > uncommonCutoff) || 
+                                (armorStatPerc > uncommonCutoff && speedStatPerc > rareCutoff))
+                                return Rarity.RARE;
+                            else if (armorStatPerc > uncommonCutoff && speedStatPerc > uncommonCutoff)
+                                return Rarity.UNCOMMON;
+                            else
+                                return Rarity.COMMON;
+                        default:
+                            break;
+                    }
+                }
+            }
+
+            return forDescriptor.rarity;
+        }
+    }
+
+    static PrefabFactory _instance;
+
+    public static PrefabFactory Instance
+    {
+        get { 
+            return _instance; 
+        }
+    }
+
+    #region CONTENTS
+    public PrefabEntry[] headEntries;
+    public PrefabEntry[] clothingEntries;
+    public PrefabEntry[] weaponEntries;
+
+    public ClothingRarityTable rarityTable;
+
+    //This is not serialized on a prefab anywhere. It is a runtime structure corresponding to lists of parts with specific properties
+    public OrganizedEntries organizedEntries;
+    #endregion
+
+    #region PROTOTYPES AND REFERENCES
+    public Material skinMat;
+
+    public Body maleBody;
+    public Body femaleBody;
+
+    public GameObject ragdollPrefab;
+
+    public Weapon defaultWeapon;
+
+    public ParticleSystem muzzleFlashEffectPrefab;
+    public ParticleSystem electrifiedMuzzleFlashPrefab;
+
+    public GameObject sparksPrefab;
+    public ParticleSystem blueSparksPrefab;
+    public ParticleSystem orangeSparksPrefab;
+
+    public ParticleSystem waterSplashPrefab;
+
+    public MissileFire missilePrefab;
+    public CamCrack camCrackPrefab;
+    #endregion
+    
+    Dictionary<string, Material> skinMaterials = new Dictionary<string, Material>();
+    Dictionary<string, Material> itemMaterials = new Dictionary<string, Material>();
+
+    public Color itemGlowColorA;
+    public Color itemGlowColorB;
+
+    /// <summary>
+    /// Weapon.defaultDescriptor is set before _instance, so anything reading Instance during
+    /// another Awake may still see null depending on script order.
+    /// </summary>
+    void Awake () {
+        DontDestroyOnLoad(gameObject);
+        Weapon.defaultDescriptor = defaultWeapon.GetDescriptor();
+        _instance = this;
+    }
+
+    public Head GetHead(string id)
+    {
+        foreach (PrefabEntry e in headEntries)
+        {
+            if (string.Equals(e.id, id))
+            {
+                return e.gameObject.GetComponent<Head>();
+            }
+        }
+
+        return null;
+    }
+
+    public int UnlockedCharacterCount()
+    {
+        // Starting at -2 means two unlocked heads are excluded from the count; with 5 unlocked
+        // heads this returns 3, and it can be negative if fewer than two are unlocked.
+        int count = -2; //Sub-2 very deliberately.
+
+        foreach (PrefabEntry e in headEntries)
+        {
+            if (e.gameObject.GetComponent<Head>().IsUnlocked())
+            {
+                count++;
+            }
+        }
+
+        return count;
+    }
+
+    public int UnlockedEmoteCount()
+    {
+        int count = 0;
+        foreach (Emote emote in emotes)
+        {
+            if (emote.IsUnlocked())
+            {
+                count++;
+            }
+        }
+
+        return count;
+    }
+
+    public void UndoAchievement(AchievementDefinition ach)
+    {
+        foreach (Emblem e in emblems)
+        {
+            e.TryLockByAchievement(ach);
+        }
+    }
+
+    public List<Emblem> ProcessAchievement(AchievementDefinition ach)
+    {
+        List<Emblem> unlocked = new List<Emblem>();
+
+        foreach (Emblem e in emblems)
+        {
+            if (e.TryUnlockByAchievement(ach))
+            {
+                unlocked.Add(e);
+            }
+        }
+
+        if (unlocked.Count > 0)
+        {
+            StatsWindow.Instance().RefreshEmblemsUI();
+        }
+
+        return unlocked;
+    }
+
+    public List<string> AllClothingIds(Clothing.Type forType)
+    {
+        List<string> result = new List<string>();
+
+        // Walks rarity slots 0, 1 and 2, so every armor rarity list must have at least three
+        // entries or this throws.
+        for (int i=0;i<3;i++)
+        {
+            result.AddRange(organizedEntries.armorList[(int)forType].rarityList[i].ids);
+        }
+
+        return result;
+    }
+
+    private void SanityCheck()
+    {
+        foreach (PrefabEntry e in headEntries) {
+            if (string.Equals(e.id, e.gameObject.GetComponent<Head>().Id()) == false) {
+                Util.LogErrorFormat("PrefabFactory head entry for {0} is incorrect!", e.id);
+            }
+        }
+    }
+
+    public Material SkinMaterial(Color forColor, Material andMaterial)
+    {
+        // The key combines the colour's text form and the material name, so two different
+        // materials sharing a name share one cached copy.
+        string combo = string.Format("{0}:{1}", forColor, andMaterial.name);
+        if (skinMaterials.ContainsKey(combo) == false)
+        {
+            // Each new combination allocates a Material that stays cached for the life of this
+            // object; repeated calls with the same pair return the same instance.
+            Material mat = new Material(andMaterial);
+            mat.color = forColor;
+            mat.name = string.Format("SkinMaterial {0}", combo);
+            skinMaterials.Add(combo, mat);
+            return mat;
+        }
+        else
+        {
+            return skinMaterials[combo];
+        }
+    }
+
+    public Material ItemMaterial(Material forMaterial)
+    {
+        // Cached by material name only, so distinct materials with the same name get the first
+        // one's glowing copy.
+        if (itemMaterials.ContainsKey(forMaterial.name) == false)
+        {
+            Material mat = new Material(forMaterial);
+            mat.SetInt("_ItemGlow", 1);
+            mat.SetColor("_ItemGlowColorA", itemGlowColorA);
+            mat.SetColor("_ItemGlowColorB", itemGlowColorB);
+            mat.name = forMaterial.name;
+            itemMaterials.Add(forMaterial.name, mat);
+            return mat;
+        }
+        else
+        {
+            return itemMaterials[forMaterial.name];
+        }
+    }
+
+    public void PrintSkinMaterials()
+    {
+        foreach (KeyValuePair<string, Material> kv in skinMaterials)
+        {
+            Util.LogFormat("\tSkinMaterial {0}/{1}", kv.Key, kv.Value.name);
+        }
+    }
+
+    public GameObject CreateBodyPrefab(bool male)
+    {
+        if (male)
+        {
+            return GameObject.Instantiate(maleBody.gameObject, Vector3.zero, Quaternion.identity);
+        }
+        else
+        {
+            return GameObject.Instantiate(femaleBody.gameObject, Vector3.zero, Quaternion.identity);
+        }
+    }
+
+    public GameObject CreateHeadPrefab(string id)
+    {
+        for (int i = 0; i < headEntries.Length; i++)
+        {
+            if (string.Equals(headEntries[i].id, id))
+            {
+                return GameObject.Instantiate(headEntries[i].gameObject, Vector3.zero, Quaternion.identity);
+            }
+        }
+
+        // An unknown id silently yields the first head; headEntries must not be empty.
+        return GameObject.Instantiate(headEntries[0].gameObject, Vector3.zero, Quaternion.identity); //Just return the first now
+    }
+
+    public GameObject CreateClothingPrefab(string id)
+    {
+        for (int i = 0; i < clothingEntries.Length; i++)
+        {
+            if (string.Equals(clothingEntries[i].id, id))
+            {
+                // Pooling is only used in play mode; in the editor a plain instance is made.
+                // Spawns are placed ten units below the origin until positioned.
+                if (Application.isPlaying == true)
+                {
+                    return ObjectPoolManager.CreatePooled(clothingEntries[i].gameObject, Vector3.down * 10f, Quaternion.identity);
+                }
+                else
+                {
+                    return GameObject.Instantiate(clothingEntries[i].gameObject, Vector3.down * 10f, Quaternion.identity);
+                }
+            }
+        }
+
+        Util.LogFormat("FOUND NO ID {0}", id);
+
+        //Return a reasonable default if we somehow don't have this.
+        if (Application.isPlaying == true)
+        {
+            return ObjectPoolManager.CreatePooled(clothingEntries[0].gameObject, Vector3.down * 10f, Quaternion.identity);
+        }
+        else
+        {
+            return GameObject.Instantiate(clothingEntries[0].gameObject, Vector3.down * 10f, Quaternion.identity);
+        }
+    }
+
+    public string GetClothingDescriptor(string id)
+    {
+        for (int i = 0; i < clothingEntries.Length; i++)
+        {
+            if (string.Equals(clothingEntries[i].id, id))
+            {
+                return clothingEntries[i].descriptor;
+            }
+        }
+
+        return string.Empty;
+    }
+
+    private bool ClothingCanAppearInLootBox(string id)
+    {
+        foreach (string s in organizedEntries.lootBoxBlacklist)
+        {
+            if (string.Equals(id, s))
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    public string RandomLightPrefabId()
+    {
+        // Random.Range with int arguments excludes the upper bound, so every index is valid; an
+        // empty lightIds array throws.
+        return organizedEntries.lightIds[Random.Range(0, organizedEntries.lightIds.Length)];
+    }
+
+
+    public GameObject CreateWeaponPrefab(Rarity rarity)
+    {
+        string[] specificList;
+        switch (rarity){
+        case Rarity.UNCOMMON: specificList = organizedEntries.weaponIds_uncommon; break;
+        case Rarity.RARE: specificList = organizedEntries.weaponIds_rare; break;
+        default: specificList = organizedEntries.weaponIds_common; break;
+        }
+ 
+        string forId = specificList[Random.Range(0, specificList.Length)];
+        return CreateWeaponPrefab(forId);
+    }
+
+    public GameObject CreateWeaponPrefab(Rarity rarity, Weapon.Type type)
+    {
+        List<string> specificList;
+        switch (rarity){
+        case Rarity.UNCOMMON: 
+            specificList = new List<string>(organizedEntries.weaponIds_uncommon); 
+            break;
+        case Rarity.RARE: 
+            specificList = new List<string>(organizedEntries.weaponIds_rare); 
+            break;
+        default: 
+            specificList = new List<string>(organizedEntries.weaponIds_common); 
+            break;
+        }
+
+        List<string> typeList = null;
+        switch (type){
+        case Weapon.Type.MELEE:
+            typeList = new List<string>(organizedEntries.meleeIds);
+            break;
+        case Weapon.Type.LIGHT:
+            typeList = new List<string>(organizedEntries.lightIds);
+            break;
+        case Weapon.Type.MEDIUM:
+            typeList = new List<string>(organizedEntries.mediumIds);
+            break;           
+        default:
+            typeList = new List<string>(organizedEntries.heavyIds);
+            break;
+        }
+
+        // Keeps only ids present in both the rarity list and the type list. If the intersection is
+        // empty, the index below throws.
+        specificList.RemoveAll(id => {
+            return typeList.Contains(id) == false;
+        });
+
+        string forId = specificList[Random.Range(0, specificList.Count)];
+        
+        return CreateWeaponPrefab(forId);
+    }
+
+    public Weapon GetWeaponPrefab(string id)
+    {
+        foreach (PrefabEntry wpe in weaponEntries)
+        {
+            if (string.Equals(wpe.id, id))
+            {
+                return wpe.gameObject.GetComponent<Weapon>();
+            }
+        }
+
+        return null;
+    }
+
+    //Returns the descriptor string
+    public string GetWeaponDescriptor(Rarity rarity)
+    {
+        string[] specificList;
+        switch (rarity) {
+        case Rarity.UNCOMMON:           
+            specificList = organizedEntries.weaponIds_uncommon;
+            break;
+        case Rarity.RARE:
+            specificList = organizedEntries.weaponIds_rare;
+            break;
+        default:
+            specificList = organizedEntries.weaponIds_common;
+            break;
+        }
+
+        string forId = specificList[Random.Range(0, specificList.Length)];
+
+        // An id present in the rarity list but absent from weaponEntries returns an empty
+        // descriptor rather than failing.
+        for (int i = 0; i < weaponEntries.Length; i++) {
+            if (string.Equals(forId, weaponEntries[i].id)) {
+                return weaponEntries[i].descriptor;
+            }
+        }
+
+        return string.Empty;
+    }
+
+    //Returns the descriptor string
+    public string GetWeaponDescriptor(Rarity rarity, Weapon.Type type)
+    {
+        List<string> specificList;
+        switch (rarity) {
+        case Rarity.UNCOMMON:           
+            specificList = new List<string>(organizedEntries.weaponIds_uncommon);
+            break;
+        case Rarity.RARE:
+            specificList = new List<string>(organizedEntries.weaponIds_rare);
+            break;
+        default:
+            specificList = new List<string>(organizedEntries.weaponIds_common);
+            break;
+        }
+
+
+        List<string> typeList = null;
+        switch (type){
+        case Weapon.Type.MELEE:
+            typeList = new List<string>(organizedEntries.meleeIds);
+            break;
+        case Weapon.Type.LIGHT:
+            typeList = new List<string>(organizedEntries.lightIds);
+            break;
+        case Weapon.Type.MEDIUM:
+            typeList = new List<string>(organizedEntries.mediumIds);
+            break;           
+        default:
+            typeList = new List<string>(organizedEntries.heavyIds);
+            break;
+        }
+
+        // Same intersection as the type-filtered weapon spawn; an empty result makes the pick
+        // below throw.
+        specificList.RemoveAll(id => {
+            return typeList.Contains(id) == false;
+        });
+
+        string forId = specificList[Random.Range(0, specificList.Count)];
+
+        for (int i = 0; i < weaponEntries.Length; i++) {
+            if (string.Equals(forId, weaponEntries[i].id)) {
+                return weaponEntries[i].descriptor;
+            }
+        }
+
+        return string.Empty;
+    }
+
+    public GameObject CreateWeaponPrefab(string id)
+    {
+        for (int i = 0; i < weaponEntries.Length; i++)
+        {
+            if (string.Equals(weaponEntries[i].id, id))
+            {
+                if (Application.isPlaying == true)
+                {
+                    return ObjectPoolManager.CreatePooled(weaponEntries[i].gameObject, Vector3.down * 10f, Quaternion.identity);
+                }
+                else
+                {
+                    return GameObject.Instantiate(weaponEntries[i].gameObject, Vector3.down * 10f, Quaternion.identity);
+                }
+            }
+        }
+
+        if (Application.isPlaying == true)
+        {
+            return ObjectPoolManager.CreatePooled(weaponEntries[0].gameObject, Vector3.down * 10f, Quaternion.identity); //Just return the first now
+        }
+        else
+        {
+            return GameObject.Instantiate(weaponEntries[0].gameObject, Vector3.down * 10f, Quaternion.identity);
+        }
+    }
+
+    public string RandomBonusGunId()
+    {
+        return "unarmed";
+    }
+
+    public string RandomHeadPrefabId()
+    {
+        // A blacklisted pick is not rerolled; callers receive an empty string and must handle it.
+        string s = headEntries[Random.Range(0, headEntries.Length)].id;
+        if (IsBlackListed(s)) //prevent forbidden heads
+        {
+            return string.Empty;
+        }
+        return s;
+    }
+
+    public string WeightedHeadPrefabId()
+    {
+        List<string> ids = new List<string>();
+        List<float> weights = new List<float>();
+
+        foreach (PrefabEntry pe in headEntries)
+        {
+            ids.Add(pe.id);
+            weights.Add(pe.gameObject.GetComponent<Head>().SelectionWeight());
+        }
+
+        return Util.WeightedChoice(weights.ToArray(), ids.ToArray());
+    }
+
+    public string RandomArmorPrefabId(Rarity rarity, Clothing.Type type, bool baseItemsOnly, bool strict = false)
+    {
+        List<string> theList = new List<string>();
+
+        if (strict)
+        {
+            if (baseItemsOnly)
+            {
+               // Strict mode uses only the exact rarity slot. Otherwise every slot from common up
+               // to the requested rarity is pooled, so higher rarities also draw lower items.
+               theList.AddRange(organizedEntries.baseArmorList[(int)type].rarityList[(int)rarity].ids);
+            }
+            else
+            {
+               theList.AddRange(organizedEntries.armorList[(int)type].rarityList[(int)rarity].ids);
+            }
+        }
+        else
+        {
+            // Relies on Rarity values being 0-based and ordered from common upward.
+            for (int i = 0; i <= (int)rarity; i++)
+            {
+                if (baseItemsOnly)
+                {
+                   theList.AddRange(organizedEntries.baseArmorList[(int)type].rarityList[i].ids);
+                }
+                else
+                {
+                   theList.AddRange(organizedEntries.armorList[(int)type].rarityList[i].ids);
+                }
+            }
+        }
+
+        if (theList.Count > 0)
+        {
+            string id = theList[Random.Range(0, theList.Count)];
+            // A single draw; a blacklisted result is not rerolled and yields an empty string.
+            if(IsBlackListed(id) == false)
+            {
+                return id;
+            }
+        }
+
+        //Fallback now nothing
+        return string.Empty;
+    }
+
+    public GameObject CreateRagdoll()
+    {
+        return GameObject.Instantiate(ragdollPrefab);
+    }
+    
+    public class HeadOrClothingChoice
+    {
+        public bool isHead;
+        public string id;
+        public float weight;
+    }
+
+    /// <summary>
+    /// Only heads are ever added, so when a choice is made the return value is always true.
+    /// </summary>
+    public bool RandomHeadOrClothingId(out string id)
+    {
+        List<HeadOrClothingChoice> choices = new List<HeadOrClothingChoice>();
+
+        foreach (PrefabEntry pe in headEntries)
+        {
+            BodyPart b = pe.gameObject.GetComponent<BodyPart>();
+            if (b != null)
+            {
+                HeadOrClothingChoice c = new HeadOrClothingChoice();
+                {
+                    c.isHead = true;
+                    c.id = pe.id;
+                    // A head flagged 1 in PlayerPrefs weighs 1, any other weighs 100, so unflagged
+                    // heads are strongly favoured. With one flagged and one unflagged head, the
+                    // unflagged one wins about 100 times in 101.
+                    if (PlayerPrefs.HasKey(c.id) && PlayerPrefs.GetInt(c.id) == 1) //previous sessions
+                    {
+                        c.weight = 1f; //equal
+                    }
+                    else //this session
+                    {
+                        c.weight = 100f;
+                    }
+                }
+                choices.Add(c);
+            }
+        }
+
+        float sum = 0f;
+        foreach (HeadOrClothingChoice c in choices)
+        {
+            sum += c.weight;
+        }
+
+        float choice = Random.Range(0f, sum);
+        sum = 0f;
+        foreach (HeadOrClothingChoice c in choices)
+        {
+            sum += c.weight;
+            // Cumulative search; with the draw in 0..sum and the last running sum equal to the
+            // total, an entry is found whenever choices is non-empty.
+            if (choice <= sum)
+            {
+                id = c.id;
+                return c.isHead;
+            }
+        }
+
+        //Bad fallback
+        id = string.Empty;
+        // Reached when no head has a BodyPart, since sum is then zero and the loop has nothing to
+        // iterate.
+        return false;
+    }
+
+    public bool IsPrizeAvailable()
+    {
+        return false;
+    }
+
+    private bool IsAvailableInLootBox(string id)
+    {
+        for (int i = 0; i < clothingEntries.Length; i++)
+        {
+            if (string.Equals(clothingEntries[i].id, id))
+            {
+                Clothing c = clothingEntries[i].gameObject.GetComponent<Clothing>();
+                if (c != null && c.unlockType == Clothing.Unlockable.LootBox)
+                {
+                    return true;
+                }
+
+                return false;
+            }
+        }
+
+        return false;
+    }
+
+    public Rarity CorrectedRarity(Rarity targetRarity)
+    {
+        return targetRarity;
+    }
+
+    private string RandomStarterClothingId(string[] commonIds, string[] uncommonIds, string[] rareIds, float absentProb)
+    {
+        // absentProb 0.3 means roughly three calls in ten return no item.
+        if (Random.Range(0f, 1f) < absentProb)
+        {
+            return string.Empty;
+        }
+
+        List<HeadOrClothingChoice> choices = new List<HeadOrClothingChoice>();
+
+        foreach (string s in commonIds)
+        {
+            if (IsBlackListed(s) == false)
+            {
+                HeadOrClothingChoice c = new HeadOrClothingChoice();
+                {
+                    c.id = s;
+                    // Weights 100, 25 and 8 per item; with one of each, common is chosen 100 in
+                    // 133 times and rare 8 in 133.
+                    c.weight = 100f;
+                }
+                choices.Add(c);
+            }
+        }
+
+        foreach (string s in uncommonIds)
+        {
+            if (IsBlackListed(s) == false)
+            {
+                HeadOrClothingChoice c = new HeadOrClothingChoice();
+                {
+                    c.id = s;
+                    c.weight = 25f;
+                }
+                choices.Add(c);
+            }
+        }
+
+        foreach (string s in rareIds)
+        {
+            if (IsBlackListed(s) == false)
+            {
+                HeadOrClothingChoice c = new HeadOrClothingChoice();
+                {
+                    c.id = s;
+                    c.weight = 8f;
+                }
+                choices.Add(c);
+            }
+        }
+
+        float sum = 0f;
+        foreach (HeadOrClothingChoice c in choices)
+        {
+            sum += c.weight;
+        }
+
+        float choice = Random.Range(0f, sum);
+        sum = 0f;
+        foreach (HeadOrClothingChoice c in choices)
+        {
+            sum += c.weight;
+            if (choice <= sum)
+            {
+                return c.id;
+            }
+        }
+
+        // Reached if every id is blacklisted or all three arrays are empty.
+        return string.Empty; //Failsafe, will never happen
+    }
+
+    public AmmoPickupUI CreatePickupUI(AmmoPickupUI.IndicatorType ofType, int amount, Vector3 position)
+    {
+        // Yaw is offset by the camera's flattened forward heading so the indicator faces
+        // consistently relative to the view.
+        AmmoPickupUI newPickupUI = ObjectPoolManager.CreatePooled(pickupUI.gameObject, position,
+                                                          Quaternion.Euler(Vector3.up * (135f - Util.AngleSigned(new Vector3(GameCamera.Instance().transform.forward.x, 0f, GameCamera.Instance().transform.forward.z), Vector3.forward, Vector3.up)))).GetComponent<AmmoPickupUI>(); //ensure these rotate reasonably with gamecamera                                                          
+        newPickupUI.Indicate(ofType, amount);
+
+        return newPickupUI;
+    }
+
+    public bool IsBlackListed(string id)
+    {
+        // Exact, case-sensitive match against the server-supplied list; a null id matches nothing.
+        foreach (string s in ServerSideSettings.CurrentSettings().itemBlacklist)
+        {
+            if (s.Equals(id))
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    public int SelectRandomEmoteId()
+    {
+        float[] weights = new float[emotes.Length];
+        for (int i = 0; i < emotes.Length; i++)
+        {
+            weights[i] = emotes[i].SelectionWeight();
+        }
+
+        Emote e = Util.WeightedChoice(weights, emotes);
+        // A zero-weight pick means no emote has positive weight, so default id 5 is used instead.
+        if (e.SelectionWeight() == 0f)
+        {
+            return 5; //We are using nothing, select the default.
+        }
+
+        return e.id;
+    }
+
+    public Emote[] emotes;
+    public Emblem[] emblems;
+
+    public int SelectRandomEmblemId()
+    {
+        float[] weights = new float[emblems.Length];
+        for (int i = 0; i < emblems.Length; i++)
+        {
+            weights[i] = emblems[i].SelectionWeight();
+        }
+
+        Emblem e = Util.WeightedChoice(weights, emblems);
+        // Same guard as emotes, falling back to emblem id 0.
+        if (e.SelectionWeight() == 0f)
+        {
+            return 0; //We are using nothing, select the default.
+        }
+
+        return e.id;
+    }
+
+    public EmoteEffect GetEmoteEffect(int id)
+    {
+        for (int i = 0; i < emotes.Length; i++)
+        {
+            if (emotes[i].id == id)
+            {
+                return emotes[i].effect;
+            }
+        }
+
+        return null;
+    }
+
+    public Sprite GetEmoteSprite(int id)
+    {
+        for (int i = 0; i < emotes.Length; i++)
+        {
+            if (emotes[i].id == id)
+            {
+                return emotes[i].displaySprite;
+            }
+        }
+
+        return null;
+    }
+
+    public Sprite GetEmblemSprite(int id)
+    {
+        for (int i = 0; i < emblems.Length; i++)
+        {
+            if (emblems[i].id == id)
+            {
+                return emblems[i].sprite;
+            }
+        }
+
+        return null;
+    }
+
+    public bool IsNewEmblemAvailable()
+    {
+        foreach (Emblem e in emblems)
+        {
+            if (e.IsUnlockedAndUnseen())
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    public BaseDinosaur[] dinos;
+
+    public BaseDinosaur GetBaseDinoPrefab(string weaponId)
+    {
+        // Only the three listed weapon ids map to a dino; any other id returns null.
+        switch (weaponId)
+        {
+            case "dino_raptor":
+                return GetBaseDinoPrefab(E_DINO_TYPE.RAPTOR);
+            case "dino_tri":
+                return GetBaseDinoPrefab(E_DINO_TYPE.TRI);
+            case "dino_trex":
+                return GetBaseDinoPrefab(E_DINO_TYPE.REX);
+        }
+        return null;
+    }
+
+    public BaseDinosaur GetBaseDinoPrefab(E_DINO_TYPE type)
+    {
+        foreach (BaseDinosaur e in dinos)
+        {
+            if (e.dinoType == type)
+            {
+                return e;
+            }
+        }
+
+        return null;
+    }
+}

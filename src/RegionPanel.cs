@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public partial class RegionPanel : MonoBehaviour
+{
+	private void OnEnable()
+	{
+		this.SetRegion(NetworkManagerTorrinex.serverRegion);
+	}
+
+	/// <summary>
+	/// The int comes from a UI event and is cast straight to E_REGION, so it must match the enum
+	/// values.
+	/// </summary>
+	public void ChangeRegion(int _region)
+	{
+		E_REGION e_REGION = (E_REGION)_region;
+		// The network manager is only asked to switch when the region really differs.
+		if (e_REGION != NetworkManagerTorrinex.serverRegion)
+		{
+			NetworkManagerTorrinex.Instance().ChangeRegion(e_REGION);
+		}
+		this.SetRegion(e_REGION);
+	}
+
+	/// <summary>
+	/// Exactly one check mark is shown, matching the given region.
+	/// </summary>
+	private void SetRegion(E_REGION region)
+	{
+		this.check_auto.SetActive(region == E_REGION.AUTO);
+		this.check_us.SetActive(region == E_REGION.US);
+		this.check_eu.SetActive(region == E_REGION.EU);
+		this.check_asia.SetActive(region == E_REGION.ASIA);
+		this.check_sa.SetActive(region == E_REGION.SA);
+	}
+}

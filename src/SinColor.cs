@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class SinColor : MonoBehaviour
+{
+	/// <summary>
+	/// Reads the components every frame; t swings 0..1 at the given speed, e.g. sin = 0 gives the
+	/// midpoint.
+	/// </summary>
+	private void Update()
+	{
+		Text[] components = base.GetComponents<Text>();
+		for (int i = 0; i < components.Length; i++)
+		{
+			components[i].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
+		}
+		Image[] components2 = base.GetComponents<Image>();
+		for (int j = 0; j < components2.Length; j++)
+		{
+			components2[j].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
+		}
+	}
+
+	public void ChangeColors(Color a, Color b)
+	{
+		this.colorA = a;
+		this.colorB = b;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public partial class SnapshotCamera : MonoBehaviour
+{
+	/// <summary>
+	/// Runs after this camera renders, when the frame can be read back.
+	/// </summary>
+	private void OnPostRender()
+	{
+		this.highScoreSnapshot.ProcessSnapshot();
+	}
+}

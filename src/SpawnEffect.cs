@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+public partial class SpawnEffect : MonoBehaviour
+{
+	private void Start()
+	{
+		// The effect removes itself after ttl seconds.
+		UnityEngine.Object.Destroy(base.gameObject, this.ttl);
+	}
+
+	private void Update()
+	{
+		Transform transform = base.transform;
+		transform.position += velocity * Time.deltaTime;
+	}
+}

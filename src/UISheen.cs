@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.AI;
+
+public partial class UISheen : MonoBehaviour {
+
+    void OnEnable() {
+        // A random offset of 1 to 3 seconds is added only to the first wait, so sheens on several
+        // buttons start out of step.
+        startTime = Random.Range(1f, 3f);
+        anim.SetBool("Swipe", true);
+    }
+
+    public void OnFocus() {
+        anim.SetBool("Swipe", true);
+    }
+
+    // Update is called once per frame
+    void Update() {
+
+        // Starting WaitTimer clears Swipe at once, so only one timer runs per cycle.
+        if(anim.GetBool("Swipe")) {
+            StartCoroutine(WaitTimer());
+        }
+    }
+
+    IEnumerator WaitTimer() {
+        anim.SetBool("Swipe", false);
+
+        // Each later wait is 2 to 5 seconds, since startTime is zeroed after the first.
+        yield return Util.WaitForSeconds(Random.Range(2f + startTime, 5f + startTime));
+
+        startTime = 0;
+        anim.SetBool("Swipe", true);
+    }
+}
