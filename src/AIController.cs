@@ -6,6 +6,51 @@ using UnityEngine.AI;
 
 public partial class AIController : SimpleFSM
 {
+	public AIPlayer aiPlayer;
+	public NetworkedPlayer target;
+	private SimpleFSM.State wanderState;
+	private SimpleFSM.State retreatState;
+	private IWorldPickup targetPickup;
+	private SimpleFSM.State fleeState;
+	private SimpleFSM.State attackState;
+	private SimpleFSM.State warpathState;
+	private SimpleFSM.State pushState;
+	private SimpleFSM.State safeZoneState;
+	private UnityEngine.Collider[] colliderArray_watchForTargets;
+	private SimpleFSM.State healState;
+	private float nextFlee;
+	private SimpleFSM.State returnState;
+	private float lastShootTime;
+	private SimpleFSM.State lootGunState;
+	private float fleeThreshold;
+	private float lastHit;
+	private SimpleFSM.State deadState;
+	private float[] recentHitTimes;
+	private UnityEngine.Collider[] colliderArray_antiPosse;
+	private UnityEngine.Collider[] colliderArray_lookForPickups;
+	private UnityEngine.Collider[] colliderArray_flee;
+	private bool doesRetreat;
+	private bool doesFlee;
+	private SimpleFSM.State lockedState;
+	private bool conservativeZonePlayer;
+	public int targetMask;
+	private SimpleFSM.State idleState;
+	private SimpleFSM.State lootState;
+	private SimpleFSM.State centerState;
+	private SimpleFSM.State postLootState;
+	private SimpleFSM.State berzerkState;
+	private NetworkedPlayer lastReportedTarget;
+	private bool pickingUp;
+	private float lastTargetChange;
+	public float preferredDistance;
+	private float definitionOfRecent;
+	private float lootiness;
+	private float noDinosUntil;
+	private bool wantsDino;
+	private UnityEngine.Vector2 fireDirection;
+	public int pickupsMask;
+	private int hitTimeIndex;
+
 	public void KillAllJobs()
 	{
 		if (state != null)
@@ -864,7 +909,7 @@ public partial class AIController : SimpleFSM
 	{
 		// A missing, hidden or out-of-area pickup is dropped at once, and the AI returns to the
 		// prior state.
-		if (targetPickup == null || targetPickup.IsHidden() || !PlayAreaWall.IsInArea(targetPickup.GetPosition(), excludeLedges: false))
+		if (targetPickup == null || targetPickup.IsHidden() || !PlayAreaWall.IsInArea(targetPickup.GetPosition(), safeZoneOnly: false))
 		{
 			targetPickup = null;
 			state = returnState;
@@ -884,7 +929,7 @@ public partial class AIController : SimpleFSM
 				state = wanderState;
 				yield break;
 			}
-			if (targetPickup == null || targetPickup.IsHidden() || !PlayAreaWall.IsInArea(targetPickup.GetPosition(), excludeLedges: false))
+			if (targetPickup == null || targetPickup.IsHidden() || !PlayAreaWall.IsInArea(targetPickup.GetPosition(), safeZoneOnly: false))
 			{
 				if (returnState != null)
 				{
@@ -928,7 +973,7 @@ public partial class AIController : SimpleFSM
 				{
 					foreach (WorldPickup content in ((CratePickup)worldPickup).contents)
 					{
-						if (content is WeaponPickup && ((WeaponPickup)content).gunDescriptor != null && ((WeaponPickup)content).gunDescriptor.type != GunType.KNIFE)
+						if (content is WeaponPickup && ((WeaponPickup)content).gunDescriptor != null && ((WeaponPickup)content).gunDescriptor.type != Weapon.Type.MELEE)
 						{
 							content.DoPickup(aiPlayer.photonView.viewID);
 							flag = true;
@@ -1024,7 +1069,7 @@ public partial class AIController : SimpleFSM
 							continue;
 						}
 					}
-					else if (worldPickup == null || worldPickup.IsHidden() || !aiPlayer.IsPickupWorthwhile(worldPickup, lootiness) || !PlayAreaWall.IsInArea(worldPickup.GetPosition(), excludeLedges: false))
+					else if (worldPickup == null || worldPickup.IsHidden() || !aiPlayer.IsPickupWorthwhile(worldPickup, lootiness) || !PlayAreaWall.IsInArea(worldPickup.GetPosition(), safeZoneOnly: false))
 					{
 						continue;
 					}
@@ -1069,7 +1114,7 @@ public partial class AIController : SimpleFSM
 				break;
 			}
 			// Leaving the play area restarts wandering, which heads back along the wander loop.
-			if (!PlayAreaWall.IsInArea(aiPlayer.transform.position, excludeLedges: false))
+			if (!PlayAreaWall.IsInArea(aiPlayer.transform.position, safeZoneOnly: false))
 			{
 				state = wanderState;
 				break;

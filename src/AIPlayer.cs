@@ -5,6 +5,55 @@ using UnityEngine.AI;
 
 public class AIPlayer : NetworkedPlayer
 {
+    public UnityEngine.AI.NavMeshAgent navAgent;
+    private float fireIntentStart;
+    private float fireDelay;
+    private UnityEngine.Vector3 smoothedTarget;
+    private float healThreshold;
+    public float stutterStepMultiplier;
+    private float aimStrength;
+    public string fakeName;
+    private float smoothSpeed;
+    private float actualRange;
+    private NetworkedPlayer lastAimBreakTarget;
+    private int numAimBreaks;
+    private float violentOffScreenThreshold;
+    private bool easyPause;
+    public bool nearRealPeople;
+    private bool violentOffScreen;
+    private float violentOffScreenStart;
+    private float avgTravel;
+    private float smoothTimeOffset;
+    private float smoothPerlinOffset;
+    private UnityEngine.Quaternion noAimRotation;
+    private bool isMelee;
+    private bool aimIsBroken;
+    private bool lastAimCastResult;
+    private float realPeopleSqrDist;
+    private float surfaceCheckCadence;
+    private int pickupsNavMask;
+    private Job easyPauseJob;
+    private bool checkedTeamMode;
+    private bool inTeamMode;
+    private float fullViolenceTime;
+    private float nextCheckForRealPeople;
+    private float lastFiring;
+    private float nextBestWeaponCheck;
+    private float sqrMag;
+    private float pauseFiringUntil;
+    private UnityEngine.Vector3 lastAiPosition;
+    private float maxAimOffset;
+    private float aimOffsetChangeSpeed;
+    private float behaviour;
+    private float nextSurfaceCheck;
+    private string state;
+    public bool spectated;
+    private int regularNavMask;
+    private bool cancelOffMeshLink;
+    public AIController aiController;
+    private bool firstNavOp;
+    private float nextAimcast;
+
     public AIPlayer()
     {
         fireDelay = 2f;
@@ -987,6 +1036,14 @@ public class AIPlayer : NetworkedPlayer
         moveVelocity = ((transform.position - lastAiPosition) / Time.deltaTime);
     }
 
+    /// <summary>
+    /// True once the bot's wish to fire has lasted past its fire delay, i.e. its attack is under way.
+    /// </summary>
+    public bool HasAttacked()
+    {
+        return fireIntentStart != -1f && Time.time > fireIntentStart + FireDelay();
+    }
+
     bool Aimcast(Vector3 origin, Vector3 direction, float magnitude)
     {
         // Returns the cached result until nextAimcast. Nothing shown here advances nextAimcast.
@@ -1125,7 +1182,7 @@ public class AIPlayer : NetworkedPlayer
             return false;
         }
 
-        if (meleeDescriptor != null && meleeDescriptor.rarity != WeaponRarity.BARE_HANDS)
+        if (meleeDescriptor != null && !meleeDescriptor.IsUnarmed())
         {
             return false;
         }
@@ -1166,7 +1223,7 @@ public class AIPlayer : NetworkedPlayer
 
             case Weapon.Type.MELEE:
             {
-                if (meleeDescriptor == null || meleeDescriptor.rarity == WeaponRarity.BARE_HANDS)
+                if (meleeDescriptor == null || meleeDescriptor.IsUnarmed())
                 {
                     return true;
                 }

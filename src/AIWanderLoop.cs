@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.AI;
 
 public partial class AIWanderLoop : MonoBehaviour {
+	public Transform[] nodes;
+
 	/// <summary>
 	/// Compares squared distances to avoid a square root; the order is the same. Returns null if
 	/// nodes is empty or no node passes the area check.

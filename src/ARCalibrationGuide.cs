@@ -3,6 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 
 public partial class ARCalibrationGuide : MonoBehaviour {
+	public bool isDone;
+	public List<GameObject> nodes = new List<GameObject>();
+	public float radius = 1f;
+	public float minSpacing = 0.5f;
+	public GameObject nodeProto;
+
 	private void Start() {
 		SetUpNodes();
 		StartCoroutine(DoneLoop());

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class ARCalibrationNode : MonoBehaviour {
+	private UnityEngine.Camera _camera;
+	private float startTime;
+	public UnityEngine.UI.Image fillImage;
+	private bool lookingAt;
+	public float maxAngle;
+
 	private Camera camera {
 		get {
 			if (_camera == null) {

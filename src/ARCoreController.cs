@@ -4,6 +4,11 @@ using GoogleARCore.Examples.Common;
 
 public partial class ARCoreController : MonoBehaviour
 {
+    private bool m_IsQuitting;
+    private System.Collections.Generic.List<GoogleARCore.DetectedPlane> m_NewPlanes = new System.Collections.Generic.List<GoogleARCore.DetectedPlane>();
+    public GameObject TrackedPlanePrefab;
+    private float enabledTime;
+
     private void OnEnable()
     {
         m_IsQuitting = false;

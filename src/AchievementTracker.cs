@@ -4,17 +4,28 @@ using UnityEngine;
 
 public partial class AchievementTracker : MonoBehaviour
 {
+	private static AchievementTracker instance;
+	private System.Collections.Generic.List<AchievementTracker.Statistic> statistics;
+	private bool processedFromCloud;
+	private bool processedFromLocal;
+
 	// MARK: - Nested data
 	
 	[System.Serializable]
 	public partial class Statistic
 	{
+	public float statValue;
+	public E_ACH_GOAL statType;
+	public E_ACH_MOD statModifier;
+
 		
 	}
 	
 	[System.Serializable]
 	public partial class StatsSerializer 
 	{
+		public AchievementTracker.Statistic[] stats;
+
 		/// <summary>
 		/// Reads the "trackedStats" JSON from PlayerPrefs; an empty or unparsable string yields an
 		/// empty list rather than null.

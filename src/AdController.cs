@@ -6,6 +6,11 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 
 public partial class AdController : MonoBehaviour {
+	public static int noAds;
+	public static AdController instance;
+	public static bool vidOffered;
+	private bool inInterstitialAd;
+
 
 	void Awake () {
 		instance = this;
@@ -80,5 +85,17 @@ public partial class AdController : MonoBehaviour {
 	public void NoAdsPurchased()
 	{ 
 
+	}
+
+	/// <summary>
+	/// What a rewarded video pays out.
+	/// </summary>
+	public enum RewardID {
+		COINS_20,
+		FREE_GEMS,
+		RE_SPIN,
+		CHAR_UNLOCK,
+		EMOTE_UNLOCK,
+		POWER_UP
 	}
 }

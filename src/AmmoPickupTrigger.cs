@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class AmmoPickupTrigger : WorldPickupTrigger {
+	private System.Collections.Generic.Dictionary<NetworkedPlayer, int> playerContacts;
+	public AmmoPickup ammoPickup;
+
 
 	public AmmoPickupTrigger() {
 

@@ -4,6 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class AmmoPickupUI : MonoBehaviour {
+	public GameObject health;
+	public GameObject grenade;
+	public GameObject smg;
+	public GameObject shotgun;
+	public GameObject rifle;
 
 	public void Indicate(IndicatorType type, int amount) {
 		// All icons are cleared first so a pooled instance never shows two types; an unlisted type
@@ -51,5 +56,16 @@ public partial class AmmoPickupUI : MonoBehaviour {
 		rifle.SetActive(false);
 		// Icons are reset before returning to the pool so reuse starts clean.
 		ObjectPoolManager.DestroyPooled(this.gameObject);
+	}
+
+	/// <summary>
+	/// The icon shown with a pickup amount.
+	/// </summary>
+	public enum IndicatorType {
+		HEALTH,
+		GRENADE,
+		SMG,
+		SHOTGUN,
+		RIFLE
 	}
 }

@@ -1,6 +1,11 @@
 using UnityEngine;
 
 public partial class AnimatedTexture : MonoBehaviour {
+	public int uvAnimationTileX = 1;
+	public int uvAnimationTileY = 1;
+	public float framesPerSecond;
+	public GameObject scaleObject;
+	public float scrollSpeed;
 
 	private void Update()
 	{

@@ -2,6 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class AnimationSprites : MonoBehaviour {
+	private Image previewAnim;
+	public GameSound emoteSound;
+	private int numFrames;
+	public Sprite[] frames;
+	public float frameRate;
+
 
 	private float timeOffset;
 

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class ArClient : Photon.PunBehaviour {
+	public bool ready;
+	public float syncProgress;
+	private bool readyForSync;
+	private bool doneScanning;
+	private ArClient mine;
+
 	private void OnEnable() {
 		// Compares by reference to pick this player's own client.
 		if ((object)photonView.owner == (object)PhotonNetwork.player) {

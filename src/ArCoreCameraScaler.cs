@@ -5,6 +5,8 @@ using UnityEngine.SpatialTracking;
 [RequireComponent(typeof(TrackedPoseDriver))]
 public partial class ArCoreCameraScaler : MonoBehaviour
 {
+	private static UnityEngine.Vector3 offset;
+
 	static ArCoreCameraScaler()
 	{
 		offset = Vector3.zero;

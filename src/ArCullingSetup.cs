@@ -4,6 +4,10 @@ using UnityEngine;
 
 public partial class ArCullingSetup : MonoBehaviour
 {
+	private UnityEngine.Matrix4x4 cullingMatrix;
+	private bool cullingMatrixSet;
+	public Camera arCamera;
+
 	// Use this for initialization
 	IEnumerator Start ()
 	{

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class ArModeButton : MonoBehaviour {
+	public UnityEngine.UI.Image iconOn;
+	public UnityEngine.UI.Image activeHighlight;
+	public UnityEngine.UI.Image iconOff;
 
 	public void OnPressed() {
 		// The icon state follows the toggled flag, and the AR session starts or stops with it.

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class ArObstacle : Photon.PunBehaviour {
+	private bool hidden;
+	private UnityEngine.Vector3 hiddenPos;
+	private float shadowSize;
+	public float speed;
+	public Transform visualTransform;
+
 
 	/// <summary>
 	/// Defaults before Awake; Awake then replaces speed with a value from 3 to 6.

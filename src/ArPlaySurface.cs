@@ -1,6 +1,19 @@
 using UnityEngine;
 
 public partial class ArPlaySurface : Arena {
+	private bool hidden;
+	public UnityEngine.Vector3 syncedPosition;
+	private UnityEngine.Quaternion syncedRotation;
+	private bool finalized;
+	public Transform modifiedOrigin;
+	private bool wasHidden;
+	public Transform modifiedForward;
+	public Transform modifiedRight;
+	public GameObject groundObj;
+	public StaticPlaySurface staticPlaySurface;
+	private bool wasFinalized;
+	public Transform layouts;
+
 
 	/// <summary>
 	/// Fields are sent and read in the same order: position, rotation, hidden, finalized.

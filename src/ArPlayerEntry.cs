@@ -1,6 +1,14 @@
 using UnityEngine;
 
 public partial class ArPlayerEntry : MonoBehaviour {
+	private ArClient arClient;
+	private float lastSyncProgress;
+	public UnityEngine.UI.Text playerName;
+	public GameObject checkMark;
+	public bool empty;
+	public bool forSync;
+	public UnityEngine.UI.Image syncFill;
+
 
 	public void Populate(ArClient client) {
 		if(empty) {

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class ArPlayerList : MonoBehaviour {
+    public ArPlayerEntry entry_proto;
+    public ArPlayerEntry searchingEntry;
+
     public void Repopulate(List<ArClient> arClients) {
         // Includes inactive children so hidden rows are cleared too; the prototype and searching
         // row are kept because they are reused on every refresh.

@@ -1,6 +1,22 @@
 using UnityEngine;
 
 public partial class ArPlayerMarker : MonoBehaviour {
+	private UnityEngine.Vector3 viewportPoint;
+	public bool isVisible;
+	private bool hasStarted;
+	private UnityEngine.Animation _animation;
+	private UnityEngine.Camera _mainCamera;
+	private UnityEngine.LineRenderer _lineRenderer;
+	private bool wasVisible;
+	public UnityEngine.AnimationClip startAnim;
+	public UnityEngine.AnimationClip pulseAnim;
+	public Transform uiMarker;
+	private Vector2 borderPos;
+	public Transform p0;
+	public Transform p1;
+	public Transform p2;
+	public Transform p3;
+
 
 	void Awake() {
 		// Disable the line to block rendering in the world until it's ready for display.

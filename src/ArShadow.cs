@@ -2,6 +2,12 @@ using UnityEngine;
 
 public partial class ArShadow : MonoBehaviour
 {
+    private Renderer connectedRenderer;
+    private bool dynamic;
+    public Projector projector;
+    public float verticalOffset;
+    public float referenceShadowSize;
+
     public void ConnectRenderer(Renderer r, bool dynamic, float size)
     {
         if (r == null)

@@ -1,6 +1,11 @@
 using UnityEngine;
 
 public partial class ArSupportWrapper : MonoBehaviour {
+	public static ArSupportWrapper _instance;
+	private bool didCacheSupportResult;
+	private bool cachedSupportResult;
+	public GameObject arCoreManager;
+
 
 	// Ensure that the object is not destroyed so its components will run.
 	// Also, note the singleton setup, allowing access to this component from

@@ -5,6 +5,117 @@ using System.Collections.Generic;
 
 public partial class Arena : Photon.PunBehaviour
 {
+	public float width;
+	private float depth;
+	public LootArea[] lootAreas;
+	private static Arena currentArena;
+	public SurfaceType defaultSurface;
+	public UnityEngine.Color clearColor;
+	public AIWanderLoop aiWanderLoop;
+	public GameObject NullGunPrefab;
+	public Transform origin;
+	public Transform right;
+	public Transform forward;
+	public GameObject[] clothingObjects;
+	public GameObject[] lightGunObjects;
+	public GameObject[] mediumGunObjects;
+	public GameObject[] heavyGunObjects;
+
+	/// <summary>
+	/// The arena is its own catalog of clothing and gun models.
+	/// </summary>
+	public Arena clothingCatalog {
+		get { return this; }
+	}
+
+	public IList<GameObject> GetAllClothingObjs()
+	{
+		return clothingObjects;
+	}
+
+	/// <summary>
+	/// The gun models are ready once every per-type list is set.
+	/// </summary>
+	public bool GunsSetUp()
+	{
+		return lightGunObjects != null && mediumGunObjects != null && heavyGunObjects != null;
+	}
+
+	public GameObject GetLightGunObject(int appearanceIndex)
+	{
+		return GunObjectAt(lightGunObjects, appearanceIndex);
+	}
+
+	public GameObject GetMediumGunObject(int appearanceIndex)
+	{
+		return GunObjectAt(mediumGunObjects, appearanceIndex);
+	}
+
+	public GameObject GetHeavyGunObject(int appearanceIndex)
+	{
+		return GunObjectAt(heavyGunObjects, appearanceIndex);
+	}
+
+	/// <summary>
+	/// The model for a weapon descriptor: its appearance in its type's list; melee and unknown
+	/// types get the empty gun.
+	/// </summary>
+	public GameObject GetCorrectObject(Weapon.WeaponDescriptor descriptor)
+	{
+		if (descriptor == null)
+		{
+			return NullGunPrefab;
+		}
+		switch (descriptor.type)
+		{
+			case Weapon.Type.LIGHT: return GetLightGunObject(descriptor.gunAppearanceIndex);
+			case Weapon.Type.MEDIUM: return GetMediumGunObject(descriptor.gunAppearanceIndex);
+			case Weapon.Type.HEAVY: return GetHeavyGunObject(descriptor.gunAppearanceIndex);
+			default: return NullGunPrefab;
+		}
+	}
+
+	private GameObject GunObjectAt(GameObject[] gunObjects, int index)
+	{
+		if (gunObjects == null || index < 0 || index >= gunObjects.Length || gunObjects[index] == null)
+		{
+			return NullGunPrefab;
+		}
+		return gunObjects[index];
+	}
+
+	/// <summary>
+	/// The nearest walkable point to a normalized arena position (clamped to the arena), and that
+	/// point's own normalized position.
+	/// </summary>
+	public Vector3 NormalizedPositionToWalkablePosition(Vector2 normalizedPosition, out Vector2 walkableNormalizedPosition, E_NAV_GROUP navGroup = E_NAV_GROUP.SMALL)
+	{
+		normalizedPosition.x = Mathf.Clamp01(normalizedPosition.x);
+		normalizedPosition.y = Mathf.Clamp01(normalizedPosition.y);
+		Vector3 position = NormalizedPositionToWorldPosition(normalizedPosition);
+		UnityEngine.AI.NavMeshHit hit;
+		if (NavMeshHandler.SamplePosition(position, out hit, float.PositiveInfinity, navGroup))
+		{
+			position = hit.position;
+		}
+		walkableNormalizedPosition = WorldPositionToNormalizedPosition(position);
+		return position;
+	}
+
+	/// <summary>
+	/// A used pickup is replaced: the master client drops one new piece of loot somewhere in the
+	/// arena.
+	/// </summary>
+	[PunRPC]
+	protected void SpawnNewPickup()
+	{
+		if (!PhotonNetwork.isMasterClient)
+		{
+			return;
+		}
+		SpawnExtraLoot();
+	}
+
 	private static Dictionary<int, Dictionary<Collider, IWorldPickup>> worldPickupColliderDictionary = new Dictionary<int, Dictionary<Collider, IWorldPickup>>();
 	private static Dictionary<Collider, WeaponPickup> gunPickupColliderDictionary = new Dictionary<Collider, WeaponPickup>();
 	private static Dictionary<Collider, ClothingPickup> clothingPickupColliderDictionary = new Dictionary<Collider, ClothingPickup>();

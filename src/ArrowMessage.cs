@@ -3,6 +3,18 @@ using UnityEngine;
 
 public partial class Arrow : MonoBehaviour
 {
+    private Arrow.Mode mode;
+    private UnityEngine.Vector3 targetPoint;
+    private UnityEngine.Vector3 targetVector;
+    private Arrow.Mode lastMode;
+    private float targetRadius;
+    public static Arrow _instance;
+    private UnityEngine.Vector3 desiredScreenPoint;
+    private float desiredScreenDist;
+    public GameObject visual;
+    public TextMeshProUGUI arrowMessageText;
+    public Material pointerMat;
+
     /// <summary>
     /// Records where the arrow first sits on screen and at what depth, so FixScreenPositioning can
     /// pin it back there after the camera moves. The depth is 0.67 of the start distance from the
@@ -151,5 +163,15 @@ public partial class Arrow : MonoBehaviour
                 targetVector, Vector3.up);
 
         lastMode = mode;
+    }
+
+    /// <summary>
+    /// What the arrow points at: nothing, the play area, or the safe zone.
+    /// </summary>
+    public enum Mode
+    {
+        OFF,
+        PLAY,
+        SAFE
     }
 }

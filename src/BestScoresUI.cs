@@ -2,6 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class BestScoresUI : MonoBehaviour {
+	public Text curXPText;
+	public Image killsFill;
+	public Text rank;
 
 	public void OnEnable(){
 		int target = ExperienceManager.Instance().GetCurrentTargetXP();

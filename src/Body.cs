@@ -3,6 +3,35 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class Body : BodyPart {
+	private UnityEngine.Transform headPivot_damage;
+	public Head head;
+	public UnityEngine.Transform bodyPivot;
+	private Transform aimUpPivot;
+	private EmoteEffect emoteEffect;
+	private UnityEngine.Quaternion aimUpRotation;
+	private UnityEngine.Quaternion aimUpRotationTarget;
+	private UnityEngine.Quaternion defaultHeadRotation;
+	private Weapon weapon;
+	public UnityEngine.Transform attackTransform;
+	public bool male;
+	private bool isBlue;
+	private NetworkedPlayer _networkedPlayer;
+	private UnityEngine.Vector3 defaultBodyPosition;
+	private UnityEngine.Vector3 defaultLegsPosition;
+	private UnityEngine.Animator anim;
+	private Transform armRightFemale;
+	private bool stepTick;
+	public SurfaceType surfaceType;
+	public UnityEngine.Transform weaponPivot;
+	public Transform headPivot;
+	public Transform legsPivot;
+	public Transform bodyPivotAnim;
+	public Transform rightArmPivot;
+	public Transform leftArmPivot;
+	public Transform rightLegPivot;
+	public Transform leftLegPivot;
+	public ParticleSystem menuMuzzle;
+
 	public Body() {
 		aimUpRotation = Quaternion.identity;
 		aimUpRotationTarget = Quaternion.identity;

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class BodyPart : MonoBehaviour {
+	public string id;
+	protected bool unlocked;
+
 	void Awake () {
 
 	}

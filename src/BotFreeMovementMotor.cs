@@ -3,6 +3,10 @@ using UnityEngine;
 [RequireComponent(typeof(Rigidbody))]
 public class BotFreeMovementMotor : BotMovementMotor
 {
+    private float walkingSpeed;
+    private float walkingSnappyness;
+    private float turningSmoothing;
+
     public BotFreeMovementMotor() {
         // These are defaults only; values saved on the component replace them after construction.
         this.walkingSpeed = 5.0f;

@@ -3,6 +3,41 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class BulletTracer : MonoBehaviour {
+    public NetworkedPlayer shooter;
+    public Weapon.WeaponDescriptor gunDescriptor;
+    public bool silenced;
+    public float damage;
+    private float adjustedSpeed;
+    private Job[] destroyJobs = new Job[2];
+    private bool doesRender;
+    private UnityEngine.Vector3 explosionPoint;
+    private bool rangedOut;
+    private float distanceTravelled;
+    private TrailRenderer[] _trailRenderers;
+    private TrailRenderer[] _basicTrailRenderers;
+    private TrailRenderer[] _rangeTrailRenderers;
+    private UnityEngine.ParticleSystem[] _particleSystems;
+    private UnityEngine.ParticleSystem[] _basicParticleSystems;
+    private UnityEngine.ParticleSystem[] _rangeParticleSystems;
+    private bool hitPlayer;
+    private bool inUse;
+    private UnityEngine.Plane endPlane;
+    public float timeToLive;
+    public GameSound hitSound;
+    public float hitVolume;
+    private NetworkedPlayer seekTarget;
+    private bool doesHit;
+    public float speed;
+    public float range;
+    public LayerMask layerMask;
+    public GameObject basicEffect;
+    public GameObject rangeEndEffect;
+    public GameObject destroyEffect;
+    public TrailRenderer trailRenderer;
+    public Gradient regularGradient;
+    public Gradient silencedGradient;
+    public Animator animator;
+
     /// <summary>
     /// Child components are looked up once and cached, so child objects added after the first
     /// access are never picked up.

@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class BunnyEffect : MonoBehaviour {
+    public GameObject projectile;
+    public AnimationCurve arc = new AnimationCurve();
+    public GameObject explosion;
+    public AudioSource explosionSound;
+
     public void DoEffect(NetworkedPlayer target, NetworkedPlayer shooter) {
         if (target != null && shooter != null && target.IsAlive() && shooter.IsAlive()) {
             StartCoroutine(EffectCoroutine(target, shooter));

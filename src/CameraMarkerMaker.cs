@@ -2,6 +2,8 @@ using Photon;
 using UnityEngine;
 
 public partial class CameraMarkerMaker : PunBehaviour {
+    private UnityEngine.Transform markerTransform;
+
     public override void OnJoinedRoom() {
         base.OnJoinedRoom();
         // Spawns one network marker per room join; a second join creates another one.

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class CameraShake : MonoBehaviour {
+    public float maxLocalTranslation;
+    public float maxLocalRotation;
+    public Transform cameraTransform;
+    private Vector3 defaultPosition;
+    private Quaternion defaultRotation;
+    public AnimationCurve settleCurve = new AnimationCurve();
+
     void Awake() {
         defaultPosition = cameraTransform.localPosition;
         defaultRotation = cameraTransform.localRotation;

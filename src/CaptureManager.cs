@@ -1,6 +1,11 @@
 using UnityEngine;
 
 public partial class CaptureManager : MonoBehaviour {
+	private static CaptureManager cm;
+	private static bool hasCapture;
+	private static bool hasGoodCapture;
+	private Texture2D lastCapture;
+
 
 	void Awake() {
 		DontDestroyOnLoad(gameObject);

@@ -4,6 +4,16 @@ using UnityEngine.UI;
 
 public partial class CharacterPanel : MonoBehaviour
 {
+    private Job populateJob;
+    private bool populated;
+    private int totalIndices;
+    public Transform entryParent;
+    public CharacterPanelEntry entryProto;
+    public ScrollRect scrollRect;
+    public GameObject loadingCover;
+    public Image loadingBar;
+    public Button dismissButton;
+
     void Awake()
     {
         // The prototype stays in the hierarchy as a hidden template; Depopulate skips it, so it is

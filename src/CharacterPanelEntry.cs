@@ -4,6 +4,14 @@ using UnityEngine.UI;
 
 public partial class CharacterPanelEntry : MonoBehaviour
 {
+    private bool locked;
+    public string id;
+    public int index;
+    public UnityEngine.Transform bodyModelParent;
+    public CharacterPanel characterPanel;
+    public GameObject lockObject;
+    public GameObject selectedImage;
+
     /// <summary>
     /// Builds the preview for one costume; if the head or body cannot be created the entry destroys
     /// itself and nothing else is set.

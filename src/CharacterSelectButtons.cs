@@ -3,6 +3,23 @@ using UnityEngine.UI;
 
 public partial class CharacterSelectButtons : MonoBehaviour
 {
+    private CharacterWheel.CharacterEntry curCharacterEntry;
+    private Head.UnlockDefinition def;
+    public Text nameText;
+    public Text[] buttonTexts;
+    public Image[] buttonImages;
+    public GameObject[] buttons;
+    public GameObject battleButton;
+    public GameObject diamondButton;
+    public GameObject[] gemImages;
+    public GameObject[] vidImages;
+    public GameObject[] trophyImages;
+    public Sprite moneySprite;
+    public Sprite gemSprite;
+    public GameObject instaSubWindow;
+    public GameObject youtubeWindow;
+    public GameObject sharesWindow;
+
 
     /// <summary>
     /// Hides the share and online buttons anywhere under this object and relabels both statistics
@@ -382,6 +399,16 @@ public partial class CharacterSelectButtons : MonoBehaviour
             return;
         }
         ChangeBtuttonUI();
+    }
+
+    /// <summary>
+    /// Brings up the first button slot as a gem purchase; the caller writes the price into its text.
+    /// </summary>
+    public void Button1()
+    {
+        buttons[0].SetActive(true);
+        buttonImages[0].sprite = gemSprite;
+        gemImages[0].SetActive(true);
     }
 
     /// <summary>

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class ChristmasObject : MonoBehaviour
 {
+    public GameObject xmasObj;
+    public GameObject regularObj;
+
     private void Start()
     {
     }

@@ -5,9 +5,64 @@ using System.Linq;
 
 public partial class Clothing : MonoBehaviour
 {
+    public ClothingPart[] bodyParts;
+    public ClothingPart[] rightArmParts;
+    public ClothingPart[] leftArmParts;
+    public ClothingPart[] rightLegParts;
+    public ClothingPart[] leftLegParts;
+    public ClothingPart[] headParts_A;
+    public ClothingPart[] headParts_B;
+    public Clothing.Type type;
+    public Clothing.ClothingComboDescriptor comboDescriptor;
+    public string id;
+    public Rarity rarity;
+    private UnityEngine.Vector3[] bodyPartsScale;
+    private UnityEngine.Vector3[] rightArmPartsScale;
+    private UnityEngine.Vector3[] leftArmPartsScale;
+    private UnityEngine.Vector3[] rightLegPartsScale;
+    private UnityEngine.Vector3[] leftLegPartsScale;
+    private UnityEngine.Vector3[] headPartsScale_A;
+    private UnityEngine.Vector3[] headPartsScale_B;
+    private UnityEngine.Vector3[] bodyPartsPosition;
+    private UnityEngine.Vector3[] rightArmPartsPosition;
+    private UnityEngine.Vector3[] leftArmPartsPosition;
+    private UnityEngine.Vector3[] rightLegPartsPosition;
+    private UnityEngine.Vector3[] leftLegPartsPosition;
+    private UnityEngine.Vector3[] headPartsPosition_A;
+    private UnityEngine.Vector3[] headPartsPosition_B;
+    private UnityEngine.Quaternion[] bodyPartsRotation;
+    private UnityEngine.Quaternion[] rightArmPartsRotation;
+    private UnityEngine.Quaternion[] leftArmPartsRotation;
+    private UnityEngine.Quaternion[] rightLegPartsRotation;
+    private UnityEngine.Quaternion[] leftLegPartsRotation;
+    private UnityEngine.Quaternion[] headPartsRotation_A;
+    private UnityEngine.Quaternion[] headPartsRotation_B;
+    public Clothing.UnlockType unlockType;
+    public int defaultLayer;
+    public float baseArmorStat;
+    public float baseSpeedStat;
+    public static float maxArmor = 0.5f;
+    public GameObject worldModel;
+    public Sprite thumbnailImg;
+    public bool isStarterItem;
+    public float headVerticalOffset;
+
     [System.Serializable]
     public partial class ClothingComboDescriptor
     {
+        public Clothing.ClothingDescriptor[] clothingParts;
+        public Clothing.Type type;
+        public Rarity rarity;
+        public int headDescriptorIndex;
+        public int bodyDescriptorIndex;
+        public int legsDescriptorIndex;
+        public int feetDescriptorIndex;
+        public float armorStat;
+        public float speedStat;
+        public int worldCounterpartId;
+        public float _actualArmor;
+        public float _actualSpeed;
+
         /// <summary>
         /// Treats a null descriptor, a null parts array and an empty parts array alike, so callers
         /// need only this one check before indexing clothingParts[0].
@@ -40,6 +95,11 @@ public partial class Clothing : MonoBehaviour
     [System.Serializable]
     public partial class ClothingDescriptor
     {
+    public string id;
+    public Clothing.Type type;
+    public float armorStat;
+    public float speedStat;
+
     }
 
     /// <summary>
@@ -627,5 +687,37 @@ public partial class Clothing : MonoBehaviour
             return Quaternion.Euler(8f, -45f, 0f);
         }
         return Quaternion.Euler(90f, 0f, 0f);
+    }
+
+    /// <summary>
+    /// The clothing slot. The four armor slots come first; COUNT means "any type".
+    /// </summary>
+    public enum Type
+    {
+        HEAD_ARMOR,
+        BODY_ARMOR,
+        LEG_ARMOR,
+        SHOES,
+        SHIRT,
+        HAT,
+        BACKPACK,
+        BELT,
+        GLOVES,
+        JACKET,
+        MASK,
+        COUNT
+    }
+
+    /// <summary>
+    /// How an item is unlocked in the clothing panel.
+    /// </summary>
+    public enum UnlockType
+    {
+        LOOTBOX,
+        FACEBOOK_LIKE,
+        TWITTER_FOLLOW,
+        RATE_US,
+        YOUTUBE_SUBSCRIBE,
+        SHARE_SOCIAL
     }
 }

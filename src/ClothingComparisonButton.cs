@@ -3,6 +3,13 @@ using UnityEngine.UI;
 
 public partial class ClothingComparisonButton : MonoBehaviour
 {
+    public bool isHidden;
+    private Image[] _images;
+    private ClothingSlot _clothingSlot;
+    private ClothingPickup comparedPickup;
+    public GameObject selectionFill;
+    private Animator radialFill;
+
     private Image[] images
     {
         get

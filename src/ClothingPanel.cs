@@ -5,6 +5,14 @@ using UnityEngine.UI;
 using static Clothing;
 
 public partial class ClothingPanel : MonoBehaviour {
+    private Job populateJob;
+    private bool populated;
+    public Transform entryParent;
+    public ClothingPanelEntry entryProto;
+    public ScrollRect scrollRect;
+    public Transform removeButton;
+    private int totalIndices;
+
 
     private void Awake() {
         entryProto.gameObject.SetActive( false );

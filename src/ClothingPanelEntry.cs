@@ -5,6 +5,35 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class ClothingPanelEntry : MonoBehaviour {
+    private Image lockIconImage;
+    public UnityEngine.Transform clothingParentTransform;
+    public UnityEngine.Transform centerTransform;
+    public int index;
+    public string id;
+    private float lastY;
+    private bool locked;
+    public Clothing.UnlockType unlockType;
+    public Clothing.Type type;
+    public UnityEngine.Vector3 itemRotation;
+    public ClothingPanel clothingPanel;
+    public RectTransform scrollRect;
+    public GameObject contents;
+    public Image mainImage;
+    public GameObject border;
+    public Transform scalerTransform;
+    public float scalingFactor;
+    public GameObject lockObject;
+    public GameObject locked_facebook;
+    public GameObject locked_rate;
+    public GameObject locked_share;
+    public GameObject locked_twitter;
+    public GameObject locked_youtube;
+    public Color[] rarityColors;
+    public Image rarityBackground;
+    public Image rarityForeground;
+    public GameObject selectedImage;
+    private bool shouldShow;
+
 
     void Update() {
         // Visibility is recomputed only after the entry moves more than 0.1 units, which avoids

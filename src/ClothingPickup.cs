@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class ClothingPickup : WorldPickup
 {
+	public Clothing.ClothingComboDescriptor descriptor;
+	public Transform clothingParent;
+
 	public static ClothingPickup CreateRandom(Rarity ofRarity = Rarity.COUNT, Clothing.Type ofType = Clothing.Type.COUNT)
 	{
 		if (!PhotonNetwork.isMasterClient) { return null; }

@@ -5,6 +5,23 @@ using TMPro;
 using static Clothing;
 
 public partial class ClothingSlot : MonoBehaviour {
+    public ClothingPickup currentComparisonPickup;
+    public Clothing.ClothingComboDescriptor currentDescriptor;
+    private UnityEngine.Animator[] animator;
+    public Image[] armorStatImages;
+    public Image[] speedStatImages;
+    public CanvasGroup flash;
+    public Color[] rarityColors = new Color[0];
+    public Animator radialAnimator;
+    public Image backgroundImage;
+    public Image comparisonBackgroundImage;
+    public Image selectedThumbnail;
+    public Image comparisonThumbnail;
+    public Transform clothingParentTransform;
+    public Transform comparisonClothingParentTransform;
+    public GameObject contents;
+    public GameObject contents_comparison;
+
 
     /// <summary>
     /// Caches every Animator under the slot so SetComparison can toggle "Active" on all of them

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class ClothingTester : MonoBehaviour {
+    public Head[] heads;
+    public Body[] bodies;
+    public Clothing[] clothing;
+
 
     void Start() {
         for(int i = 0; i < heads.Length; i++) {

@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class ClothingTester2 : MonoBehaviour {
+    private UnityEngine.Vector3 cameraStart;
+    private UnityEngine.Vector3 cameraEnd;
+    public Clothing.Type clothingType;
+    private List<Transform> testTransforms = new List<Transform>();
+
 
     // Use this for initialization
     void Start () {

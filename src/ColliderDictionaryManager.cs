@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class ColliderDictionaryManager : MonoBehaviour {
+    public static ColliderDictionaryManager instance;
+    private Dictionary<Type, Dictionary<Collider, UnityEngine.Object>> dict = new Dictionary<Type, Dictionary<Collider, UnityEngine.Object>>();
+
     // STATIC PROPERTIES
     public static ColliderDictionaryManager Instance {
         get {

@@ -1,6 +1,15 @@
 using UnityEngine;
 
 public partial class ConnectionOverlay : MonoBehaviour {
+	public static ConnectionOverlay _instance;
+	public GameObject canvas;
+	public GameObject connectivityPrompt;
+	public GameObject joinFailPrompt;
+	public UnityEngine.UI.Text joinFailText;
+	public GameObject loadingPrompt;
+	public GameObject connectingPrompt;
+	public GameObject failsafeButton;
+
 
 	/// <summary>
 	/// The last instance to wake becomes the one returned by Instance, and it survives scene loads.

@@ -1,6 +1,8 @@
 using UnityEngine;
 
 public partial class CoroutineManager : MonoBehaviour {
+    public static CoroutineManager _instance;
+
 
     /// <summary>
     /// Lazy singleton: it reuses one in the scene or else creates a GameObject to host it, so it

@@ -5,6 +5,12 @@ using UnityEngine;
 /// Crate pickup.
 /// </summary>
 public partial class CratePickup : WorldPickup {
+	public List<WorldPickup> contents;
+	public bool lightAmmo;
+	public bool mediumAmmo;
+	public bool heavyAmmo;
+	public int lightAmmoDrop = 15;
+
 	public CratePickup () {
 		contents = new List <WorldPickup> ();
 	}

@@ -3,6 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class DebugWindow : MonoBehaviour {
+	public Transform content;
+	public Text prototypeMessage;
+	public ScrollRect scrollRect;
+	public GameObject window;
+
 	
 	void Awake () {
 		// The window destroys itself on load, so the methods below never run on this object.

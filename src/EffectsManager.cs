@@ -3,9 +3,14 @@ using UnityEngine;
 
 public partial class EffectsManager : Singleton<EffectsManager>
 {
+    public EffectPrefab[] effectPrefabs;
+
     [Serializable]
     public partial class EffectPrefab
     {
+        public E_EFFECTTYPE type;
+        public GameObject prefab;
+
         public GameObject Create(Vector3 position, Quaternion rotation)
         {
             return ObjectPoolManager.CreatePooled(prefab, position, rotation);

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class Emailer : MonoBehaviour
 {
+    private static Emailer emailer;
+    private string subject;
+    public string body;
+
     public static Emailer Instance()
     {
         return emailer;

@@ -4,6 +4,15 @@ using UnityEngine;
 
 public partial class Emblem : MonoBehaviour
 {
+	public AchievementDefinition[] achievementDefinitions;
+	public int id;
+	public float rarity;
+	private string _key_unlocked;
+	private string _key_viewed;
+	public Sprite sprite;
+	public string stringId_title;
+	public string stringId_achievement;
+
 	/// <summary>
 	/// Rarity is clamped to 0..1 and written back. A rarity of 0 gets weight 18 instead of 1; e.g.
 	/// rarity 0.25 gives 0.75.

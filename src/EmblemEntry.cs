@@ -3,6 +3,14 @@ using UnityEngine.UI;
 
 public partial class EmblemEntry : MonoBehaviour
 {
+    public Emblem emblem;
+    public string _watchedVideosKey;
+    public Image sprite;
+    public GameObject lockedIcon;
+    public GameObject selectedIcon;
+    public GameObject badgeIcon;
+    public GameObject outline;
+
     private string watchedVideosKey
     {
         get

@@ -3,6 +3,9 @@ using UnityEngine.UI;
 
 public partial class EmblemIcon : MonoBehaviour
 {
+    private Image img;
+    private Sprite defaultSprite;
+
     // Use this for initialization
     void Awake()
     {

@@ -2,7 +2,18 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class EmblemsMenu : MonoBehaviour
-{    
+{
+    private Emblem _viewedEmblem;
+    public static EmblemsMenu _instance;
+    public Transform content;
+    public UnityEngine.UI.Text titleText;
+    public UnityEngine.UI.Text descriptionText;
+    public GameObject lockObj;
+    public GameObject equipObj;
+    public GameObject completionSlider_parent;
+    public UnityEngine.UI.Image completionSlider_image;
+    public UnityEngine.UI.Text completionSlider_text;
+    
     /// <summary>
     /// Points to the most recently woken menu; it stays null until Awake runs.
     /// </summary>

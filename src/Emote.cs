@@ -2,6 +2,13 @@ using UnityEngine;
 
 public partial class Emote : MonoBehaviour
 {
+	public int id;
+	public float rarity;
+	private string _key;
+	public Head.UnlockDefinition[] unlockDefinitions;
+	public Sprite displaySprite;
+	public EmoteEffect effect;
+
 	/// <summary>
 	/// Weight is 1 - rarity after clamping to 0..1, but a rarity of exactly 0 is boosted to 18
 	/// instead of 1, so common emotes far outweigh slightly rare ones. Example: rarity 0.25 gives

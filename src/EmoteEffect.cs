@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class EmoteEffect : MonoBehaviour {
+    public GameSound sound;
+    private UnityEngine.ParticleSystem _particleSystem;
+    public GameSound sound_female;
+    public bool has_female_sound;
+    public float duration;
+
     /// <summary>
     /// Keeps the default sound unless the player is female and a female variant exists.
     /// </summary>

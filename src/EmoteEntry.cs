@@ -3,6 +3,8 @@ using UnityEngine.UI;
 
 public partial class EmoteEntry : MonoBehaviour
 {
+	private string _watchedVideosKey;
+
 	[SerializeField] private Emote emote = null;
 	[SerializeField] private Text infoText = null;
 	[SerializeField] private Image sprite = null;

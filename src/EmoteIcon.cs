@@ -2,6 +2,15 @@ using UnityEngine;
 
 public partial class EmoteIcon : MonoBehaviour
 {
+	public int emoteID;
+	public EmotePurchaseType purchaseType;
+	public int purchaseAmount;
+	public string purchaseID;
+	public GameObject lockImg;
+	public GameObject checkmark;
+	public GameObject outline;
+	public GameObject preview;
+
 	public void UpdateUI(bool isSelected)
 	{
 		// Calling IsUnlocked here can also grant an ad unlock and save it as a side effect.

@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class EmoteUI : MonoBehaviour
 {
+	private EmoteIcon currentEmote;
+	public EmoteIcon[] emoteIcons = new EmoteIcon[0];
+	public static EmoteUI emoteUI;
+	public UnityEngine.UI.Text buttonText;
+	public GameObject adImg;
+	public GameObject diamondImg;
+	public GameObject trophyImg;
+
 	public static EmoteUI Instance()
 	{
 		return EmoteUI.emoteUI;
@@ -133,6 +141,77 @@ public partial class EmoteUI : MonoBehaviour
 			return;
 		}
 		this.ChangeButtonUI();
+	}
+
+	/// <summary>
+	/// Shows the price of the locked emote from the same fixed table that PressedEquipButtonOnclik
+	/// charges: gems for most ids, a trophy count for the trophy-road emotes. Ids outside the table
+	/// show their own purchase type.
+	/// </summary>
+	public void ChangeButtonUI()
+	{
+		int gems = 0;
+		int trophies = 0;
+		switch (this.currentEmote.emoteID)
+		{
+		case 6: gems = 50; break;
+		case 2: gems = 100; break;
+		case 11: gems = 100; break;
+		case 3: gems = 150; break;
+		case 1: gems = 200; break;
+		case 0: gems = 300; break;
+		case 8: gems = 400; break;
+		case 7: gems = 400; break;
+		case 9: gems = 500; break;
+		case 10: gems = 600; break;
+		case 4: gems = 700; break;
+		case 12: gems = 800; break;
+		case 13: gems = 900; break;
+		case 14: gems = 900; break;
+		case 15: gems = 1000; break;
+		case 16: gems = 1000; break;
+		case 21: trophies = 250; break;
+		case 19: trophies = 1200; break;
+		case 17: trophies = 3200; break;
+		case 20: trophies = 6050; break;
+		case 18: trophies = 10000; break;
+		}
+
+		if (gems > 0)
+		{
+			this.diamondImg.SetActive(true);
+			this.buttonText.text = gems.ToString();
+			return;
+		}
+
+		if (trophies > 0)
+		{
+			this.trophyImg.SetActive(true);
+			this.buttonText.text = trophies.ToString();
+			return;
+		}
+
+		switch (this.currentEmote.purchaseType)
+		{
+		case EmotePurchaseType.AD:
+			this.adImg.SetActive(true);
+			this.buttonText.text = string.Format("{0}/{1}", PlayerPrefs.GetInt("EmoteAdsWatched", 0), this.currentEmote.purchaseAmount);
+			break;
+		case EmotePurchaseType.DIAMONDS:
+			this.diamondImg.SetActive(true);
+			this.buttonText.text = this.currentEmote.purchaseAmount.ToString();
+			break;
+		case EmotePurchaseType.TROPHY:
+			this.trophyImg.SetActive(true);
+			this.buttonText.text = this.currentEmote.purchaseAmount.ToString();
+			break;
+		case EmotePurchaseType.IAP:
+			this.buttonText.text = Purchaser.Instance().GetPrice(this.currentEmote.purchaseID);
+			break;
+		case EmotePurchaseType.VIP:
+			this.buttonText.text = Localizer.String("gr_382");
+			break;
+		}
 	}
 
 	public void PressedEmoteIcon(EmoteIcon icon)

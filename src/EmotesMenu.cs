@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class EmotesMenu : MonoBehaviour
 {
+	public static EmotesMenu _instance;
+	public Transform content;
+
 	/// <summary>
 	/// Set in Awake; null until a menu has awoken, and the last menu to wake wins.
 	/// </summary>

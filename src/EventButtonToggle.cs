@@ -2,6 +2,12 @@ using UnityEngine;
 
 public partial class EventButtonToggle : MonoBehaviour
 {
+	private GameObject[][] menuTabs;
+	public UnityEngine.GameObject[] solos;
+	public UnityEngine.GameObject[] duos;
+	public UnityEngine.GameObject[] squads;
+	public UnityEngine.GameObject[] special;
+
 	/// <summary>
 	/// Tab order 0 solos, 1 duos, 2 squads, 3 special; each tab array needs at least three objects.
 	/// </summary>

@@ -3,6 +3,15 @@ using UnityEngine;
 
 public partial class EventManager : MonoBehaviour
 {
+	private System.DateTime nextReup;
+	public System.DateTime now;
+	private static bool didFastTrack;
+	public string nextReupTicksKey = "nextReupTicks";
+	public static EventManager _instance;
+	public string fastTrackKey = "fastTrack";
+	public static int minutesPerReup = 60;
+	public static int coinsPerReup = 20;
+
 	/// <summary>
 	/// Found by scene search on first access and cached afterwards.
 	/// </summary>

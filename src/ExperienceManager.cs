@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class ExperienceManager : MonoBehaviour {
+	private int goalLevel;
+	private static ExperienceManager experienceManager;
+
 
 	public static ExperienceManager Instance(){ return experienceManager; }
 

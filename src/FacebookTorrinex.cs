@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class FacebookTorrinex : MonoBehaviour
 {
+	private static FacebookTorrinex facebookTorrinex;
+
 	public static FacebookTorrinex Instance()
 	{
 		return facebookTorrinex;

@@ -5,6 +5,54 @@ using UnityEngine;
 
 public partial class FireEffect : MonoBehaviour
 {
+	public NetworkedPlayer shooter;
+	public Weapon.WeaponDescriptor gunDescriptor;
+	private BaseDinosaur dino;
+	public float oneOffDelay;
+	private bool doingAttack;
+	public bool isAuthority;
+	private float nextAttack;
+	private NetworkedPlayer meleeHit;
+	private Transform attackOrigin;
+	private UnityEngine.Vector3 meleeBasePt;
+	public UnityEngine.RaycastHit[] raycastHitsArray;
+	public System.Collections.Generic.List<UnityEngine.RaycastHit> raycastHitsSorted;
+	public float damage;
+	public bool isPlaying;
+	private float shootStartTime;
+	private float nextVisFlash;
+	private int shotNum;
+	public UnityEngine.ParticleSystem muzzleFlash;
+	private float meleeReach;
+	private float meleeFarBreadth;
+	private bool isSilenced;
+	private float lastShootTime;
+	private float meleeCloseBreadth;
+	public UnityEngine.RaycastHit[] meleeResults;
+	private UnityEngine.Collider[] _playerColliders;
+	private bool doingOneOffAttack;
+	private float lastAimUpTime;
+	private UnityEngine.Vector3 meleeClose;
+	private int obstacleMask;
+	private Weapon.WeaponDescriptor burstDescriptor;
+	private bool _burstOnOneOffAttack;
+	private UnityEngine.Vector3 meleeCloseLeft;
+	private UnityEngine.Vector3 meleeCloseRight;
+	private UnityEngine.Vector3 meleeFarLeft;
+	private UnityEngine.Vector3 meleeFarRight;
+	private float meleeRayParamStep;
+	private UnityEngine.Vector3 meleeFar;
+	private float castStartTime;
+	private float totalCastTime;
+	public int meleeMask;
+	public BulletTracer tracer_standard;
+	public BulletTracer tracer_long;
+	public BulletTracer tracer_short;
+	private List<Vector3> obstacleTerminationPts = new List<Vector3>();
+	private List<RaycastHit> sortedMeleeHits = new List<RaycastHit>();
+	private List<NetworkedPlayer> meleeHits = new List<NetworkedPlayer>();
+	public NetworkedPlayer nextTarget;
+
 	/// <summary>
 	/// Dinosaurs, and guns with an animation trigger, use the melee animation.
 	/// </summary>
@@ -55,6 +103,14 @@ public partial class FireEffect : MonoBehaviour
 	public void SetAttackOrigin(Transform origin)
 	{
 		attackOrigin = origin;
+	}
+
+	/// <summary>
+	/// True while the local player steers this attack by dragging the attack stick.
+	/// </summary>
+	public bool IsDragging()
+	{
+		return shooter != null && shooter == NetworkedPlayer.myPlayer && InputManager.AttackDragging();
 	}
 
 	public bool IsDoingOneOffAttack()

@@ -3,7 +3,9 @@ using UnityEngine.AI;
 
 public partial class FootstepZone : MonoBehaviour
 {
-	static SurfaceType defaultSurface = SurfaceType.Grass;
+	public static Level level;
+
+	public static SurfaceType defaultSurface = SurfaceType.Grass;
 
 	public static GameSound SurfaceToGameSound(SurfaceType surface, bool tickTock)
 	{

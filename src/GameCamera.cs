@@ -3,6 +3,14 @@ using UnityEngine.SpatialTracking;
 
 public partial class GameCamera : MonoBehaviour
 {
+	public GameCamera.CameraType cameraType;
+	public UnityEngine.Vector3 forward;
+	public static UnityEngine.Vector3 right;
+	public static UnityEngine.Camera gameCamera;
+	private UnityEngine.Quaternion lastRotation;
+	public UnityEngine.Vector3 back;
+	public UnityEngine.Vector3 left;
+
 	static GameCamera()
 	{
 		GameCamera.right = Vector3.zero;
@@ -72,5 +80,15 @@ public partial class GameCamera : MonoBehaviour
 			this.left = -GameCamera.right;
 			this.lastRotation = base.transform.rotation;
 		}
+	}
+
+	/// <summary>
+	/// Which camera drives the view: the ARKit or ARCore tracked camera, or the ordinary one.
+	/// </summary>
+	public enum CameraType
+	{
+		ARKIT,
+		ARCORE,
+		LEGACY
 	}
 }

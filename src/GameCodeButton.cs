@@ -4,6 +4,9 @@ using UnityEngine.UI;
 
 public partial class GameCodeButton : MonoBehaviour
 {
+	public CanvasGroup codeGroup;
+	public CanvasGroup messageGroup;
+
 	public void Copy()
 	{
 		UniClipboard.SetText(this.codeGroup.GetComponent<Text>().text);

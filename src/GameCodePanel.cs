@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class GameCodePanel : MonoBehaviour
 {
+	public UnityEngine.UI.InputField input;
+	public GameObject buttonCover;
+
 	public void OnValueChanged(string gameCode)
 	{
 		// Rewriting the text fires this handler again with the uppercase value, which then runs

@@ -8,6 +8,38 @@ using System.Text;
 
 public partial class GameController : MonoBehaviour
 {
+    public static GameController.Stats playerStats;
+    public static int armorLevel;
+    public static int speedLevel;
+    public static int coinMultLevel;
+    public static int numGems;
+    public static int ammoLevel;
+    private static int[] levelXpTotals;
+    public static int selectedEmblemId;
+    public static int matchesRun;
+    public static int selectedEmoteType;
+    public static int earnableCoins;
+    public static int earnableCoinsLimit;
+    public static int menuTutorialStatus;
+    public static int numCoins;
+    public static string defaultHeadId;
+    private static int earnableCoinsBonus;
+    public static int performanceRating;
+    private System.Action cloudPromptAcceptAction;
+    public string[] defaultUnlockedShirtIds = new string[0];
+    public string[] defaultUnlockedPantIds = new string[0];
+    public static float GlobalWeaponRangeMultiplier = 1f;
+    public static float GlobalWeaponSpeedMultiplier = 1f;
+    public static Material arStencilMaterial;
+    public float globalWeaponRangeMultiplier = 1f;
+    public float globalWeaponSpeedMultiplier = 1f;
+    public Material _arStencilMaterial;
+    public BestScoresUI bestScoresUI;
+    public GameObject cloudPrompt;
+    public GameObject cloudMessage;
+    public Text cloudPromptText;
+    public Text cloudMessageText;
+
     static GameController _instance;
     public static GameController Instance
     {
@@ -25,6 +57,18 @@ public partial class GameController : MonoBehaviour
     [System.Serializable]
     public class Stats
     {
+        public int onlineFirstPlaces;
+        public int onlineSecondPlaces;
+        public int onlineThirdPlaces;
+        public int onlineKills;
+        public int onlineMatches;
+        public int offlineEasyWins;
+        public int offlineMediumWins;
+        public int offlineHardWins;
+        public int offlineProWins;
+        public int offlineKills;
+        public int offlineMatches;
+
         public Stats()
         {
         }

@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public partial class GameInviteEntry : MonoBehaviour
 {
+	private NetworkManagerTorrinex.FriendStatus friendStatus;
+	private float nextInviteTime;
+	public Text nameText;
+	public GameObject inviteButton;
+
 	public void Populate(NetworkManagerTorrinex.FriendStatus status)
 	{
 		base.gameObject.SetActive(true);

@@ -5,6 +5,16 @@ using UnityEngine.UI;
 
 public partial class GameInvitePanel : MonoBehaviour
 {
+	private List<NetworkManagerTorrinex.FriendStatus> friendStatuses = new List<NetworkManagerTorrinex.FriendStatus>();
+	public UnityEngine.Color clearText;
+	public Transform contents;
+	public Text invitedText;
+	public GameInviteEntry prototypeEntry;
+	public GameObject divider_joined;
+	public GameObject divider_available;
+	public GameObject divider_unavailable;
+	public GameObject divider_version;
+
 	private void Start()
 	{
 		this.invitedText.text = string.Empty;

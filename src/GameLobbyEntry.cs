@@ -3,6 +3,9 @@ using UnityEngine.UI;
 
 public partial class GameLobbyEntry : MonoBehaviour
 {
+	private string gameLobbyId;
+	public Text text;
+
 	public void Populate(LobbyManager.GameLobbyInfo gameLobbyInfo)
 	{
 		// Example text: "Sam (AB12 2/4)".

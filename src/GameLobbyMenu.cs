@@ -1,5 +1,32 @@
 public partial class GameLobbyMenu : global::UnityEngine.MonoBehaviour, global::IGameLobbyListener
 {
+	public UnityEngine.Transform contents;
+	public UnityEngine.UI.InputField chatEntryInput;
+	private string myFriendId;
+	public UnityEngine.Transform chatContent;
+	public string gameLobbyId;
+	public UnityEngine.UI.Text chatEntryProto;
+	public GameLobbyPlayerEntry prototypeEntry;
+	public UnityEngine.GameObject matchmakingMenu;
+	public UnityEngine.GameObject readyButton;
+	public UnityEngine.UI.Image readyButtonImage;
+	public UnityEngine.UI.Text readyButtonText;
+	public UnityEngine.Color readyButtonOnColor;
+	public UnityEngine.Color readyButtonOffColor;
+	public UnityEngine.UI.Text readyText;
+	public UnityEngine.UI.Text occupancyText;
+	public UnityEngine.UI.Text gameTypeText;
+	public UnityEngine.UI.Text gameCodeText;
+	public UnityEngine.GameObject partialMessageCover;
+	public UnityEngine.UI.Text partialMessageText;
+	public UnityEngine.GameObject fullMessageCover;
+	public UnityEngine.UI.Text fullMessageText;
+	public UnityEngine.GameObject inviteOnlyCheck;
+	public UnityEngine.GameObject botsOnlyCheck;
+	public UnityEngine.GameObject inviteButton;
+	public string[] badWordSources;
+	public UnityEngine.UI.ScrollRect chatScroll;
+
 	/// <summary>
 	/// Shows the ready control only once a lobby state arrives, and caches the local friend id used
 	/// to sort this player first in the list.

@@ -1,5 +1,10 @@
 public partial class GameLobbyPlayerEntry : global::UnityEngine.MonoBehaviour
 {
+	public LobbyManager.PlayerInfo playerInfo;
+	public UnityEngine.UI.Text text;
+	public UnityEngine.GameObject checkMark;
+	public UnityEngine.GameObject addFriendButton;
+
 	/// <summary>
 	/// The add-friend button is hidden for the local player and for players already on the friend
 	/// list.

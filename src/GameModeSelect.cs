@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 
 public partial class GameModeSelect : global::UnityEngine.MonoBehaviour {
+	public static GameModeSelect _instance;
+	public global::UnityEngine.GameObject canvas;
+
 	/// <summary>
 	/// Persists across scene loads and makes itself the instance; a second copy would replace the
 	/// reference without destroying the first.

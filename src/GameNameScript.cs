@@ -1,4 +1,6 @@
 public partial class GameNameScript : global::UnityEngine.MonoBehaviour {
+	public global::UnityEngine.UI.Text text;
+
 	private void OnEnable() {
 		// Online with no room, the label hides itself for this enable.
 		if (global::NetworkManagerTorrinex.IsInOfflineMode()) {

@@ -2,6 +2,28 @@ using System.Collections;
 using System.Collections.Generic;
 
 public partial class Grenade : global::Photon.MonoBehaviour {
+	private NetworkedPlayer thrower;
+	public UnityEngine.Vector3 syncedPosition;
+	private UnityEngine.Quaternion syncedRotation;
+	private float explodeTime;
+	public bool splashed;
+	public float damageRadius;
+	private bool synced;
+	private float lastBounce;
+	public float minDamage;
+	public float maxDamage;
+	public global::UnityEngine.AnimationCurve damageFalloffCurve = global::UnityEngine.AnimationCurve.Linear(0f, 1f, 1f, 0f);
+	private global::UnityEngine.Rigidbody _rigidbody;
+
+	private global::UnityEngine.Rigidbody rigidbody {
+		get {
+			if (_rigidbody == null) {
+				_rigidbody = GetComponent<global::UnityEngine.Rigidbody>();
+			}
+			return _rigidbody;
+		}
+	}
+
 	/// <summary>
 	/// Infinity marks a grenade not yet thrown, which turns off bounce sounds until Throw sets a
 	/// real fuse time.

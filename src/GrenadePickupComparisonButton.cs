@@ -1,6 +1,11 @@
 using System.Collections;
 
 public partial class GrenadePickupComparisonButton : global::UnityEngine.MonoBehaviour {
+	private GrenadePickup comparedPickup;
+	public global::UnityEngine.GameObject selectionFill;
+	public global::UnityEngine.UI.Image fullAmmo;
+	private global::UnityEngine.Animator radialFill;
+
 	private void Awake() {
 		radialFill = selectionFill.GetComponentInChildren<global::UnityEngine.Animator>();
 		// The full-ammo indicator starts hidden.

@@ -1,4 +1,10 @@
 public partial class GrenadeSlot : global::UnityEngine.MonoBehaviour {
+	public GrenadePickup currentComparisonPickup;
+	private UnityEngine.Animator[] animator;
+	private int lastCount;
+	public global::UnityEngine.Animator radialAnimator;
+	public global::UnityEngine.Animator cooldownAnimator;
+
 	private void Awake() {
 		animator = GetComponentsInChildren<global::UnityEngine.Animator>();
 	}

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 
 public partial class GroupableObstacle : global::UnityEngine.MonoBehaviour {
+	private UnityEngine.Collider[] groupedColliders;
+	public bool isCornerPiece;
+
 	/// <summary>
 	/// Editor-side grouping of each child collider with obstacle colliders that overlap it, with no
 	/// duplicates in the result.

@@ -2,9 +2,24 @@ using UnityEngine;
 using System;
 
 public partial class Head : BodyPart {
+	public Head.UnlockDefinition[] unlockDefinitions;
+	public bool skipNormalStart;
+	public Sprite trophyRoadSprite;
+	public string charName;
+	public bool male;
+	public Body body;
+	public GameObject headModel_normal;
+	public GameObject headModel_shooting;
+	public GameObject headModel_blink1;
+	public GameObject headModel_blink2;
+
 
 	[Serializable]
 	public partial class UnlockDefinition{
+		public Head.UnlockType unlockType;
+		public int count;
+		public string identifier;
+
 		/// <summary>
 		/// Weight falls as the unlock gets costlier: 30 gems gives 1, 2000 or more gives 0.1; 5
 		/// videos gives 0.8, 55 or more gives 0.1.
@@ -346,5 +361,21 @@ public partial class Head : BodyPart {
 		if(string.Equals(id, "gary_head")) return true;
 
 		return false;
+	}
+
+	/// <summary>
+	/// How a character is unlocked.
+	/// </summary>
+	public enum UnlockType {
+		VIP,
+		GEMS,
+		VIDEOS_WATCHED,
+		SHARES,
+		FOLLOW_INSTA,
+		FOLLOW_FACEBOOK,
+		SUBSCRIBE_YOUTUBE,
+		IAP_SINGLE,
+		IAP_PACK,
+		LEAGUE
 	}
 }

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class HealthSlot : MonoBehaviour {
+	public HealthPickup currentComparisonPickup;
+	private UnityEngine.Animator[] animator;
+	private int lastCount;
+	public Animator radialAnimator;
+	public Animator cooldownAnimator;
+
 
 	void Awake ()
     {

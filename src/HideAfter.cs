@@ -3,6 +3,8 @@ using System.Collections;
 
 public partial class HideAfter : MonoBehaviour
 {
+	public float after;
+
 	void OnEnable ()
     {
         // Each enable starts a new countdown from the serialized delay.

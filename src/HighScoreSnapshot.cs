@@ -6,6 +6,20 @@ using VoxelBusters.NativePlugins;
 
 public partial class HighScoreSnapshot : Snapshot
 {
+    private UnityEngine.Texture2D snapshotTexture;
+    public UnityEngine.RenderTexture snapshotRenderTexture;
+    private static string _screenshotPath;
+    public UnityEngine.Transform bodyParent;
+    public static HighScoreSnapshot _instance;
+    private int lastRank;
+    public UnityEngine.MeshRenderer[] snapshotRenderers;
+    private ClothingPanelEntry prizeEntry;
+    public Camera camera;
+    public MenuMatchOverMP mmo;
+    public CharacterWheel characterWheel;
+    public GameObject sharesWindow;
+    public SharesCount sharesCount;
+
 
     [System.Serializable]
     public class HighScoreInfo

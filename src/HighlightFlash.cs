@@ -3,6 +3,8 @@ using System.Collections;
 
 public partial class HighlightFlash : MonoBehaviour
 {
+    public float waitTime;
+
 	void Start ()
     {
         // Starts hidden; enabling the object shows it for waitTime seconds, then it turns itself

@@ -1,6 +1,11 @@
 using UnityEngine;
 
 public partial class HologramEnemy : MonoBehaviour {
+    public SpawnEffect spawnEffect;
+    public UnityEngine.AudioClip spawnSound;
+    public UnityEngine.AudioClip dieSound;
+    public SpawnEffect dieEffect;
+
     private void Start() {
         Instantiate(spawnEffect, transform.position, transform.rotation);
         AudioSource.PlayClipAtPoint(spawnSound, transform.position);

@@ -3,6 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class ImpactEffect : DestroyAfter {
+    public NetworkedPlayer parent;
+    public bool muted;
+    public GameObject visual;
+    public bool parentToPlayer;
+    private bool playingParticles;
+    private UnityEngine.ParticleSystem[] _particleSystems;
+    public GameSound impactSound;
+    public float impactVolume;
+
     /// <summary>
     /// Inactive children are included, so particles under a hidden visual are still found.
     /// </summary>

@@ -3,6 +3,10 @@ using UnityEngine.UI;
 
 public partial class InfoAnimController : MonoBehaviour
 {
+    private static InfoAnimController infoAnimController;
+    public Text text;
+    public Animation anim;
+
     public static InfoAnimController Instance()
     {
         return infoAnimController;

@@ -2,6 +2,31 @@ using UnityEngine;
 
 public partial class InputManager : MonoBehaviour
 {
+    private UnityEngine.Vector2 curMove;
+    private UnityEngine.Vector2 curAttack;
+    private int moveIndex;
+    private int attackIndex;
+    private UnityEngine.Vector2 attackStart;
+    private UnityEngine.Vector2 moveStart;
+    private static UnityEngine.Vector2 curMove_screen;
+    public float thumbUiRadius;
+    private static UnityEngine.Vector2 curAttack_screen;
+    private static bool holdingAttack;
+    private static bool attackDragged;
+    private static UnityEngine.Vector2 moveStart_screen;
+    private bool moveDragged;
+    private static UnityEngine.Vector2 attackStart_screen;
+    private static float lastHoldTime;
+    public GameObject rightThumb;
+    public GameObject rightOrigin;
+    public GameObject leftThumb;
+    public GameObject leftOrigin;
+    public Transform canvasOrigin;
+    public Transform canvasRight;
+    public Transform canvasTop;
+    private Vector3 leftDefaultPos;
+    private Vector3 rightDefaultPos;
+
 
     static bool freeze = false;
     public static InputManager inputManager;

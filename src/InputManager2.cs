@@ -3,6 +3,19 @@ using UnityEngine.UI;
 
 public partial class InputManager2 : MonoBehaviour 
 {
+    private static UnityEngine.Vector2 curMove;
+    private static UnityEngine.Vector2 moveStart;
+    private static UnityEngine.Vector2 curAttack;
+    private static UnityEngine.Vector2 attackStart;
+    private static UnityEngine.Vector2 fireInput;
+    private int moveIndex;
+    private int attackIndex;
+    public Canvas uiCanvas;
+    public Image leftThumbImage;
+    public Image rightThumbImage;
+    public GameObject leftOrigin;
+    public GameObject rightOrigin;
+
     /// <summary>
     /// This variant works in normalized screen coordinates and positions its UI through the canvas
     /// camera.

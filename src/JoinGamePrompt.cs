@@ -3,6 +3,15 @@ using UnityEngine.UI;
 
 public partial class JoinGamePrompt : MonoBehaviour 
 {
+    private JoinGamePromptController.PromptInfo promptInfo;
+    private float timeout;
+    public GameObject[] hideObjs;
+    public Text messageText;
+    public Image buttonImage;
+    public Text playerName;
+    public Animator animator;
+    public MenuMatchOverMP deathMenu;
+
     static Color textColor = new Color(167f / 255f, 120f / 255f, 120f / 255f);
     static Color buttonColor = new Color(1f, 198f / 255f, 49f / 255f);
     static Color outlineColor = new Color(108f / 255f, 0f, 0f);
@@ -137,7 +146,7 @@ public partial class JoinGamePrompt : MonoBehaviour
 		else 
 		{
             SoundManager.PlaySound2D(GameSound.Menu_TitleSound);
-			NetworkManagerTorrinex.Instance().JoinGame(promptInfo == null || promptInfo.roomInfo == null ? string.Empty : promptInfo.roomInfo.name, false, promptInfo.friend);
+			NetworkManagerTorrinex.Instance().JoinGame(promptInfo == null || promptInfo.roomInfo == null ? string.Empty : promptInfo.roomInfo.name, false, promptInfo.friend, null);
 		}
     }
 }

@@ -5,8 +5,27 @@ using UnityEngine;
 
 public partial class JoinGamePromptController : PunBehaviour
 {
+    private System.Collections.Generic.Queue<JoinGamePromptController.PromptInfo> queuedFriendPrompts;
+    private System.Collections.Generic.Queue<JoinGamePromptController.PromptInfo> queuedPrompts;
+    private System.Collections.Generic.Queue<string> recentlyQueuedRooms;
+    private JoinGamePromptController.DisplayMode displayMode;
+    private System.Collections.Generic.List<RoomInfo> roomList;
+    private bool prompting;
+    public static JoinGamePromptController _instance;
+    private JoinGamePromptController.DisplayMode lastDisplayMode;
+    public JoinGamePrompt startPrompt;
+    public JoinGamePrompt deathPrompt;
+    public JoinGamePrompt bottomPrompt;
+
     public partial class PromptInfo
     {
+        public RoomInfo roomInfo;
+        public string lobbyId;
+        public string friendDisplayName;
+        public float timestamp;
+        public bool created;
+        public bool friend;
+
         public PromptInfo(RoomInfo info, float time, bool created, bool friend, string friendDisplayName, string lobbyId = null)
         {
             timestamp = time;
@@ -297,4 +316,20 @@ public partial class JoinGamePromptController : PunBehaviour
     {
         displayMode = lastDisplayMode;
     }
+
+    /// <summary>
+    /// Where join prompts are shown; OFF holds them back.
+    /// </summary>
+    public enum DisplayMode
+    {
+        OFF,
+        START,
+        DEATH,
+        BOTTOM
+    }
+
+    /// <summary>
+    /// What to do with a room once it is found.
+    /// </summary>
+    public delegate void RoomAction(RoomInfo room);
 }

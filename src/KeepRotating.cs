@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class KeepRotating : MonoBehaviour 
 {
+    public float degreesPerSecond;
+    public bool locally;
+
     void Update () 
     {
         // Degrees per second scaled by frame time, so the spin rate does not depend on the frame

@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class KillReport : MonoBehaviour {
+	public Text killerName;
+	public Text killeeName;
 
 	/// <summary>
 	/// Zone, zone-ball and drone kills show "AI" as the victim label; every other kill type shows

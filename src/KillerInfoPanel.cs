@@ -13,6 +13,26 @@ using Random = UnityEngine.Random;
 
 public partial class KillerInfoPanel : MonoBehaviour
 {
+	private UnityEngine.Animator playerAnimator;
+	private float nextEmote;
+	private bool firstEmote;
+	public int emoteId;
+	public UnityEngine.Transform characterPlacementTransform;
+	private bool winner;
+	public GameObject[] weaponObjs;
+	public TextMeshProUGUI rankText;
+	public GameObject killedByObj;
+	public GameObject extraInfoBar;
+	public TextMeshProUGUI levelCount;
+	public TextMeshProUGUI trophyCount;
+	public Image killerIcon;
+	public TextMeshProUGUI killerNameText;
+	public TextMeshProUGUI weaponDescriptionText;
+	public TextMeshProUGUI weaponNameText;
+	public Image weaponIcon;
+	public GameObject winBanner;
+	public ParticleSystem confetti;
+
 	public void SetRank(int rank)
 	{
 		rankText.text = $"#{rank}";

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class LaserPointer : MonoBehaviour {
+	public bool isHidden;
+	private float hideAngle;
+	public LineRenderer lineRenderer;
+	private RaycastHit laserHit;
+	public LayerMask castMask;
+
 
 	public void Hide() {
 		isHidden = true;

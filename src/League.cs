@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class League : Milestone
 {
+	public int[] trophyAwards;
+
 	public League()
 	{
 	}

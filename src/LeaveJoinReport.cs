@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class LeaveJoinReport : MonoBehaviour {
+	public Text playerName;
 
 	public void SetContents(string name)
 	{

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public partial class LineRendererTest : MonoBehaviour
 {
+	public LineRenderer lineRenderer;
+
 		/*
 	https://answers.unity.com/questions/268031/best-way-to-create-a-circle-with-a-line-renderer-1.html
 	   */

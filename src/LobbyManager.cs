@@ -15,9 +15,32 @@ using Random = UnityEngine.Random;
 
 public partial class LobbyManager : PunBehaviour, IChatClientListener
 {
+	private LobbyManager.GameLobby currentGameLobby;
+	private System.Diagnostics.Stopwatch timerToStopUpdatesInBackground;
+	public static string[] expectedUsers;
+	private bool timedOut;
+	private string gameLobbyToRejoin;
+	private static System.Action onJoinedGameAction;
+	private Job leaveJob;
+	private byte backgroundUpdateThreadId;
+	private GameType gameLobbyToRejoinType;
+	public static LobbyManager _instance;
+	private static System.Threading.Thread mainThread;
+	public GameLobbyMenu gameLobbyMenu;
+	private Action onConnected;
+	private Func<string, bool> onJoinedGameLobby;
+
 	[Serializable]
 	public partial class GameLobbyInfo
 	{
+		public string id;
+		public string playerName;
+		public int occupancy;
+		public int capacity;
+		public GameType gameType;
+		public bool inviteOnly;
+		public bool botsOnly;
+
 		public GameLobbyInfo(string playerName, string id, GameType gameType, int capacity, int occupancy, bool inviteOnly, bool botsOnly)
 		{
 			this.playerName = playerName;
@@ -32,6 +55,31 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 
 	public partial class GameLobby
 	{
+		public System.Collections.Generic.Dictionary<string, LobbyManager.PlayerInfo> players;
+		public LobbyManager.LobbyUpdateMessage status;
+		public IGameLobbyListener gameLobbyMenu;
+		public int capacity;
+		public string id;
+		public bool connecting;
+		public float matchmakingCountdown;
+		public bool inviteOnly;
+		public GameType gameType;
+		public string friendId;
+		public bool joining;
+		public bool ready;
+		public bool fastMatchmake;
+		public bool matchmaking;
+		public bool wasMatchmaking;
+		public bool away;
+		public bool inviteOnlySet;
+		public bool botsOnlySet;
+		public float nextPeriodicUpdate;
+		public float nextPlayerCull;
+		public bool wasJoining;
+		public string headId;
+		public string[] clothingIds;
+		public bool botsOnly;
+
 		public GameLobby (string id, GameType gameType, IGameLobbyListener gameLobbyMenu)
 		{
 			players = new Dictionary<string, PlayerInfo>();
@@ -366,6 +414,15 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 	[Serializable]
 	public partial class PlayerInfo
 	{
+		public string id;
+		public bool ready;
+		public bool away;
+		public float lastTouched;
+		public string name;
+		public bool remove;
+		public string headId;
+		public string[] clothingIds;
+
 		public PlayerInfo()
 		{
 		}
@@ -384,6 +441,16 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
     [Serializable]
     public partial class LobbyUpdateMessage
     {
+        public LobbyManager.PlayerInfo playerInfo;
+        public GameType gameType;
+        public string gameName;
+        public int capacity;
+        public string id;
+        public bool setInviteOnly;
+        public bool inviteOnly;
+        public bool setBotsOnly;
+        public bool botsOnly;
+
         public LobbyUpdateMessage()
         {
             gameType = GameType.COUNT;
@@ -393,6 +460,9 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
     [Serializable]
     public partial class GameLobbyInvite
 	{
+	public string id;
+	public string displayName;
+
 	}
 
 	public LobbyManager ()
@@ -897,4 +967,9 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 	{
 		OnApplicationPause (!focus);
 	}
+
+	/// <summary>
+	/// A condition polled by PeriodicCheck.
+	/// </summary>
+	public delegate bool Check();
 }

@@ -4,6 +4,9 @@ using UnityEngine.UI;
 
 public partial class LocalizedString : MonoBehaviour
 {
+	public string id;
+	public bool allCaps;
+
 	// Use this for initialization
 	void Start ()
 	{

@@ -3,6 +3,12 @@ using UnityEngine.AI;
 
 public partial class LootArea : MonoBehaviour
 {
+	public float radius;
+	public bool reachesSmall;
+	public bool reachesMedium;
+	public bool reachesLarge;
+	public Rarity rarity;
+
 	public void SpawnLoot(LootType ofType)
 	{
 		if (this == null) { return; }
@@ -168,5 +174,15 @@ public partial class LootArea : MonoBehaviour
 		Gizmos.DrawSphere(transform.position + Vector3.up * 15.0f, radius * 0.95f);
 		Gizmos.DrawSphere(transform.position + Vector3.up * 15.0f, radius * 0.9f);
 		Gizmos.DrawSphere(transform.position + Vector3.up * 15.0f, radius * 0.85f);
+	}
+
+	/// <summary>
+	/// The kind of loot an area spawns.
+	/// </summary>
+	public enum LootType
+	{
+		WEAPONS,
+		CLOTHING,
+		CONSUMABLES
 	}
 }

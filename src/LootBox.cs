@@ -3,6 +3,28 @@ using System.Collections;
 using System;
 
 public partial class LootBox : MonoBehaviour {
+	private int numGemsToGive;
+	public GameObject[] gems;
+	public UnityEngine.Object clothingLootVisual;
+	private bool lootIsGems;
+	private bool respin;
+	private Rarity lootRarity;
+	private bool doneOpening;
+	private bool noDuplicates;
+	private bool touched;
+	public string clothingLootId;
+	private bool lastPrizeWasDuplicate;
+	public GameObject[] crateTops;
+	public GameObject[] crateBottoms;
+	public Animation lootBoxAnim;
+	public Animation radialLightAnim;
+	public Animation prizeAnim;
+	public GameObject radialLight;
+	public GameObject playButtons;
+	public GameObject rePlay;
+	public GameObject acceptGemsButton;
+	public UnityEngine.UI.Text title;
+
 	void Awake()
 	{
 		// Hides every prize, light and button so that the crate starts with nothing visible before

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 public partial class LootBoxMenuController : MonoBehaviour {
+	public LootBox lootBox;
 
 	// Use this for initialization
 	void Start () {

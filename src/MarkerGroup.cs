@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class MarkerGroup : MonoBehaviour
 {
+	private UnityEngine.CanvasGroup canvasGroup;
+	private float startTime;
+
 
 	// Use this for initialization
 	void Start ()

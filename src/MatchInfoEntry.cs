@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class MatchInfoEntry : MonoBehaviour
 {
+	public PhotonPlayer player;
+	public int aiPhotonViewId;
+
 	/// <summary>
 	/// The copy is a sibling of this entry, takes its local position and scale, and is made active
 	/// even if the template is hidden.

@@ -9,6 +9,49 @@ using UnityEngine.Analytics;
 
 public partial class MatchManager : Photon.PunBehaviour
 {
+    private TeamDefinition[] teams;
+    private int lootDropped;
+    private TeamDefinition[] extraTeams;
+    public GameType gameType;
+    public static bool isInTutorial;
+    protected int totalPlayers;
+    public ScoreboardEntry _myScore;
+    protected bool matchStarted;
+    private static MatchManager matchManager;
+    private int mapId;
+    private int totalTeams;
+    private float nextPlayerListRefresh;
+    private UnityEngine.Vector2[] teamSpawns;
+    private bool hasLeftMatch;
+    private bool registeredStartMatch;
+    private UnityEngine.Collider[] pooledPickupColliders;
+    private int pickupPoolMask;
+    private float _lastEvaluate;
+    public UnityEngine.Color joinColor;
+    private float startTime;
+    private bool reportedStartupFps;
+    private float nextExpectedUsersUpdate;
+    private Job startMatchJob;
+    private PhotonPlayer lastMaster;
+    private int numRealPlayers;
+    private int numFakePlayers;
+    public Arena arena;
+    public Transform joinLeavePanel;
+    public Text joinLeaveEntry;
+    public Text gameText;
+    public Text numPlayersText;
+    public Text playersText;
+    public Text numBotsText;
+    public Text botsText;
+    public GameObject inputManager;
+    public GameObject gameplayCanvas;
+    public float _minEvaluatePeriod;
+    private int totalStartupFrames;
+    private float totalStartupTime;
+    private int expectedUsersUpdateCounter;
+    private int numCleanPools;
+    private float nextAntiPickupPooling;
+
     [System.Serializable]
     public class CachedPlayerInfo
     {
@@ -16,12 +59,12 @@ public partial class MatchManager : Photon.PunBehaviour
         public int aiPhotonViewId;
         public NetworkedPlayer networkedPlayer;
         public string name;
-        public int characterId;
-        public int weaponId;
-        public int armorId_head;
-        public int armorId_body;
-        public int armorId_legs;
-        public int armorId_feet;
+        public string characterId;
+        public string weaponId;
+        public string armorId_head;
+        public string armorId_body;
+        public string armorId_legs;
+        public string armorId_feet;
         public int emblemId;
         public int emoteId;
         public int level;
@@ -225,6 +268,25 @@ public partial class MatchManager : Photon.PunBehaviour
         return nearest;
     }
 
+    /// <summary>
+    /// The local player is out: the view follows the living members of the local player's team.
+    /// </summary>
+    public void GoSpectate()
+    {
+        List<NetworkedPlayer> mates = new List<NetworkedPlayer>();
+        foreach (NetworkedPlayer np in networkedPlayers)
+        {
+            if (np != null && np != NetworkedPlayer.myPlayer && NetworkedPlayer.myTeam >= 0 && np.teamId == NetworkedPlayer.myTeam && np.IsAlive())
+            {
+                mates.Add(np);
+            }
+        }
+        if (UIManager.Instance() != null)
+        {
+            UIManager.Instance().Spectate(mates);
+        }
+    }
+
     public void WaitForTeamToDie(List<NetworkedPlayer> teammates)
     {
         StartCoroutine(teamDieLoop(teammates));
@@ -271,7 +333,7 @@ public partial class MatchManager : Photon.PunBehaviour
         }
 
         Vector2 normBasis, normCandidate, normFinalPos;
-        Vector3 finalPos;
+        Vector2 finalPos;
 
         // try to place the AI near its human teammates
         foreach (NetworkedPlayer np in networkedPlayers)
@@ -303,7 +365,7 @@ public partial class MatchManager : Photon.PunBehaviour
         }
 
         Vector2 normBasis = Arena.Current().WorldPositionToNormalizedPosition(player.nextSpawnPosition);
-        Vector3 finalPos;
+        Vector2 finalPos;
 
         // try to place the AI near its human teammates
         Vector2 normCandidate, normFinalPos;

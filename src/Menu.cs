@@ -4,6 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public abstract partial class Menu : MonoBehaviour {
+	private bool firstProcessDone;
+	public GameObject menuObj;
+
 
 	/// <summary>
 	/// Each menu survives scene loads, so one instance serves the whole session.

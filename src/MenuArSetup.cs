@@ -5,6 +5,16 @@ using UnityEngine.UI;
 
 public partial class MenuArSetup : Menu
 {
+    private ArSetupStep setupStep;
+    private System.Collections.Generic.List<ArPlane> planes;
+    private ArSetupStep prevSetupStep;
+    private float openTime;
+    private float foundTime;
+    public static MenuArSetup _instance;
+    private float completeTime;
+    public Transform arFrameTransform;
+    public ArModeButton arModeButton;
+
     /// <summary>
     /// The plane list exists before any Awake, so RegisterPlane never sees null.
     /// </summary>

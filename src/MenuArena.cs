@@ -3,6 +3,8 @@ using UnityEngine.UI;
 
 public partial class MenuArena : MonoBehaviour
 {
+    public static MenuArena _instance;
+
     /// <summary>
     /// Returns the last instance that ran Awake; null before any has.
     /// </summary>

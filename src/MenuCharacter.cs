@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class MenuCharacter : Menu
 {
+    private static MenuCharacter menuCharacter;
+    public GameObject vidButton;
+    public GameObject tutorialUpgrades;
+
     public MenuCharacter()
     {
     }

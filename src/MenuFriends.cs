@@ -5,6 +5,16 @@ using UnityEngine.UI;
 
 public partial class MenuFriends : Menu
 {
+	private System.Action promptYesAction;
+	private System.Action promptNoAction;
+	private NetworkManagerTorrinex.FriendStatus friendToPromptStatus;
+	public static MenuFriends menuFriends;
+	public FriendEntry protoEntry;
+	public Transform content;
+	public GameObject instructionsText;
+	public GameObject prompt;
+	public TextMeshProUGUI promptText;
+
 	private void Awake()
 	{
 		base.Awake();

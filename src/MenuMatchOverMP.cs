@@ -5,6 +5,41 @@ using UnityEngine.UI;
 
 public partial class MenuMatchOverMP : Menu
 {
+    public static int xpCoins;
+    private int numPrizeCoins;
+    private bool donePopulate;
+    private static MenuMatchOverMP menu;
+    private bool noThanksPressed;
+    private int placement;
+    private bool newTrophy;
+    public UnityEngine.UI.Button[] playAgainButtons;
+    public Animator pictureButton;
+    public Animator dmAnimator;
+    public int pointsPerKill = 10;
+    private int localMatchesRun;
+    public GameObject resultsPanel_AR;
+    public GameObject resultsPanel_NORMAL;
+    public Text rankValueText;
+    public Text rankTitle;
+    public Text resultText_AR;
+    public Text killsLabelText;
+    public Text killCountValueText;
+    public Text gearValueText;
+    public GameObject xpLabel;
+    public Text scoreValueText;
+    public Text coinsValueText;
+    public Text rewardText_AR;
+    public GameObject diamondCoinsTriple;
+    public GameObject adCoinsTriple;
+    public Text[] tripleCoinsText;
+    public GameObject winCoinsObj;
+    public GameObject lvlupCoinsObj;
+    public Text trophyKills;
+    public GameObject trophyPanel;
+    public Text trophyCount;
+    public GameObject continueButtons;
+    public GameObject rewardedAdButton;
+
     public MenuMatchOverMP()
     {
     }
@@ -640,7 +675,7 @@ public partial class MenuMatchOverMP : Menu
         // A non-empty name joins that specific game. Otherwise a random match is found.
         if (!string.IsNullOrEmpty(name))
         {
-            global::NetworkManagerTorrinex.Instance().JoinGame(name, false, friendGame);
+            global::NetworkManagerTorrinex.Instance().JoinGame(name, false, friendGame, null);
         }
         else
         {

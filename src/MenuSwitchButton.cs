@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using UnityEngine.Analytics;
 
 public partial class MenuSwitchButton : MonoBehaviour {
+	public MenuType menuType;
+	public bool leaveMatch;
+
 	
 	public void OnClick() {
 		// If AR mode is on and we're trying to quit, check to return to the menu.

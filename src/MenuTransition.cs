@@ -1,6 +1,11 @@
 using UnityEngine;
 
 public partial class MenuTransition : MonoBehaviour {
+	private bool _transitioning;
+	private static MenuTransition menuTransition;
+	private UnityEngine.Animator anim;
+	private MenuType changeMenu;
+
 
 	public static MenuTransition Instance() {
 		return menuTransition;

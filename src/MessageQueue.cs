@@ -7,6 +7,10 @@ using UnityEngine;
 /// </summary>
 public partial class MessageQueue : MonoBehaviour
 {
+  private Queue<Message> queue = new Queue<Message>();
+  public Animator animator;
+  public UnityEngine.UI.Text text;
+
   /// <summary>
   /// Shows one message at a time. The next one starts only after the animator is back in its
   /// "MessageIdle" state.
@@ -49,6 +53,9 @@ public partial class MessageQueue : MonoBehaviour
 
   public partial struct Message
   {
+    public string text;
+    public float duration;
+
     public Message(string text, float duration)
     {
       this.text = text;

@@ -5,6 +5,13 @@ using System.Collections.Generic;
 [Serializable]
 public partial class Milestone : MonoBehaviour
 {
+	private bool reached;
+	public bool claimed;
+	public int trophies;
+	public E_MILESTONE_PRIZE prizeType;
+	public GameObject prizeObj;
+	public int prizeAmount;
+
 	/// <summary>
 	/// Keys are built from the object name, so renaming a milestone loses its saved reached and
 	/// claimed flags.

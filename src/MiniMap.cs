@@ -5,6 +5,35 @@ using System.Collections.Generic;
 
 public partial class MiniMap : MonoBehaviour
 {
+	private UnityEngine.Vector2 rawPosition;
+	public Transform[] teammateDots;
+	private dotPulse[] dotPulses;
+	private System.Collections.Generic.List<NetworkedPlayer> teammates = new System.Collections.Generic.List<NetworkedPlayer>();
+	private UnityEngine.Material minimapMaterial;
+	private Image[] dots;
+	private UnityEngine.Vector3 rightVector;
+	private UnityEngine.Vector3 forwardVector;
+	private Image[] skulls;
+	private UnityEngine.RectTransform rectTransform;
+	private UnityEngine.Vector3 cameraForward;
+	public UnityEngine.Transform gameCamera;
+	public static MiniMap _instance;
+	private bool initialized;
+	private UnityEngine.Vector3 lastCameraForward;
+	public Transform origin;
+	public Transform right;
+	public Transform forward;
+	public Transform dot;
+	public Transform uv_origin;
+	public Transform uv_right;
+	public Transform uv_forward;
+	public RectTransform maskRect;
+	public RectTransform mapRect;
+	public Image minimapImage;
+	public Text timerText;
+	public Material globalMiniMapMaterial;
+	public float referenceRadius;
+
 	/// <summary>
 	/// Returns whichever MiniMap ran Awake most recently; null until one has.
 	/// </summary>

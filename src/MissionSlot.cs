@@ -2,6 +2,23 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class MissionSlot : MonoBehaviour {
+	private MissionsManager.Mission mission;
+	public int slot;
+	public UnityEngine.UI.Text[] goalTexts;
+	private System.TimeSpan timeLeft;
+	public UnityEngine.UI.Text[] rewardTexts;
+	public GameObject[] gemIcons;
+	public GameObject[] coinIcons;
+	private string timerString;
+	public GameObject waitingState;
+	public GameObject availableState;
+	public GameObject activeState;
+	public GameObject completedState;
+	public Text startReward;
+	public Text progressText;
+	public Image progressBar;
+	public Text[] timerTexts;
+
 	/// <summary>
 	/// Chooses exactly one of four state panels: available, active, completed-unclaimed, or claimed
 	/// (waiting).

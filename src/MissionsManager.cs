@@ -4,6 +4,14 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public partial class MissionsManager : MonoBehaviour {
+	private MissionsManager.Mission[] activeMissions = new MissionsManager.Mission[3];
+	private int numCompletedMissions;
+	private Dictionary<string, MissionGoal> hitPlayers = new Dictionary<string, MissionGoal>();
+	private HashSet<int> equippedIds = new HashSet<int>();
+	private static MissionsManager missionsManager;
+	public MissionConstraint[] missionConstraints;
+	public GameObject notificationPrompt;
+
 	/// <summary>
 	/// Sets the shared instance early so other scripts can reach it in their Start.
 	/// </summary>

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class MissionsUI : MonoBehaviour {
+	private float nextTimerUpdate;
+	public MissionSlot[] missions = new MissionSlot[0];
+
 	/// <summary>
 	/// Slots are repopulated every time the menu opens, so anything that changed while it was
 	/// closed is picked up.

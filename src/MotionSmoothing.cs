@@ -3,6 +3,8 @@ using UnityEngine.UI;
 
 public partial class MotionSmoothing : MonoBehaviour
 {
+	public float value;
+
 	void Awake ()
 	{
 		// Takes the slider's initial value, since OnValueChange fires only when the slider

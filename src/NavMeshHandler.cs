@@ -6,8 +6,14 @@ public enum E_NAV_GROUP { HUMAN, SMALL, MEDIUM, LARGE }
 
 [ExecuteInEditMode]
 public partial class NavMeshHandler : MonoBehaviour {
+	public UnityEngine.AI.NavMeshData navMeshData;
+	private static bool retryWithInfinity;
+	private NavMeshDataInstance navMeshDataInstance;
+
 
 	[Serializable] public partial class AreaDefinition {
+		public float agentHeight;
+
 		public AreaDefinition() {
 			agentHeight = 2f;
 		}

@@ -2,6 +2,9 @@ using UnityEngine;
 using UnityEngine.AI;
 
 public partial class NavTest : MonoBehaviour {
+	private UnityEngine.AI.NavMeshAgent agent;
+	public Transform target;
+
 
 	// Use this for initialization
 	void Start () {

@@ -10,15 +10,38 @@ using VoxelBusters.NativePlugins;
 
 public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientListener
 {
+    private ExitGames.Client.Photon.Chat.ChatClient chatClient;
+    public NetworkManagerTorrinex.FriendsList friendsList;
+    public LobbyManager lobbyManager;
+    private static bool stealthMode;
+    private int connectionAttempts;
+    public static E_REGION serverRegion;
+    private ExitGames.Client.Photon.Hashtable offlineCustomProperties;
+    private float nextChatUpdate;
+    private bool joiningFriendGame;
+    private Job waitConnectJob;
+
     private static NetworkManagerTorrinex networkManager;
     public string gameVersion = "0.1";
     private string splitPlayGameVersion; //used in test mode
     private List<string> friendsToAdd = new List<string>();
     private Dictionary<string, FriendStatus> friendStatuses = new Dictionary<string, FriendStatus>();
+    public Text regionText;
+    private Action onConnect;
+    public static Action<Dictionary<string, FriendStatus>> onFriendStatusesChanged;
 
     [System.Serializable]
     public partial class FriendStatus
     {
+        public bool isOnline;
+        public string displayName;
+        public LobbyManager.GameLobbyInfo gameLobbyInfo;
+        public string gameVersion;
+        public string roomName;
+        public string friendId;
+        public bool joinable;
+        public int playersLeft;
+
         public FriendStatus(bool isOnline, string friendId, string displayName, string gameVersion, LobbyManager.GameLobbyInfo gameLobbyInfo = null, bool joinable = false, string roomName = "")
         {
             this.isOnline = isOnline;
@@ -84,6 +107,9 @@ public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientLi
     [System.Serializable]
     public partial class FriendsList
     {
+        public string[] friendIdsToNotify;
+        public string[] friendIds;
+
         public FriendsList()
         {
             friendIds = new string[0];

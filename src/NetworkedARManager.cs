@@ -7,8 +7,37 @@ using UnityEngine.XR.iOS;
 
 public partial class NetworkedARManager : PunBehaviour
 {
+    private byte[] lastWorldMapBytes;
+    private bool _transmitting;
+    private bool _hasMapping;
+    private float nextMapTransmissionTime;
+    private bool _loadedWorldMapFromRemote;
+    private UnityEngine.XR.iOS.ARTrackingState _trackingState;
+    private UnityEngine.XR.iOS.ARTrackingStateReason _trackingStateReason;
+    private byte[] sentBytes_debug;
+    public UnityEngine.UI.Text networkRoleText;
+    public UnityEngine.UI.Text networkStatusText;
+    public UnityEngine.UI.Text networkCountText;
+    public UnityEngine.UI.Text trackingStatusText;
+    public UnityEngine.UI.Text trackingReasonText;
+    public UnityEngine.UI.Text worldmapStatusText;
+    public UnityEngine.UI.Text transmitStatus;
+    public UnityEngine.UI.Image transmitFill;
+    public GameObject transmitButton;
+    public GameObject placeButton;
+    public ARCalibrationGuide calibrationGuide;
+    public UnityARCameraManager m_ARCameraManager;
+
     public partial class BytesWrapper
     {
+        public byte[][] chunkArray;
+        public int id;
+        public int totalBytes;
+        public bool[] doneArray;
+        public int chunkSize;
+        public float lastAction;
+        public PhotonPlayer target;
+
         public BytesWrapper(int id, byte[] bytes, int chunkSize, PhotonPlayer target)
         {
             this.id = id;
@@ -526,6 +555,17 @@ public partial class NetworkedARManager : PunBehaviour
         }
     }
     
+    /// <summary>
+    /// Receives the whole serialized world map at once; the master sends it to a player who joins
+    /// after a map was shared.
+    /// </summary>
+    [PunRPC]
+    private void ReceiveSerializedARWorldMap(byte[] byteArray)
+    {
+        Util.LogFormat("Received serialized ARWorldMap ({0} bytes)", byteArray != null ? byteArray.Length : 0);
+        HandleSerializedWorldMapping(byteArray);
+    }
+
     private IEnumerator WaitThenDo(Action action)
     {
         yield return Util.WaitForSeconds(2, .1f);

@@ -20,7 +20,7 @@ public partial class NetworkedPlayer : PunBehaviour
 
             if (photonView.isMine && AiPhotonViewId() < 0)
             {
-                staticHeadId = (int)headId;
+                staticHeadId = headId;
             }
             if (this is AIPlayer)
             {
@@ -34,7 +34,7 @@ public partial class NetworkedPlayer : PunBehaviour
         }
 
         // instantiate body part prefabs, attach transform to player, and report emblem to healthbar
-        Head head = Head.Create ((NetworkedCharacterHeadId)headId);
+        Head head = Head.Create (headId);
         body = head.CreateBody();
         body.RigHead(head);
 
@@ -43,7 +43,7 @@ public partial class NetworkedPlayer : PunBehaviour
 
         // show human appropriately
         body.InitVisibility();
-        ShadowsManager.CreateShadow(body.bodyPivot.GetComponentInChildren<Renderer>(true));
+        ShadowsManager.CreateShadow(body.bodyPivot.GetComponentInChildren<Renderer>(true), true, 1f);
 
         this.fireEffect.transform.parent =  body.bodyPivot;
 
@@ -52,7 +52,7 @@ public partial class NetworkedPlayer : PunBehaviour
         // do emote
         if (info.emoteType >= 0)
         {
-            selectedEmote = (NetworkedCharacterEmoteId)info.emoteType;
+            selectedEmote = info.emoteType;
             emoteEffect = body.RigEmoteEffect(PrefabFactory.Instance.GetEmoteEffect(info.emoteType));
             if (this == myPlayer)
             {
@@ -94,7 +94,7 @@ public partial class NetworkedPlayer : PunBehaviour
         else
         {
             // Fake trophies and level for AI
-            trophies = TrophyRoadManager.FakeTrophies((int)info.headId, (int)info.emblemId, (int)info.emoteType);
+            trophies = TrophyRoadManager.FakeTrophies(info.headId, (int)info.emblemId, (int)info.emoteType);
             level = Mathf.RoundToInt(Mathf.Lerp(1, 5, Mathf.InverseLerp(0f, 100f, (float)trophies)));
         }
 
@@ -694,7 +694,7 @@ public partial class NetworkedPlayer : PunBehaviour
         ApplyWeaponEffect (weaponEffect, shooterId, shooterAiPhotonViewId);
 
         // make ai weaker against human shooters
-        if (this is AIPlayer && shooterAiPhotonViewId < 0 && GameController.difficulty < GameDifficulty.HARD)
+        if (this is AIPlayer && shooterAiPhotonViewId < 0 && GameController.difficulty < Difficulty.HARD)
         {
             damage *= 1.5f;
         }
@@ -732,7 +732,7 @@ public partial class NetworkedPlayer : PunBehaviour
             PhotonView hitter = PhotonView.Find(shooterId);
             if (hitter != null && MatchManager.Instance() != null)
             {
-                MatchManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, shooterAiPhotonViewId < 0 ? hitter.owner : PhotonNetwork.masterClient, shooterAiPhotonViewId, AiPhotonViewId() >= 0 ? PhotonNetwork.masterClient : photonView.owner, AiPhotonViewId(), (int)KillReason.KILL);
+                MatchManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, shooterAiPhotonViewId < 0 ? hitter.owner : PhotonNetwork.masterClient, shooterAiPhotonViewId, AiPhotonViewId() >= 0 ? PhotonNetwork.masterClient : photonView.owner, AiPhotonViewId(), (int)KillType.KILL);
             }
         }
         else
@@ -786,7 +786,7 @@ public partial class NetworkedPlayer : PunBehaviour
         ApplyWeaponEffect(weaponEffect, shooterId, shooterAiPhotonViewId);
 
         // make ai weaker against human shooters
-        if (this is AIPlayer && shooterAiPhotonViewId < 0 && GameController.difficulty < GameDifficulty.HARD)
+        if (this is AIPlayer && shooterAiPhotonViewId < 0 && GameController.difficulty < Difficulty.HARD)
         {
             damage *= 1.5f;
         }
@@ -824,7 +824,7 @@ public partial class NetworkedPlayer : PunBehaviour
             PhotonView hitter = PhotonView.Find(shooterId);
             if (hitter != null && MatchManager.Instance() != null)
             {
-                MatchManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, shooterAiPhotonViewId < 0 ? hitter.owner : PhotonNetwork.masterClient, shooterAiPhotonViewId, AiPhotonViewId() >= 0 ? PhotonNetwork.masterClient : photonView.owner, AiPhotonViewId(), (int)KillReason.KILL);
+                MatchManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, shooterAiPhotonViewId < 0 ? hitter.owner : PhotonNetwork.masterClient, shooterAiPhotonViewId, AiPhotonViewId() >= 0 ? PhotonNetwork.masterClient : photonView.owner, AiPhotonViewId(), (int)KillType.KILL);
             }
         }
         else

@@ -78,7 +78,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
       // "Shooting" stays true only for idle and walk states when the attack is a shot. A
       // non-shooting attack turns IDLE_SHOOT into plain IDLE.
       case AnimationState.IDLE_SHOOT: case AnimationState.WALK_LEFT: case AnimationState.WALK_RIGHT: case AnimationState.WALK_FORWARD: case AnimationState.WALK_BACKWARD:
-        if (fireEffect.AttackAnimationType() == AttackAnimationType.SHOOT) {
+        if (fireEffect.AttackAnimationType() == E_ATTACK_ANIMATION_TYPE.SHOOT) {
           animator.SetBool("Shooting", true);
         } else {
           animator.SetBool("Shooting", false);
@@ -229,7 +229,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
       return;
     }
     bool melee = false;
-    WeaponDescriptor wd = currentWeaponDescriptor;
+    Weapon.WeaponDescriptor wd = currentWeaponDescriptor;
     if (wd != null && wd.type == Weapon.Type.MELEE) {
       melee = true;
     }
@@ -542,7 +542,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
     PhotonView view = PhotonView.Find(dinoId);
     if (view != null) {
       WorldDinosaur dino = view.GetComponent<WorldDinosaur>();
-      if (dino != null && dino.dinoType != Dino.Type.NONE) {
+      if (dino != null && dino.dinoType != E_DINO_TYPE.NONE) {
         MountOverTime(dino);
       }
     }

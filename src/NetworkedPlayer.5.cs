@@ -117,10 +117,10 @@ public partial class NetworkedPlayer : PunBehaviour
         dino.photonView.RPC("ChangeOwnership", PhotonTargets.MasterClient, photonView.viewID);
         // The prefab is found by the dinoType name, so each DinoType value needs a network prefab
         // of that exact name.
-        baseDinoObj = PhotonNetwork.Instantiate(dino.dinoType.ToString(), dino.transform.position, dino.transform.rotation, 0).GetComponent<WorldDinosaur>();
+        baseDinoObj = PhotonNetwork.Instantiate(dino.dinoType.ToString(), dino.transform.position, dino.transform.rotation, 0).GetComponent<BaseDinosaur>();
         fireEffect.SetDino(baseDinoObj.part);
         // The copy gets the world dino's current health, so mounting does not heal it.
-        baseDinoObj.stats.health = dino.stats.health;
+        baseDinoObj.stats.health = dino.currentHealth;
         dino.photonView.RPC("Mount", PhotonTargets.AllBuffered, photonView.viewID);
     }
 
@@ -147,10 +147,10 @@ public partial class NetworkedPlayer : PunBehaviour
         var bodyClothingObj = ClothingObjAt(catalog.GetAllClothingObjs(), descriptor.bodyDescriptorIndex);
         var legsClothingObj = ClothingObjAt(catalog.GetAllClothingObjs(), descriptor.legsDescriptorIndex);
         var feetClothingObj = ClothingObjAt(catalog.GetAllClothingObjs(), descriptor.feetDescriptorIndex);
-        EquipClothingOnModel(Clothing.ClothingType.HEAD, headClothingObj);
-        EquipClothingOnModel(Clothing.ClothingType.BODY, bodyClothingObj);
-        EquipClothingOnModel(Clothing.ClothingType.LEGS, legsClothingObj);
-        EquipClothingOnModel(Clothing.ClothingType.FEET, feetClothingObj);
+        EquipClothingOnModel(Clothing.Type.HEAD_ARMOR, headClothingObj);
+        EquipClothingOnModel(Clothing.Type.BODY_ARMOR, bodyClothingObj);
+        EquipClothingOnModel(Clothing.Type.LEG_ARMOR, legsClothingObj);
+        EquipClothingOnModel(Clothing.Type.SHOES, feetClothingObj);
         // Stored only after all four slots are equipped.
         startingDescriptor = descriptor;
         yield return null;
@@ -373,7 +373,7 @@ public partial class NetworkedPlayer : PunBehaviour
         if (!photonView.isMine || AiPhotonViewId() >= 0) {
             return;
         }
-        if (dino == null || dino.dinoType == DinoType.NONE) {
+        if (dino == null || dino.dinoType == E_DINO_TYPE.NONE) {
             return;
         }
         //Keep track of closest dino
@@ -403,7 +403,7 @@ public partial class NetworkedPlayer : PunBehaviour
         if (!photonView.isMine || AiPhotonViewId() >= 0) {
             return;
         }
-        if (dino == null || dino.dinoType == DinoType.NONE) {
+        if (dino == null || dino.dinoType == E_DINO_TYPE.NONE) {
             return;
         }
         //Keep track of closest dino

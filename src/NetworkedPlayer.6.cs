@@ -342,6 +342,11 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
 
 	[Serializable]
 	public partial class PlayerSetupInfo {
+		public int emoteType;
+		public int emblemId;
+		public string headId;
+		public string name;
+
 		public PlayerSetupInfo() {
 			emoteType = -1;
 			emblemId = -1;

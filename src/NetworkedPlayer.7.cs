@@ -245,26 +245,6 @@ public partial class NetworkedPlayer : PunBehaviour
             SpawnRPC(position, rotation);
     }
 
-    IEnumerator WaitThenSpectate(float waitTime)
-    {
-        yield return new WaitForSeconds(waitTime);
-        UIManager.Instance().Spectate(teammates);
-        // This player object is removed once the spectate view has been handed its teammates.
-        Destroy(gameObject);
-    }
-
-    IEnumerator WaitThenEndGame(float waitTime, int withError = -1)
-    {
-        if (!MatchManager.isInTutorial) SoundManager.PlaySound2D(GameSound.Gameplay_MatchEnd, 1);
-        if (hasSpawned) UIManager.Instance().HideGameplayUI();
-        // The default of -1 means no join-fail prompt is shown.
-        if (withError >= 0) ConnectionOverlay.Instance().ShowJoinFailPrompt(withError);
-
-        yield return new WaitForSeconds(waitTime);
-        DebugCanvas.LogFormat("NetworkedPlayer WaitThenEndGame");
-        MatchManager.Instance().EndMatch();
-    }
-
     IEnumerator SlowTime()
     {
         UIManager.Instance().HideGameplayUI();

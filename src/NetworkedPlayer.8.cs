@@ -10,7 +10,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
     /// Coroutine that equips a picked-up armour piece; the body must exist before clothing can be
     /// rigged, so it waits frame by frame until it does.
     /// </summary>
-    IEnumerator PickUpClothing(Clothing.ClothingDescriptor descriptor)
+    IEnumerator PickUpClothing(Clothing.ClothingComboDescriptor descriptor)
     {
         while (body == null)
         {
@@ -24,7 +24,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
 		}
         
         // Update clothing.
-        Clothing.ClothingDescriptor oldDescriptor = null;
+        Clothing.ClothingComboDescriptor oldDescriptor = null;
         // The new descriptor replaces the slot before the old one is dropped, so the slot always
         // holds the latest pickup.
         switch (descriptor.type)

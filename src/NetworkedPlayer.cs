@@ -16,6 +16,231 @@ using UnityEditor;
 
 public partial class NetworkedPlayer : Photon.PunBehaviour
 {
+    public Body body;
+    public static NetworkedPlayer myPlayer;
+    protected Weapon.WeaponDescriptor currentWeaponDescriptor;
+    protected int lightAmmo;
+    protected int mediumAmmo;
+    protected int heavyAmmo;
+    public bool isDead;
+    protected Weapon.WeaponDescriptor lightDescriptor;
+    protected Weapon.WeaponDescriptor mediumDescriptor;
+    protected Weapon.WeaponDescriptor heavyDescriptor;
+    protected bool _mounting;
+    protected Weapon.WeaponDescriptor meleeDescriptor;
+    public float health;
+    protected int healthPacks;
+    public int teamId;
+    public bool hasSpawned;
+    private int smgCapacity;
+    private int shotgunCapacity;
+    private int rifleCapacity;
+    protected UnityEngine.Quaternion bodyRotation;
+    private int smgBonusCapacity;
+    private int shotgunBonusCapacity;
+    private int rifleBonusCapacity;
+    protected UnityEngine.Vector3 moveDirection;
+    private System.Collections.Generic.List<WorldDinosaur> proximalDinos;
+    private System.Collections.Generic.List<HealthPickup> proximalHealthPickups;
+    private Weapon weapon;
+    public UnityEngine.Vector3 nextSpawnPosition;
+    private Clothing.ClothingComboDescriptor headDescriptor;
+    private Clothing.ClothingComboDescriptor bodyDescriptor;
+    private Clothing.ClothingComboDescriptor legsDescriptor;
+    private Clothing.ClothingComboDescriptor feetDescriptor;
+    private NetworkedPlayer aimAssistTarget;
+    protected float healthTarget;
+    public float shootAimWidth;
+    private UnityEngine.Vector3 syncedPosition;
+    public System.Collections.Generic.List<NetworkedPlayer> teammates;
+    private GameObject aimVisual;
+    private GameObject activeWeaponModel;
+    private float aimSpeed;
+    private int healthPackCapacity;
+    public WorldDinosaur currentDino;
+    protected float runSpeed;
+    public static UnityEngine.Transform observerTransform;
+    public static NetworkedPlayer observerPlayer;
+    private System.Collections.Generic.List<int> healthPickupIds;
+    private UnityEngine.Quaternion syncedBodyRotation;
+    private float aimVisualAlpha;
+    private UnityEngine.Vector3 attackOffset;
+    private UnityEngine.Collider[] aimAssistTargets;
+    private bool _lunging;
+    public bool _emoting;
+    protected float avgDmg;
+    protected UnityEngine.Vector3 lastPos;
+    protected UnityEngine.Vector3 targetLegDirection;
+    private int numAimAssistTargets;
+    public static System.Collections.Generic.Dictionary<PhotonView, NetworkedPlayer> photonViewDictionary;
+    public float footstepDivisor;
+    protected float modifiedRunSpeed;
+    private float aimVisualAutoAim;
+    public bool isVisible;
+    public int selectedEmote;
+    private System.Collections.Generic.Dictionary<Clothing.Type, System.Collections.Generic.List<ClothingPickup>> proximalClothingPickups;
+    private System.Collections.Generic.Dictionary<Weapon.Type, System.Collections.Generic.List<WeaponPickup>> proximalWeaponPickups;
+    private CratePickup crate;
+    private UnityEngine.Vector3 moveOffset;
+    private float syncMovementSpeed;
+    private UnityEngine.MeshFilter aimVisualMeshFilter;
+    private static System.Collections.Generic.Dictionary<NetworkedPlayer, float> radii;
+    public int crateId;
+    public int emblemId;
+    private float zoneDamageCheckPeriod;
+    public E_NAV_GROUP navGroup;
+    public string headId;
+    private bool isOutOfZone;
+    public bool aimingUp;
+    private Weapon.WeaponDescriptor activeDescriptor;
+    private UnityEngine.Collider[] ammoColliders;
+    private UnityEngine.Vector3 lastHitDirection;
+    private string _idleTrigger;
+    private string _runTrigger;
+    protected float navRadius;
+    private System.Collections.Generic.IList<UnityEngine.Vector3> dismountAttemptPositions;
+    private float visRadius;
+    public static int myTeam;
+    private System.Collections.Generic.List<int> smgAmmoPickupIds;
+    private System.Collections.Generic.List<int> shotgunAmmoPickupIds;
+    private System.Collections.Generic.List<int> rifleAmmoPickupIds;
+    public int trophies;
+    private int numFailedOneOffAttacks;
+    private int newTeamId;
+    public float footstepPeriod;
+    private float zoneDamageVolumeTarget;
+    private NetworkedPlayer.AnimationState animationState;
+    private System.Collections.Generic.List<AmmoPickup> grabbedAmmoPickups;
+    private UnityEngine.Quaternion spawnRotation;
+    public static Clothing.ClothingComboDescriptor[] myClothingDescriptors;
+    public static Weapon.WeaponDescriptor[] myGunDescriptors;
+    private System.Collections.Generic.List<int> grenadePickupIds;
+    public bool alreadyCarrying;
+    private bool _forceNextTransition;
+    private UnityEngine.Vector3 radiusDelta;
+    private float intendedDist;
+    private TutorialManager tutorialManager;
+    private bool skipHoldAngle;
+    protected UnityEngine.Vector3 moveVelocity;
+    private float syncDisparity;
+    private float visRadiusTarget;
+    public Head head;
+    public int level;
+    private UnityEngine.Vector3 shownSpawn;
+    private int _cached_aiPhotonViewId;
+    private float nextCacheUpdate;
+    private float lastAimVisualAlpha;
+    private float lastAimVisualAutoAim;
+    protected float dmgFalloff;
+    private int _ps_teamId;
+    private int newX;
+    private int newZ;
+    private float zoneAudioTargetVolume;
+    private Transform rightArmTransform;
+    private int aimUpMask;
+    private EmoteEffect emoteEffect;
+    private float damageResistance;
+    private float speedMultiplier;
+    private float visibilityMultiplier;
+    private Job wideViewJob;
+    private bool receivedBonusGun;
+    private int healthDropId;
+    private int lastReportedHittingPlayerId;
+    private UnityEngine.Animator _animator;
+    protected float lastAim;
+    private float nextAimAssist;
+    private UnityEngine.Quaternion _autoAimRotation;
+    private UnityEngine.Vector3 lastSyncedMovementPosition;
+    private UnityEngine.Vector3 visCastVector;
+    private UnityEngine.CapsuleCollider _capsuleCollider;
+    private float baseFov;
+    private static string staticHeadId;
+    private int grenadeCapacity;
+    private UnityEngine.Vector3 lastSpawnPosition;
+    private bool isInitialized;
+    private UnityEngine.Vector3 defaultLocalScale;
+    private bool reportedTeamOfThree;
+    private bool triedRegisterAsMyTeammate;
+    private bool _ps_isDead;
+    private bool _ps_hasSpawned;
+    private int oldX;
+    private int oldZ;
+    private float nextPlayAreaProcess;
+    private bool wasOutOfZone;
+    private bool handSet;
+    private bool firstSetup;
+    private static UnityEngine.Vector3 mySpawnPosition;
+    public float maxHealth;
+    private float lastHitTime;
+    private float lastHitReportTime;
+    private float nextHurtSound;
+    private float _nextAnimSanityCheck;
+    private float lastStateChange;
+    private float stunEndTime;
+    private float walkSpeed_melee;
+    private float walkSpeed_range;
+    private float lastTimeMounting;
+    private float nextFire;
+    private UnityEngine.Vector3 delayedFire;
+    private int heavyAmmoDropId;
+    private float xpMultiplier;
+    public float range;
+    private bool everRodeDino;
+    private float nextVisCast;
+    public static string prefabPath;
+    private bool masterIsResponsive;
+    private static int leaderAiPhotonViewId;
+    private float nextFootstepTime;
+    public float redZoneTime;
+    public bool isHidden;
+    public int emoteCount;
+    private Clothing.ClothingComboDescriptor startingDescriptor;
+    private Transform leftHand;
+    private UnityEngine.Quaternion lastBodyRotation;
+    private float lastUpdate;
+    private int leaderAiPhotonViewId_last;
+    private float initialRegenWait;
+    private int lastArea;
+    private UnityEngine.RaycastHit[] aimAssistHits;
+    public float fullVisRadius;
+    private int lightAmmoDropId;
+    private int mediumAmmoDropId;
+    protected BaseDinosaur baseDinoObj;
+    public FireEffect fireEffect;
+    public AudioSource zoneAudio;
+    public AudioSource zoneDamageSource;
+    public ParticleSystem zoneDamage0;
+    public ParticleSystem zoneDamage1;
+    public ParticleSystem zoneDamage2;
+    public HealthBar healthBar;
+    public Animator HealthUI;
+    public Animator teammateMarkerAnimator;
+    public Transform aimLine;
+    public Material aimVisualMat;
+    public LayerMask grenadeTargetMask;
+    public LayerMask aimAssistBlockMask;
+    public float aimAssistAngle = 45f;
+    public float tickRate;
+    public float mountTime = 0.5f;
+    public float reloadTime = 1f;
+    public Transform clothingParts;
+    public NetworkedPlayer nearestEnemy;
+    public Weapon.Type weaponType;
+    private static PhotonPlayer leaderPhotonPlayer;
+    private NavMeshHit navMeshHit0;
+    private NavMeshHit navMeshHit1;
+    private int grenades;
+    private int masterClientsSwitched;
+    private WeaponModel baseGun;
+    private Transform attachMagazineTransform;
+    private Transform gunEmitTransform;
+    private GameObject forward;
+    private Vector3 oneOff_origin;
+    private Vector3 oneOff_direction;
+    private int numOneOffBursts;
+    private float _lungeStart;
+    private float materialAlpha = 1f;
+
     public NetworkedPlayer()
     {
         teamId = -1;
@@ -84,6 +309,185 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
         proximalClothingPickups = new Dictionary<Clothing.Type, List<ClothingPickup>>();
         proximalWeaponPickups = new Dictionary<Weapon.Type, List<WeaponPickup>>();
         proximalHealthPickups = new List<HealthPickup>();
+    }
+
+    // Makes sure this player is out of the match: a player still alive dies on every client.
+    public void KillSelf()
+    {
+        if (!isDead && photonView != null && photonView.isMine)
+        {
+            photonView.RPC("Die", PhotonTargets.All, Vector3.zero, 0f);
+            PhotonNetwork.SendOutgoingCommands();
+        }
+    }
+
+    // Where other players aim at this one: the body pivot once the body exists, else the root.
+    public Transform HitTransform()
+    {
+        if (body != null && body.bodyPivot != null) { return body.bodyPivot; }
+        return transform;
+    }
+
+    // Where a lunge heads: the nearest enemy, else the fire effect's next target, else straight ahead.
+    public Vector3 TargetPosition()
+    {
+        NetworkedPlayer target = nearestEnemy != null ? nearestEnemy : (fireEffect != null ? fireEffect.nextTarget : null);
+        if (target != null) { return target.HitTransform().position; }
+        return transform.position + ((body != null && body.bodyPivot != null) ? body.bodyPivot.forward : transform.forward);
+    }
+
+    // The rotation that faces the target on the ground plane, and the attack input pointing at it.
+    protected Quaternion AutoAimRotation(NetworkedPlayer target, out Vector2 attackInput)
+    {
+        Vector3 toTarget = target.HitTransform().position - transform.position;
+        toTarget.y = 0f;
+        if (toTarget.sqrMagnitude < 0.0001f)
+        {
+            Quaternion current = (body != null && body.bodyPivot != null) ? body.bodyPivot.rotation : transform.rotation;
+            Vector3 ahead = current * Vector3.forward;
+            attackInput = new Vector2(ahead.x, ahead.z).normalized;
+            return current;
+        }
+        toTarget.Normalize();
+        attackInput = new Vector2(toTarget.x, toTarget.z);
+        return Quaternion.LookRotation(toTarget, Vector3.up);
+    }
+
+    // Steps this frame along moveDirection at the given speed, staying on the walkable mesh.
+    protected void Move(float speed)
+    {
+        if (moveDirection == Vector3.zero || speed <= 0f) { return; }
+        Vector3 destination = transform.position + moveDirection * speed * Time.deltaTime;
+        NavMeshHit hit;
+        if (!NavMeshHandler.SamplePosition(destination, out hit, 1f, navGroup)) { return; }
+        NavMeshHit edge;
+        transform.position = NavMesh.Raycast(transform.position, hit.position, out edge, NavMeshHandler.AreaMask(navGroup)) ? edge.position : hit.position;
+    }
+
+    // Holds the player still for a while (the run speed recovers after stunEndTime); blueify tints the body meanwhile.
+    public void Immobilize(float duration, bool blueify)
+    {
+        modifiedRunSpeed = 0f;
+        stunEndTime = Mathf.Max(stunEndTime, Time.time + duration);
+        if (blueify && body != null)
+        {
+            StartCoroutine(BlueifyFor(duration));
+        }
+    }
+
+    private IEnumerator BlueifyFor(float duration)
+    {
+        body.Blueify(0.2f);
+        yield return new WaitForSeconds(duration);
+        if (body != null) { body.UnBlueify(0.2f); }
+    }
+
+    // No damage gets through for a while; then the clothing's resistance applies again.
+    public void Invulnerate(float duration)
+    {
+        StartCoroutine(InvulnerableFor(duration));
+    }
+
+    private IEnumerator InvulnerableFor(float duration)
+    {
+        damageResistance = 1f;
+        yield return new WaitForSeconds(duration);
+        UpdateClothingStats();
+    }
+
+    // Keeps the alpha the player's materials should have and sets it on the body's renderers.
+    protected void SetMaterialAlpha(float alpha)
+    {
+        materialAlpha = Mathf.Clamp01(alpha);
+        if (body == null) { return; }
+        foreach (Renderer r in body.GetComponentsInChildren<Renderer>(true))
+        {
+            SetRendererAlpha(r, materialAlpha);
+        }
+    }
+
+    // Sets the kept alpha on every renderer of the player (body, clothing, weapon).
+    protected void SetAlpha()
+    {
+        foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
+        {
+            if (aimVisual != null && r.gameObject == aimVisual) { continue; }
+            SetRendererAlpha(r, materialAlpha);
+        }
+    }
+
+    private static void SetRendererAlpha(Renderer r, float alpha)
+    {
+        if (r == null || r.material == null) { return; }
+        Color c = r.material.color;
+        c.a = alpha;
+        r.material.color = c;
+    }
+
+    // Brings the player back from the kept alpha to fully opaque over the given time.
+    protected IEnumerator FadeInPlayer(float duration)
+    {
+        float startAlpha = materialAlpha;
+        float t = 0f;
+        while (duration > 0f && t < duration)
+        {
+            SetMaterialAlpha(Mathf.Lerp(startAlpha, 1f, t / duration));
+            SetAlpha();
+            t += Time.deltaTime;
+            yield return null;
+        }
+        SetMaterialAlpha(1f);
+        SetAlpha();
+    }
+
+    // Attacks pause while the new gun is readied.
+    protected IEnumerator Reload()
+    {
+        if (fireEffect == null) { yield break; }
+        fireEffect.StopEffect();
+        fireEffect.enabled = false;
+        DoWeaponAnimation();
+        yield return new WaitForSeconds(reloadTime);
+        if (fireEffect != null && IsAlive()) { fireEffect.enabled = true; }
+    }
+
+    // Puts a clothing model from the catalog on the body in the given slot; a missing model leaves the slot as it is.
+    protected void EquipClothingOnModel(Clothing.Type type, GameObject clothingObj)
+    {
+        if (clothingObj == null || body == null) { return; }
+        GameObject clothingGO = Instantiate(clothingObj);
+        Clothing clothing = clothingGO.GetComponent<Clothing>();
+        if (clothing == null)
+        {
+            Destroy(clothingGO);
+            return;
+        }
+        clothing.type = type;
+        body.RigClothing(clothing, true, true);
+    }
+
+    // A pickup of the given kind (AmmoPickupUI.IndicatorType), handed over by the master client.
+    [PunRPC]
+    protected void ApplyPickup(int pickupType)
+    {
+        switch ((AmmoPickupUI.IndicatorType)pickupType)
+        {
+            case AmmoPickupUI.IndicatorType.HEALTH:
+                GiveHealthPickup(-1);
+                break;
+            case AmmoPickupUI.IndicatorType.GRENADE:
+                GiveGrenadePickup(-1);
+                break;
+            case AmmoPickupUI.IndicatorType.SMG:
+                GiveAmmo((int)Weapon.Type.LIGHT, AmmoPickup.AmmoAmount(Weapon.Type.LIGHT), transform.position, -1);
+                break;
+            case AmmoPickupUI.IndicatorType.SHOTGUN:
+                GiveAmmo((int)Weapon.Type.MEDIUM, AmmoPickup.AmmoAmount(Weapon.Type.MEDIUM), transform.position, -1);
+                break;
+            case AmmoPickupUI.IndicatorType.RIFLE:
+                GiveAmmo((int)Weapon.Type.HEAVY, AmmoPickup.AmmoAmount(Weapon.Type.HEAVY), transform.position, -1);
+                break;
+        }
     }
 
     public bool HasTeam() { return teamId >= 0; }
@@ -569,7 +973,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
             //we didn't spawn in for some reason.
             if (MatchManager.Instance() != null) { MatchManager.Instance().CloseRoom(); }
             UIManager.Instance().CoverScreen();
-            if (MatchManager.Instance().gameType == MatchManager.GameType.FFA) { MenuMatchOverMP.Instance().Populate(MatchManager.Instance().RemainingPlayers(), MatchManager.Instance().TotalPlayers()); }
+            if (MatchManager.Instance().gameType == GameType.FFA) { MenuMatchOverMP.Instance().Populate(MatchManager.Instance().RemainingPlayers(), MatchManager.Instance().TotalPlayers()); }
             else { MenuMatchOverMP.Instance().Populate(MatchManager.Instance().RemainingTeams(), MatchManager.Instance().Totalteams()); }
 
             //send request to master and wait for response
@@ -650,5 +1054,29 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
             if (Arrow.Instance() != null) { Arrow.Instance().FixScreenPositioning(); }
             yield return null;
         }
+    }
+
+    /// <summary>
+    /// The character's animation state; NONE forces the next transition.
+    /// </summary>
+    public enum AnimationState
+    {
+        NONE,
+        IDLE,
+        IDLE_SHOOT,
+        RUN,
+        WALK_FORWARD,
+        WALK_BACKWARD,
+        WALK_LEFT,
+        WALK_RIGHT,
+        THROW,
+        HEALING,
+        PICKUPGUN,
+        PICKUPOTHER,
+        LANDING,
+        MOUNT_DINO,
+        DISMOUNT_DINO,
+        RIDE_DINO,
+        HEAL_DINO
     }
 }

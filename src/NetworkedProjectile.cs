@@ -7,6 +7,11 @@ using UnityEngine;
 /// </summary>
 public partial class NetworkedProjectile : Photon.MonoBehaviour
 {
+    public float speed;
+    private UnityEngine.Rigidbody rb;
+    private Timeline<UnityEngine.Vector3> timeline;
+    private UnityEngine.Collider sphereCollider;
+
 
     public NetworkedProjectile()
     {

@@ -6,6 +6,9 @@ using System.Collections.Generic;
 /// </summary>
 public partial class ObjectPool : MonoBehaviour
 {
+    private System.Collections.Generic.Queue<GameObject> pool;
+    private GameObject prefab;
+
     public GameObject Prefab
     {
         get

@@ -7,6 +7,10 @@ using System.IO;
 /// </summary>
 public partial class ObjectToBillboard : MonoBehaviour
 {
+    public int imageWidth;
+    public int imageHeight;
+    public GameObject objectToRender;
+
     void Start()
     {
         if (objectToRender)

@@ -8,6 +8,8 @@ using System.Collections;
 /// </summary>
 public partial class ObjectiveMessage : MonoBehaviour
 {
+    public Text text;
+
     public void SetText(string msg)
     {
         this.text.text = msg;

@@ -10,7 +10,7 @@ public class PerformanceCutoffObject : MonoBehaviour
 	/// <summary>
 	/// This is static and never changed here, so every instance stays on low-quality parts.
 	/// </summary>
-	static bool useLowQualityObjects = true;
+	public static bool useLowQualityObjects = true;
 
 	bool usingLowQualityObjects;
 

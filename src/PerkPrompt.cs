@@ -4,8 +4,23 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Photon;
 
-public partial class PerkPrompt : MonoBehaviour
+public partial class PerkPrompt : UnityEngine.MonoBehaviour
 {
+    public UnityEngine.Transform bonusPrompt_weaponParentTransform;
+    public UnityEngine.Transform bonusPrompt_scalerTransform;
+    private int offerInt;
+    private Weapon.WeaponDescriptor bonusGunDescriptor;
+    private bool inDM;
+    public static PerkPrompt perkPrompt;
+    public GameObject bonusPrompt;
+    public GameObject currencyCanvas;
+    public UnityEngine.Transform bonusPrompt_centerTransform;
+    public UnityEngine.Transform bonusPrompt_leftLimit;
+    public UnityEngine.Transform bonusPrompt_rightLimit;
+    public UnityEngine.Transform bonusPrompt_topLimit;
+    public UnityEngine.Transform bonusPrompt_bottomLimit;
+    public MenuMatchOverMP deathMenu;
+
     /// <summary>
     /// Registers this instance as the one returned by Instance(). Before any match has run the
     /// offer countdown starts at 1 or 2, so the very first TryShowPerk never shows the prompt;
@@ -248,7 +263,7 @@ public partial class PerkPrompt : MonoBehaviour
         {
             if (inDM)
             {
-                deathMenu.PlayAgain();
+                deathMenu.PlayAgain(null);
             }
             else
             {

@@ -4,6 +4,9 @@ using Photon;
 
 public partial class PhotonConnectButton : PunBehaviour
 {
+	public GameObject connectivityPrompt;
+	public GameObject connectingPrompt;
+
 	public void OnClick()
     {
         // Disconnects first so a retry always starts a fresh connection.

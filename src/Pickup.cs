@@ -4,6 +4,10 @@ using Photon;
 
 public partial class Pickup : Photon.MonoBehaviour
 {
+    public SpawnEffect spawnEffect;
+    public AmmoPickupUI.IndicatorType pickupType;
+    private bool used;
+
     /// <summary>
     /// Only the owner of the touching player sends the request, and the master client decides, so a
     /// pickup can't be claimed twice.

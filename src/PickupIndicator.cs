@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class PickupIndicator : MonoBehaviour
 {
+    [SerializeField] private PickupIndicator.ProgressBarInfo[] progressBars;
+    private float timeShown;
+    private float showTime;
+
     private void Start()
     {
         foreach(ProgressBarInfo pbi in progressBars)
@@ -84,6 +88,9 @@ public partial class PickupIndicator : MonoBehaviour
     [System.Serializable]
     private partial class ProgressBarInfo
     {
+        public UnityEngine.Vector3 defaultLocalScale;
+        public GameObject gameObject;
+
         public void SetDefaultLocalScale()
         {
             defaultLocalScale = gameObject.transform.localScale;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class PickupVisibility : MonoBehaviour {
+    private WorldPickup parentPickup;
+
 
     void Awake() {
         // Visibility is reported to the nearest WorldPickup above this renderer. Without one, the

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class PickupXpMagnet : MonoBehaviour
 {
+    private NetworkedPlayer targetPlayer;
+    public GameObject xpVisual;
+    public GameObject healthVisual;
+
     /// <summary>
     /// Sets the start pose and the player to head toward; Update is empty here, so nothing moves
     /// yet.

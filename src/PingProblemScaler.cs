@@ -5,6 +5,10 @@ using UnityEngine.UI;
 
 public partial class PingProblemScaler : MonoBehaviour
 {
+    private UnityEngine.Vector2 endPos;
+    private UnityEngine.Vector3 endScale;
+    public RectTransform rectTransform;
+
     /// <summary>
     /// After a 3 second wait, shrinks to half size and slides to y = 0 over 0.8 seconds.
     /// </summary>

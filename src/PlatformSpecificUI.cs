@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class PlatformSpecificUI : MonoBehaviour
 {
+    public Platform[] supportedPlatforms;
+
     // Use this for initialization
     void Start ()
     {

@@ -7,6 +7,52 @@ using UnityEngine.AI;
 [ExecuteInEditMode]
 public partial class PlayAreaWall : Photon.MonoBehaviour
 {
+    private float remainingTimeToStart;
+    private int stage;
+    private UnityEngine.Vector3 lastPosition;
+    private float nextRadius;
+    public UnityEngine.Vector3 nextPosition;
+    public static float playZoneRadius;
+    private float lastRadius;
+    public static UnityEngine.Vector3 playZoneCenter;
+    private float interpolationParam;
+    private float remainingTimeToShrink;
+    public static UnityEngine.Vector3 safeZoneCenter;
+    public static float safeZoneRadius;
+    private static float[] zoneDamages;
+    private float timeToShrink;
+    public static bool safeZoneActive;
+    private float xzScale;
+    public static bool playZoneActive;
+    private float prevTime;
+    private float radiusMultiplier;
+    private static int stage_static;
+    private static bool closeToLocking;
+    private bool timeShowing;
+    private int lastStage;
+    private UnityEngine.Vector4 lastSetCenter;
+    private float lastSetSqrRadius;
+    private float lastInterpolationParam;
+    public static PlayAreaWall _instance;
+    private bool arModeResolved;
+    public bool arMode;
+    private int lastSeconds;
+    private int lastMinutes;
+    private int arViewSize;
+    private int arViewSizeTarget;
+    private UnityEngine.Vector4 arViewCenter;
+    public SafeAreaLine[] safeLines;
+    public GameObject[] stages;
+    public Color outerColor;
+    public Color outerWaterColor;
+    public Transform safeZoneTransform;
+    public Transform arFrameTransform;
+    public Transform arPhysicalTransform;
+    public Material wallMaterial;
+    public float minRadiusTime;
+    private float nextRadiusTime;
+    private static float bigDamageCutoff = 0.05f;
+
     public PlayAreaWall()
     {
         radiusMultiplier = 1f;

@@ -3,6 +3,8 @@ using UnityEngine.UI;
 
 public partial class PlayerCount : MonoBehaviour
 {
+    public Text text;
+
     /// <summary>
     /// Refreshes only when enabled; counts don't update while it is shown unless Refresh is called.
     /// </summary>

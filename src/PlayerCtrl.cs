@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class PlayerCtrl : MonoBehaviour
 {
+	private UnityEngine.Transform _tranform;
+	public float damping;
+
 	// Use this for initialization
 	void Start () {
 		_tranform = transform;

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class PlayerGibs : MonoBehaviour
 {
+	public GameObject[] topGibs;
+	public GameObject[] middleGibs;
+	public GameObject[] bottomGibs;
+	public float seconds;
+
 	/// <summary>
 	/// Renderer.material makes a per-renderer material copy, so the colours don't leak to other
 	/// gibs.

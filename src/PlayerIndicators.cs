@@ -6,6 +6,35 @@ using UnityEngine.UI;
 /// </summary>
 public partial class PlayerIndicators : MonoBehaviour
 {
+    private UnityEngine.Vector3 centerPoint;
+    private UnityEngine.Vector3 edgePt;
+    private UnityEngine.Vector3 farVector;
+    private UnityEngine.Vector3 rightCrossing;
+    private UnityEngine.Vector3 topCrossing;
+    private UnityEngine.Vector3 bottomCrossing;
+    private UnityEngine.Vector3 leftCrossing;
+    private UnityEngine.Vector3 farPt;
+    private UnityEngine.Ray farRay;
+    public NetworkedPlayer topDog;
+    private bool invalid;
+    private int pixelWidth;
+    private int pixelHeight;
+    private UnityEngine.Plane leftPlane;
+    private UnityEngine.Plane topPlane;
+    private UnityEngine.Plane rightPlane;
+    private UnityEngine.Plane bottomPlane;
+    private UnityEngine.Vector2 targetAnchor;
+    public static NetworkedPlayer myPlayer;
+    private bool newIndicator;
+    private NetworkedPlayer lastTopDog;
+    private UnityEngine.Quaternion targetRotation;
+    private UnityEngine.Vector3 centerPoint_pixels;
+    private float dist;
+    public RectTransform indicator;
+    public CanvasGroup fadeGroup;
+    public float fadeSpeed;
+    public Transform crown;
+
 
     // Use this for initialization
     void Start()

@@ -4,6 +4,9 @@ using UnityEngine.UI;
 
 public partial class PlayerList : MonoBehaviour
 {
+    public bool populateOnEnable;
+    public MatchInfoEntry entryProto;
+
     private void OnEnable()
     {
         if(populateOnEnable)

@@ -6,6 +6,8 @@ using UnityEngine.UI;
 
 public partial class PlayerNameSetter : MonoBehaviour
 {
+    public InputField inputField;
+    public string[] badWordSources;
     /// <summary>
     /// Runs on every enable, so the name is filtered again each time the menu object reappears.
     /// </summary>

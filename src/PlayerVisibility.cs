@@ -1,6 +1,8 @@
 using UnityEngine;
 
 public partial class PlayerVisibility : MonoBehaviour {
+	public NetworkedPlayer networkedPlayer;
+
 	/// <summary>
 	/// The owning player is looked up once; without one, visibility events are ignored.
 	/// </summary>

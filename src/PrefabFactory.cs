@@ -6,6 +6,11 @@ public partial class PrefabFactory : MonoBehaviour {
     [System.Serializable]
     public partial class PrefabEntry
     {
+        public string id;
+        public string descriptor;
+        public string sortString;
+        public GameObject gameObject;
+
         public void SetSortString(string s)
         {
             sortString = s;
@@ -22,20 +27,37 @@ public partial class PrefabFactory : MonoBehaviour {
     [System.Serializable]
     public partial class OrganizedEntries
     {
+        public string[] weaponIds_uncommon;
+        public string[] weaponIds_rare;
+        public string[] weaponIds_common;
+        public string[] lootBoxBlacklist;
+        public string[] meleeIds;
+        public string[] lightIds;
+        public string[] mediumIds;
+        public string[] heavyIds;
+        public ClothingList[] armorList;
+        public ClothingList[] baseArmorList;
+
         [System.Serializable]
         public partial class ClothingList
         {
+            public RarityList[] rarityList;
         }
 
         [System.Serializable]
         public partial class RarityList
         {
+            public string[] ids;
         }
     }
 
     [System.Serializable]
     public partial class ClothingRarityTable
     {
+        public PrefabFactory.ClothingRarityTable.Entry[] entries;
+        public float uncommonCutoff;
+        public float rareCutoff;
+
         [System.Serializable]
         public class Entry
         {
@@ -126,6 +148,7 @@ public partial class PrefabFactory : MonoBehaviour {
 
     public MissileFire missilePrefab;
     public CamCrack camCrackPrefab;
+    public AmmoPickupUI pickupUI;
     #endregion
     
     Dictionary<string, Material> skinMaterials = new Dictionary<string, Material>();
@@ -714,7 +737,7 @@ public partial class PrefabFactory : MonoBehaviour {
             if (string.Equals(clothingEntries[i].id, id))
             {
                 Clothing c = clothingEntries[i].gameObject.GetComponent<Clothing>();
-                if (c != null && c.unlockType == Clothing.Unlockable.LootBox)
+                if (c != null && c.unlockType == Clothing.UnlockType.LOOTBOX)
                 {
                     return true;
                 }

@@ -7,6 +7,56 @@ using Random = UnityEngine.Random;
 
 public partial class Projectile : MonoBehaviour
 {
+    public NetworkedPlayer shooter;
+    private NetworkedPlayer hitPlayer;
+    private bool destroying;
+    private float recycleTime;
+    public float damage;
+    private bool collidedWithPlayer;
+    public float areaOfEffectRadius;
+    public UnityEngine.Collider[] areaOfEffectResults;
+    private UnityEngine.Rigidbody _rigidbody;
+    private UnityEngine.Collider _collider;
+    private UnityEngine.ParticleSystem[] _particleSystems;
+    private TrailRenderer[] _trailRenderers;
+    private UnityEngine.MeshRenderer[] _meshRenderers;
+    private float destroyDelay;
+    public bool isAuthority;
+    public bool active;
+    public E_EFFECTTYPE worldImpactEffect;
+    private int obstacleMask;
+    private UnityEngine.Vector3 lastLastPosition;
+    public UnityEngine.Vector3 lastPosition;
+    private UnityEngine.Quaternion lastLastRotation;
+    public UnityEngine.Quaternion lastRotation;
+    private UnityEngine.Vector3 lastLastVelocity;
+    private UnityEngine.Vector3 lastVelocity;
+    private UnityEngine.Vector3 lastLastAngularVelocity;
+    private UnityEngine.Vector3 lastAngularVelocity;
+    private float lastBounceSound;
+    private int playerMask;
+    public UnityEngine.Vector3 startAngle;
+    public UnityEngine.Vector3 startAngularVelocity;
+    public E_EFFECTTYPE areaOfEffectWorldEffect;
+    public GameSound bounceSound;
+    public float range = 10f;
+    public float speed = 20f;
+    public float startCurveSpeed;
+    public float curveSpeedRateOfChange;
+    public Transform spinTransform;
+    public Vector3 spinRate;
+    public GameObject objectToDestoryOnImpact;
+    public bool doesPassThroughPlayers;
+    public bool doesBounce;
+    public E_EFFECTTYPE playerImpactEffect;
+    public E_EFFECTTYPE areaOfEffectPlayerEffect;
+    public Weapon.Effect effect;
+    private float curveSpeed;
+    private Quaternion rot;
+    private NetworkedPlayer hitPlayer_aoe;
+    private List<Collider> ignoreColliders = new List<Collider>();
+    private List<NetworkedPlayer> hitPlayers = new List<NetworkedPlayer>();
+
     private Rigidbody rigidbody
     {
         get

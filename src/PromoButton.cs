@@ -7,6 +7,13 @@ using System.Collections.Generic;
 using System.Text;
 
 public partial class PromoButton : MonoBehaviour {
+    private string destinationUrl;
+    private bool incomplete;
+    public string destinationQueryUrl_and;
+    public GameObject objectToTexture;
+    public string textureQueryUrl;
+    public GameObject widget;
+
     [Serializable]
     public class PromoSpecification {
         [Serializable]

@@ -6,6 +6,81 @@ using UnityEngine.Purchasing;
 
 public partial class Purchaser : MonoBehaviour, IStoreListener
 {
+    private UnityEngine.Purchasing.IStoreController m_StoreController;
+    public static string GGInt;
+    public static bool GGIsReward;
+    private static string kProductID_survivorpack;
+    private UnityEngine.Purchasing.SubscriptionManager subscriptionManager;
+    private static string kProductID_beastpack;
+    private static string kProductID_diamond_membership;
+    private static string kProductID_diamond_membership_monthly;
+    private static string kProductID_diamond_membership_yearly;
+    private static string kProductIDGemsPack;
+    private static string kProductIDGemsPack2;
+    private static string kProductIDGemsPack3;
+    private static string kProductIDGemsPack4;
+    private static string kProductIDGemsPack5;
+    private static string kProductIDGemsPack6;
+    private static string kProductIDLevelPack1;
+    private static string kProductIDLevelPack2;
+    private static string kProductIDLevelPack3;
+    private static string kProductIDLevelPack4;
+    private static string kProductID_noads_heropack;
+    private static string kProductIDNoAds;
+    private UnityEngine.Purchasing.IExtensionProvider m_StoreExtensionProvider;
+    private static Purchaser purchaser;
+    private System.Action<bool> isGG;
+    public UnityEngine.UI.Text coins1Text;
+    private bool isFrist;
+    private static string kProductID_cowgirl;
+    private static string kProductID_cyborg;
+    private static string kProductID_gonch;
+    private static string kProductID_jetjockey;
+    private static string kProductID_kitten;
+    private static string kProductID_koman;
+    private static string kProductID_vic;
+    private static string kProductID_raggenbone;
+    private static string kProductID_oldman;
+    private static string kProductID_soldier;
+    private static string kProductID_francine;
+    private static string kProductID_cowboy;
+    private static string kProductID_ritchie;
+    private static string kProductID_grimesse;
+    public GameObject canvas;
+    public GameObject coinGroup;
+    public Text coins2Text;
+    public Text coins3Text;
+    public Text coins4Text;
+    public Text coins5Text;
+    public Text coins6Text;
+    public Text levelPack1Text;
+    public Text levelPack2Text;
+    public Text levelPack3Text;
+    public Text levelPack4Text;
+    public Text beastPackPrice;
+    public Text heroPackPrice;
+    public Text noAdsPrice;
+    public Text fireicePackPrice;
+    public Text[] noAdsHeroPrice;
+    public GameObject diamondStoreSection;
+    public Text diamondMemPriceWeekly;
+    public Text diamondMemPriceMonthly;
+    public Text diamondMemPriceYearly;
+    public CharacterWheel characterWheel;
+    public GameObject noAdsHeroStoreButton;
+    public GameObject noAdsStoreButton;
+    public GameObject noAdsHeroOfferWindow;
+    public GameObject storeSpOffer1;
+    public GameObject storeSpOffer2;
+    public GameObject storeSpOffer3;
+    public GameObject storeSpOffer4;
+    public GameObject storeWelcome;
+    public GameObject storeBought;
+    public GameObject newofferEffect;
+    public GameObject diamondWindow;
+    public PremiumPrizePanel diamondPrize;
+    public RewardBox dailyPrize;
+
     void Awake()
     {
         DontDestroyOnLoad(gameObject);
@@ -135,6 +210,55 @@ public partial class Purchaser : MonoBehaviour, IStoreListener
 
     public void InitializePurchasing()
     {
+        // If we have already connected to Purchasing ...
+        if (IsInitialized())
+        {
+            return;
+        }
+
+        // Create a builder, first passing in a suite of Unity provided stores.
+        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+
+        // Currency packs can be bought again and again.
+        builder.AddProduct(kProductIDGemsPack, ProductType.Consumable);
+        builder.AddProduct(kProductIDGemsPack2, ProductType.Consumable);
+        builder.AddProduct(kProductIDGemsPack3, ProductType.Consumable);
+        builder.AddProduct(kProductIDGemsPack4, ProductType.Consumable);
+        builder.AddProduct(kProductIDGemsPack5, ProductType.Consumable);
+        builder.AddProduct(kProductIDGemsPack6, ProductType.Consumable);
+        builder.AddProduct(kProductIDLevelPack1, ProductType.Consumable);
+        builder.AddProduct(kProductIDLevelPack2, ProductType.Consumable);
+        builder.AddProduct(kProductIDLevelPack3, ProductType.Consumable);
+        builder.AddProduct(kProductIDLevelPack4, ProductType.Consumable);
+
+        // Unlocks are bought once.
+        builder.AddProduct(kProductIDNoAds, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_noads_heropack, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_survivorpack, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_beastpack, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_cowgirl, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_cyborg, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_gonch, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_jetjockey, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_kitten, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_koman, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_vic, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_raggenbone, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_oldman, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_soldier, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_francine, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_cowboy, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_ritchie, ProductType.NonConsumable);
+        builder.AddProduct(kProductID_grimesse, ProductType.NonConsumable);
+
+        // The diamond membership renews until cancelled.
+        builder.AddProduct(kProductID_diamond_membership, ProductType.Subscription);
+        builder.AddProduct(kProductID_diamond_membership_monthly, ProductType.Subscription);
+        builder.AddProduct(kProductID_diamond_membership_yearly, ProductType.Subscription);
+
+        // Kick off the remainder of the set-up with an asynchronous call, passing the configuration 
+        // and this class' instance. Expect a response either in OnInitialized or OnInitializeFailed.
+        UnityPurchasing.Initialize(this, builder);
     }
 
     public bool IsInitialized()

@@ -3,9 +3,24 @@ using UnityEngine.Rendering;
 
 public partial class QualityControl : MonoBehaviour
 {
+    private int badPerfCount;
+    private int goodPerfCount;
+    private float nextPerfCheckTime;
+    private QualityControl.QualityPreset currentQuality;
+    private float spinUpTime;
+    private float avgFps;
+    public QualityControl.QualityPreset[] qualityPresets;
+    public float fpsLowerLimit;
+    public float fpsUpperLimit;
+
     [System.Serializable]
     public partial class QualityPreset
     {
+    public bool lowQualityCanopies;
+    public string name;
+    public bool noShadows;
+    public bool lowQualityShaders;
+
         
     }
 

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class RagdollSplash : MonoBehaviour
 {
+	private bool splashed;
+	public GameObject splashEffect;
+
 	/// <summary>
 	/// Plays one splash per object; later water contacts are ignored once splashed is set.
 	/// </summary>

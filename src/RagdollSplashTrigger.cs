@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class RagdollSplashTrigger : MonoBehaviour
 {
+	private RagdollSplash ragdollSplash;
+
 	/// <summary>
 	/// Forwards trigger hits from a child collider to the RagdollSplash on a parent.
 	/// </summary>

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class RateUsPrompt : MonoBehaviour
 {
+	private int gameLaunchesRateUs;
+	private string link;
+	public string appStoreLinkAnd;
+	public GameObject prompt;
+
 	/// <summary>
 	/// Adds the stored launch count to the inspector value and saves it back.
 	/// </summary>

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class RegionPanel : MonoBehaviour
 {
+	public GameObject check_auto;
+	public GameObject check_us;
+	public GameObject check_eu;
+	public GameObject check_asia;
+	public GameObject check_sa;
 	private void OnEnable()
 	{
 		this.SetRegion(NetworkManagerTorrinex.serverRegion);

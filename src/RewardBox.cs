@@ -2,6 +2,21 @@ using UnityEngine;
 using System.Collections;
 
 public partial class RewardBox : MonoBehaviour {
+    private int prizeNum;
+    private bool startMenu;
+    private bool opening;
+    private int num;
+    public UnityEngine.UI.Image fillTimer;
+    public GameObject availableText;
+    public Animator anim;
+    public Animator availableAnim;
+    public Animator coinAmount;
+    public Animator timeAnim;
+    public UnityEngine.UI.Button prizeButton;
+    public UnityEngine.UI.Button timeButton;
+    public UnityEngine.UI.Text coinPrizeText;
+    public UnityEngine.UI.Text timerText;
+
     // Use this for initialization
     void Start() {
         startMenu = true;

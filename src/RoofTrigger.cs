@@ -3,6 +3,10 @@ using UnityEngine;
 
 public partial class RoofTrigger : MonoBehaviour
 {
+    public int contacts;
+    private GameObject[] roofPanels;
+    private NetworkedPlayer contactPlayer;
+
     void Start()
     {
         Destroy(gameObject);

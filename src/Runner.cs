@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class Runner : MonoBehaviour
 {
+	private UnityEngine.Vector3 runDirection;
+	private Rigidbody rigidbody;
+
 	private void Start()
 	{
 		this.rigidbody = base.GetComponent<Rigidbody>();

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class ScoresButton : MonoBehaviour
 {
+	public GameObject scoresList;
+	public GameObject inputManager;
 	public void OnPressed()
 	{
 		this.scoresList.SetActive(!this.scoresList.activeSelf);

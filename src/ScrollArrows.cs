@@ -4,6 +4,14 @@ using UnityEngine.SceneManagement;
 
 public partial class ScrollArrows : MonoBehaviour
 {
+	private float scrollPosition;
+	private float contentHeight;
+	private float viewportHeight;
+	public RectTransform content;
+	public RectTransform viewport;
+	public GameObject arrowUp;
+	public GameObject arrowDown;
+
 	private void OnEnable()
 	{
 		// Heights are read only on enable, so resizing content while enabled leaves stale limits.

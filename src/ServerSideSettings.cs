@@ -5,6 +5,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class ServerSideSettings : MonoBehaviour {
+	public ServerSideSettings.Social social;
+	public static ServerSideSettings.Settings settings;
+	private static ServerSideSettings.Settings roomSettings;
+	public static ServerSideSettings _instance;
+
 
 	// server urls: data is stored in JSON format but URL doesn't have to end in ".json"
 	const string settingsUrl = "https://config.example/dbr/settings";
@@ -63,6 +68,85 @@ public partial class ServerSideSettings : MonoBehaviour {
 
 	[Serializable]
 	public partial class Settings {
+		public bool allowRequestSetup;
+		public float ammoDropRate;
+		public float healthDropRate;
+		public float smgDropRate;
+		public float shotgunDropRate;
+		public float rifleDropRate;
+		public bool alternateGameEndMethod;
+		public bool lootSetupRecovery_onJoin;
+		public float extra_commonDropRate;
+		public float extra_uncommonDropRate;
+		public float extra_rareDropRate;
+		public string[] sms;
+		public float extra_weaponDropRate;
+		public float extra_clothingDropRate;
+		public float extra_consumableDropRate;
+		public bool lootSetupRecovery;
+		public static string[][] obfuscators;
+		public bool crossPlay;
+		public bool allowRequestOnComparison;
+		public bool allowTeamBasedModes;
+		public float weaponDropRate;
+		public float clothingDropRate;
+		public float consumableDropRate;
+		public float healAmount;
+		public bool resurrect;
+		public bool safeResurrect;
+		public bool antiPickupPooling;
+		public int extra_numDrops;
+		public bool closeFullRooms;
+		public bool forceSpawns;
+		public bool safeForceSpawns;
+		public bool masterLootRecovery;
+		public bool otherLootRecovery;
+		public bool safeLootRecovery;
+		public int offlineMatchmakingLength;
+		public int onlineMatchmakingLength;
+		public float pistolDamageMultiplier;
+		public float smgDamageMultiplier;
+		public float shotgunDamageMultiplier;
+		public float rifleDamageMultiplier;
+		public string[] itemBlacklist;
+		public float[] zoneDamages;
+		public float[] zoneStartTimes;
+		public float[] zoneShrinkTimes;
+		public float[] zoneRadii;
+		public int maxPlayers_map1;
+		public int maxPlayers_map2;
+		public int maxPlayers_map3;
+		public int maxPlayers_map4;
+		public bool doJoinPrompts;
+		public bool pa_and;
+		public float hitSpeedPenalty;
+		public bool ammoRecovery;
+		public bool networkKeepAlive;
+		public bool chatKeepAlive;
+		public float pistolDropRate;
+		public float backpackDropRate;
+		public float shoesDropRate;
+		public float beltDropRate;
+		public float legArmorDropRate;
+		public float maskDropRate;
+		public float headArmorDropRate;
+		public float jacketDropRate;
+		public float bodyArmorDropRate;
+		public float glovesDropRate;
+		public float grenadeDropRate;
+		public int maxPlayers;
+		public int maxAiPlayers;
+		public int maxAiPlayers_map1;
+		public int maxAiPlayers_map2;
+		public int maxAiPlayers_map3;
+		public int maxAiPlayers_map4;
+		public bool sm;
+		public bool sm2;
+		public float performanceCutoff;
+		public bool shouldShowXmasOffer;
+		public bool allowSharing2;
+		public bool closeOnResurrect;
+
 		static Settings() {
 			obfuscators = new string[0][];
 		}
@@ -493,12 +577,22 @@ public partial class ServerSideSettings : MonoBehaviour {
 
 	[Serializable]
 	public partial class Social {
+		public ServerSideSettings.Social.News[] news;
+		public ServerSideSettings.Social.Alert[] alerts;
+		public ServerSideSettings.Social.UpdatePrompt updatePrompt;
+
 		public Social() {
 
 		}
 
 		[Serializable]
 		public partial class News {
+			public System.DateTime _date;
+			public int id;
+			public long date;
+			public string title;
+			public string body;
+
 			public News() {
 
 			}
@@ -527,6 +621,10 @@ public partial class ServerSideSettings : MonoBehaviour {
 
 		[Serializable]
 		public partial class Alert {
+			public int id;
+			public string title;
+			public string body;
+
 			public Alert() {
 
 			}
@@ -534,6 +632,10 @@ public partial class ServerSideSettings : MonoBehaviour {
 
 		[Serializable]
 		public partial class UpdatePrompt {
+			public string version;
+			public string title;
+			public string body;
+
 			public UpdatePrompt() {
 
 			}

@@ -3,6 +3,8 @@ using UnityEngine;
 [AddComponentMenu("Rendering/SetRenderQueue")]
 public partial class SetRenderQueue : MonoBehaviour
 {
+	public int queue;
+
 	protected void Awake()
 	{
 		// Renderer.materials gives per-object copies, so the queue change leaves shared assets

@@ -3,6 +3,15 @@ using UnityEngine.UI;
 
 public partial class SettingsMenu : MonoBehaviour
 {
+    public Animator soundToggleAnim;
+    public Animator hapticsToggleAnim;
+    public Animator aimAssistToggleAnim;
+    public Animator inviteToggleAnim;
+    public GameObject settingsBG;
+    public GameObject mainFrame;
+    public GameObject info;
+    public GameObject help;
+    public GameObject noAdButton;
     void Start()
     {
         // Settings default to on (1); only a stored 0 slides the toggle off.

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class ShadowsManager : MonoBehaviour {
+	public static ShadowsManager _instance;
+	public ArShadow arShadowPrefab;
+
 
 	void Awake() {
 		_instance = this;

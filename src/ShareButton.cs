@@ -3,6 +3,8 @@ using UnityEngine;
 
 public partial class ShareButton : MonoBehaviour
 {
+	private bool isSharing;
+
 	public void Share()
 	{
 		// Clears the flag after about five seconds, even if sharing never finishes.

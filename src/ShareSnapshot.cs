@@ -6,6 +6,17 @@ using System.IO;
 using VoxelBusters.NativePlugins;
 
 public partial class ShareSnapshot : Snapshot {
+    private UnityEngine.Texture2D snapshotTexture;
+    public UnityEngine.RenderTexture snapshotRenderTexture;
+    public UnityEngine.Transform bodyParent;
+    private static string _screenshotPath;
+    public static ShareSnapshot _instance;
+    private int lastRank;
+    public Camera camera;
+    public CharacterWheel characterWheel;
+    public GameObject sharesWindow;
+    public SharesCount sharesCount;
+
     public ShareSnapshot() { }
     /// <summary>
     /// Serialized to JSON under the "highScoreInfo" pref, so renaming fields drops saved data.

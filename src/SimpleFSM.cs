@@ -2,7 +2,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class SimpleFSM : MonoBehaviour {
+	private SimpleFSM.State _state;
+
 	public partial class State {
+		public System.Collections.Generic.List<Job> jobs;
+
 		public State(string name) { this.name = name; jobs=new List<Job>(); }
 		public string name { get; private set; }
 		public void AddJob(Job job) { jobs.Add(job); }

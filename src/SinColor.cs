@@ -3,6 +3,10 @@ using UnityEngine.UI;
 
 public partial class SinColor : MonoBehaviour
 {
+	private UnityEngine.Color colorA;
+	private UnityEngine.Color colorB;
+	public float speed;
+
 	/// <summary>
 	/// Reads the components every frame; t swings 0..1 at the given speed, e.g. sin = 0 gives the
 	/// midpoint.

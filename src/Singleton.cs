@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
+    private static T _instance;
+    public bool dontDestroyOnLoad;
+
     /// <summary>
     /// Looked up lazily on first access and cached; stays null if no object of type T is in the
     /// scene.

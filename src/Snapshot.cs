@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class Snapshot : MonoBehaviour
 {
+    private System.Collections.Generic.List<Transform> contents = new System.Collections.Generic.List<Transform>();
+
     protected void CollectContents()
     {
         // Only direct children are collected; a Transform is never its own child, so the check

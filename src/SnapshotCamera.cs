@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class SnapshotCamera : MonoBehaviour
 {
+	public HighScoreSnapshot highScoreSnapshot;
 	/// <summary>
 	/// Runs after this camera renders, when the frame can be read back.
 	/// </summary>

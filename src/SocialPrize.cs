@@ -3,6 +3,20 @@ using UnityEngine;
 
 public partial class SocialPrize : MonoBehaviour
 {
+	private bool gotPressed;
+	private int socialThingyId;
+	public static SocialPrize socialPrize;
+	public string urlInstagram;
+	public string urlYoutube;
+	private bool leftApp;
+	public string urlTwitter;
+	public string urlDiscord;
+	public string urlReddit;
+	public CharacterWheel characterWheel;
+	public GameObject instaWindow;
+	public GameObject youtubeWindow;
+	public string idFacebook;
+
 	private void Awake()
 	{
 		SocialPrize.socialPrize = this;

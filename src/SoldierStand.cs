@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class SoldierStand : MonoBehaviour
 {
+    public UnityEngine.Transform bodyParent;
+    public static SoldierStand _instance;
+
     public static SoldierStand Instance()
     {
         return _instance;

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public partial class SoundManager : MonoBehaviour
 {
+    private static SoundManager soundManager;
+
     public AudioSource audioSource2D;
     public AnimationCurve attenuationFalloffCurve;
     public float attenuationFalloffEnd;
@@ -11,10 +13,14 @@ public partial class SoundManager : MonoBehaviour
     public AudioSource menuMusic;
     public AudioClip music;
     public AudioClip wind;
+    public GameSoundEntry[] soundDict = new GameSoundEntry[0];
 
     [Serializable]
     public partial class GameSoundEntry
     {
+    public GameSound gameSound;
+    public UnityEngine.AudioClip soundClip;
+
     }
     /// <summary>
     /// The static instance is assigned without any check, so if a second SoundManager wakes, it

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class SpawnEffect : MonoBehaviour
 {
+	public float ttl;
+	public Vector3 velocity;
+
 	private void Start()
 	{
 		// The effect removes itself after ttl seconds.

@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public partial class SpawnMarker : MonoBehaviour
 {
+	public Image mainImage;
+	public Image darkImage;
+	public Image triangleImage;
+	public Text nameText;
+
 	public void Colorize(Color color, string playerName)
 	{
 		// Keeps each image's own alpha; the dark part is 60% of the colour, e.g. 1.0 becomes 0.6.

@@ -5,6 +5,16 @@ using UnityEngine.EventSystems;
 
 public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEventSystemHandler
 {
+	private UnityEngine.Vector3[] markerPositions;
+	private UnityEngine.Vector3 markerTarget;
+	public static SpawnSelector _instance;
+	public SpawnMarker[] markers;
+	public Transform marker;
+	public Transform origin;
+	public Transform right;
+	public Transform top;
+	public UnityEngine.UI.Text myName;
+
 	public static SpawnSelector Instance
 	{
 		get

@@ -5,6 +5,8 @@ using UnityEngine.UI;
 
 public partial class SpecialButton : MonoBehaviour
 {
+  public Image radialImage;
+
   /// <summary>
   /// Every enable starts with a full meter, dropping any refill cut short by disabling.
   /// </summary>

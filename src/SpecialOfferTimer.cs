@@ -3,6 +3,9 @@ using UnityEngine.UI;
 
 public partial class SpecialOfferTimer : MonoBehaviour
 {
+    private UnityEngine.UI.Text timer;
+    public TorrinexTimer torrinexTimer;
+
     void Start()
     {
         // Both lookups run once; Update assumes they succeeded.

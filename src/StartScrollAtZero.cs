@@ -5,6 +5,10 @@ using UnityEngine.UI;
 
 public partial class StartScrollAtZero : MonoBehaviour
 {
+    public bool animateIn;
+
+    private ScrollRect sr;
+
     void OnEnable()
     {
         sr = GetComponent<ScrollRect>();

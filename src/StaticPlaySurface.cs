@@ -3,6 +3,13 @@ using UnityEngine;
 // Temporary location of these LineRenderers, until the AR prefab contains them and this component.
 // The matrices are static.
 public partial class StaticPlaySurface : MonoBehaviour {
+	private UnityEngine.Vector3 debugOrigin;
+	private UnityEngine.Vector3 debugForward;
+	private UnityEngine.Vector3 debugRight;
+	public Transform origin;
+	public Transform forward;
+	public Transform right;
+
 
 	void Start() {
 		debugOrigin = origin.position;

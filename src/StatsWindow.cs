@@ -3,6 +3,29 @@ using UnityEngine;
 
 public partial class StatsWindow : MonoBehaviour
 {
+    private static StatsWindow statsWindow;
+    public GameObject window;
+    public GameObject bestScoresUI;
+    public UnityEngine.UI.Text firsts;
+    public UnityEngine.UI.Text seconds;
+    public UnityEngine.UI.Text thirds;
+    public UnityEngine.UI.Text easyWins;
+    public UnityEngine.UI.Text medWins;
+    public UnityEngine.UI.Text hardWins;
+    public UnityEngine.UI.Text proWins;
+    public UnityEngine.UI.Text totalKills_On;
+    public UnityEngine.UI.Text totalMatches_On;
+    public UnityEngine.UI.Text totalKills_Off;
+    public UnityEngine.UI.Text totalMatches_Off;
+    public UnityEngine.UI.Text experienceText;
+    public GameObject winBanner;
+    public UnityEngine.UI.Text trophyCountText;
+    public UnityEngine.UI.Image trophyCountFill;
+    public GameObject trophyNotification;
+    public UnityEngine.UI.Image emblemIcon;
+    public GameObject[] emblemsBadges;
+    public UnityEngine.UI.Image emoteIcon;
+
     private void Awake()
     {
         statsWindow = this;

@@ -3,6 +3,10 @@ using UnityEngine.UI;
 
 public partial class SwatchManager : MonoBehaviour
 {
+    private static SwatchManager swatchManager;
+    public Image[] headColors;
+    public Image[] bodyColors;
+
     /// <summary>
     /// The last SwatchManager to wake becomes the shared instance.
     /// </summary>

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class TeammateList : MonoBehaviour
 {
+	public static TeammateList _instance;
+	public TeammateListEntry[] entries;
+
 	public static TeammateList Instance
 	{
 		get { return _instance; }

@@ -3,6 +3,15 @@ using UnityEngine.UI;
 
 public partial class TeammateListEntry : MonoBehaviour
 {
+	private NetworkedPlayer teammate;
+	private bool dead;
+	private UnityEngine.Color deadColor;
+	public Image icon;
+	public GameObject spectatingIcon;
+	public Text playerName;
+	public GameObject number;
+	public GameObject skullIcon;
+
 	/// <summary>
 	/// Clears the dead flag so a reused entry can show a living teammate again.
 	/// </summary>

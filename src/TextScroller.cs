@@ -3,6 +3,17 @@ using UnityEngine.UI;
 using System.Collections;
 
 public partial class TextScroller : MonoBehaviour {
+	private float pause;
+	private int direction = -1;
+	private bool inner;
+	private float startX;
+	public RectTransform rectTransform;
+	public Transform rightEdge;
+	public Transform leftEdge;
+	public Transform rightLimit;
+	public Transform leftLimit;
+	public float scrollSpeed;
+
 	// Use this for initialization
 	void Start () {
 		// The start x is captured once, so every Init rewinds the text to this position.

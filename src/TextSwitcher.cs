@@ -2,6 +2,13 @@ using UnityEngine;
 
 public partial class TextSwitcher : MonoBehaviour
 {
+    private string originalString = string.Empty;
+    public string[] texts;
+    private int ind;
+    private float nextSwitch;
+    public UnityEngine.UI.Text text;
+    public float period;
+
     void Update()
     {
         if (texts.Length == 0)

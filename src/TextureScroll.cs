@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class TextureScroll : MonoBehaviour
 {
+    public float horizontalSpeed;
+    public float verticalSpeed;
+
     // Update is called once per frame
     void Update()
     {

@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 public partial class ThemeObstacle : MonoBehaviour
 {
+	public ThemeObstacle.ThemeObject[] themeObjects;
+
 	/// <summary>
 	/// Exactly the objects matching tt end active; all others are turned off.
 	/// </summary>
@@ -25,5 +27,8 @@ public partial class ThemeObstacle : MonoBehaviour
 	[Serializable]
 	public partial class ThemeObject
 	{
+	public ThemeType themeType;
+	public GameObject gameObject;
+
 	}
 }

@@ -5,6 +5,12 @@ using UnityEngine.UI;
 
 public partial class TipsManager : MonoBehaviour
 {
+    private Job cycleJob;
+    private bool cycle;
+    private string[] tips;
+    public Text tipsText;
+    public Animator animator;
+
     void Awake()
     {
         // Tips are resolved in Awake, so a later language change is not picked up until reload.

@@ -4,6 +4,11 @@ using UnityEngine.UI;
 
 public partial class TitleAnim : MonoBehaviour
 {
+    public CanvasGroup alertWindow;
+    public CanvasGroup updateWindow;
+    public MenuStart startMenu;
+    public GameObject ratePrompt;
+
     void Start()
     {
         // Both windows start invisible until an animation event calls AlertWindowOn.

@@ -3,6 +3,11 @@ using UnityEngine;
 
 public partial class TorrinexTimer : MonoBehaviour
 {
+	private System.DateTime prizeTime;
+	private System.DateTime specialOfferTime;
+	private System.DateTime rewardedVidsTime;
+	public static TorrinexTimer torrinexTimer;
+
 	/// <summary>
 	/// Timers absent from PlayerPrefs start at now, so the prize and rewarded ads count as ready at
 	/// once.

@@ -5,6 +5,8 @@ using TMPro;
 using System.Collections.Generic;
 public partial class TorrinexToolsObj : MonoBehaviour
 {
+    private TorrinexToolsObj.UnlocalizedTextEntry[] unlocalizedTexts;
+
     /// <summary>
      /// Stashes the unlocalized string in our ngui label. That way we can access it for Localizer.UpdateAllLabels()
      /// </summary>
@@ -39,6 +41,10 @@ public partial class TorrinexToolsObj : MonoBehaviour
     [Serializable]
     public partial class UnlocalizedTextEntry
     {
+        public string textValue;
+        public GameObject gameObject;
+        public Vector3 defaultLocalScale;
+
         public UnlocalizedTextEntry(GameObject go)
         {
             gameObject = go;

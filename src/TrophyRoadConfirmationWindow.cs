@@ -3,6 +3,13 @@ using UnityEngine.UI;
 
 public partial class TrophyRoadConfirmationWindow : MonoBehaviour
 {
+    public Milestone milestone;
+    public GameObject frameEmote;
+    public GameObject frameEmblem;
+    public GameObject frameCharacter;
+    public Image[] icons;
+    public Text[] texts;
+
     /// <summary>
     /// Returns without showing the window when there is no prize, and does not keep this milestone.
     /// Equip then still acts on the last milestone shown.
@@ -65,7 +72,7 @@ public partial class TrophyRoadConfirmationWindow : MonoBehaviour
 
     public void PressedOk()
     {
-        SoundManager.PlayMenuSoundStatic();
+        SoundManager.PlayMenuSoundStatic(true);
         gameObject.SetActive(false);
     }
 
@@ -74,7 +81,7 @@ public partial class TrophyRoadConfirmationWindow : MonoBehaviour
     /// </summary>
     public void PressedEquip()
     {
-        SoundManager.PlayMenuSoundStatic();
+        SoundManager.PlayMenuSoundStatic(true);
 
         if (milestone == null || milestone.prizeObj == null)
         {

@@ -4,8 +4,18 @@ using UnityEngine.UI;
 
 public partial class TrophyRoadManager : MonoBehaviour
 {
-    private partial class Serializer
+    private static int _trophies;
+    private static int _highestTrophies;
+    private static League _league;
+    public static int maxTrophies = 9999;
+    public static Milestone[] Milestones;
+    public Milestone[] milestones = new Milestone[0];
+
+    public partial class Serializer
     {
+        public int trophies;
+        public int highestTrophies;
+
         /// <summary>
         /// Only the current and highest trophy counts are saved; milestones save themselves
         /// separately.

@@ -4,6 +4,18 @@ using UnityEngine.UI;
 
 public partial class TrophyRoadNode : MonoBehaviour
 {
+    public Milestone milestone;
+    public Image fillBar;
+    public Image fillBarHigh;
+    public GameObject achievedObj;
+    public GameObject unachievedObj;
+    public Button[] claimButtons;
+    public GameObject[] notificationObjs;
+    public Animator animator;
+    public GameObject[] checkObjs;
+    public GameObject lastUnlockedObj;
+    public GameObject nextGoalObj;
+
     /// <summary>
     /// Returns this node's fill amount from 0 to 1 for the current trophies. With the previous node
     /// at 100 trophies, this one at 200 and 150 trophies held, fill is 0.5.
@@ -193,7 +205,7 @@ public partial class TrophyRoadNode : MonoBehaviour
     {
         Util.LogFormat("Try claim {0}", milestone.name);
 
-        SoundManager.PlayMenuSoundStatic();
+        SoundManager.PlayMenuSoundStatic(true);
 
         // The confirmation and refresh happen only when Claim reports success, so a failed claim
         // leaves the road unchanged.

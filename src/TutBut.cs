@@ -4,6 +4,10 @@ using UnityEngine.UI;
 
 public partial class TutBut : MonoBehaviour
 {
+    private bool matchmakeOnLaunch;
+    public GameObject matchmakingPanel;
+    public PerkPrompt perkPrompt;
+
     public void OnPressed(bool doTutorial)
     {
         if (doTutorial)

@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 public partial class TutorialButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
+	public bool isPressed;
+
 	/// <summary>
 	/// isPressed stays true until pointer up, which also fires when the finger is released outside.
 	/// </summary>

@@ -5,6 +5,35 @@ using UnityEngine.AI;
 using System.Collections.Generic;
 
 public partial class TutorialManager : MatchManager {
+	private static TutorialManager tutorialManager;
+	private bool playedEndSound;
+	private int tutorialStep;
+	private float totalMoveDist;
+	private float totalShootTime;
+	private int totalPickups;
+	public GameObject prompt1;
+	public GameObject prompt2;
+	public GameObject prompt3;
+	public GameObject prompt4;
+	public GameObject prompt5;
+	public GameObject prompt5_a;
+	public GameObject prompt5_b;
+	public GameObject prompt6;
+	public GameObject firstTutObj;
+	public GameObject otherTutObj;
+	public GameObject playerCounter;
+	public Animator smgAnimator;
+	public Transform startPosition;
+	public Transform zoneStartPosition;
+
+	/// <summary>
+	/// Tutorial loot lands on the arena's walkable ground; largeNavGroup asks for ground that a
+	/// large dinosaur can reach, otherwise any ground a small one can reach will do.
+	/// </summary>
+	public Vector3 NormalizedPositionToWalkablePosition(Vector2 normalizedPosition, out Vector2 correctedPosition, bool largeNavGroup) {
+		return Arena.Current().NormalizedPositionToWalkablePosition(normalizedPosition, out correctedPosition, largeNavGroup ? E_NAV_GROUP.LARGE : E_NAV_GROUP.SMALL);
+	}
+
 	public static TutorialManager Current() {
 		return tutorialManager;
 	}

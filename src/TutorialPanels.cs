@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class TutorialPanels : MonoBehaviour
 {
+    private UnityEngine.Animation anim;
+    private int curPanel;
+    public bool isOpen;
+    private static TutorialPanels tutPanels;
+    public GameObject[] tutorialPanels;
+    public float panelSwitchDelay;
+    private float nextPanelSwitchTime;
+
 
     /// <summary>
     /// Holds the last instance to run Awake.

@@ -3,6 +3,12 @@ using UnityEngine.UI;
 
 public partial class TutorialScreen : MonoBehaviour
 {
+    private float timeToHold;
+    private bool hasDoneTutorial;
+    public TutorialButton leftButton;
+    public TutorialButton rightButton;
+    public Text countdownText;
+
     /// <summary>
     /// The screen closes itself at once on start.
     /// </summary>

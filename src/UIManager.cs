@@ -8,8 +8,91 @@ using UnityEngine.Purchasing;
 
 
 public partial class UIManager : Photon.PunBehaviour {
+    private System.Collections.Generic.List<NetworkedPlayer> spectateMates;
+    public UnityEngine.Color[] teammateIconColors = new Color[0];
+    private NetworkedPlayer curSpectateMate;
+    private bool _emote_enabled;
+    public static float lastMatchmakingChange;
+    private bool stoppedMusic;
+    private float _matchStartTime;
+    private CameraShake cameraShake;
+    private WorldDinosaur promptDino;
+    public GameObject[] spectateButtons = new GameObject[0];
+    private int _lastValidRem;
+    private int _lastValidTot;
+    private int _lastValidRemT;
+    private int _lastValidTotT;
+    private float lastTime;
+    public static UIManager instance;
+    private float nextButtonCheck;
+    private bool _emote_set_up;
+    private int xpLevel;
+    public KillerInfoPanel killerInfoPanel;
+    public DeathMessageQueue deathMessageQueue;
+    public MessageQueue messageQueue;
+    public GameObject gameUI;
+    public GameObject gameplayUI;
+    public CanvasGroup gameplayGroup;
+    public CanvasGroup spectateGroup;
+    public CanvasGroup screenCover;
+    public CanvasGroup whiteOut;
+    public GameObject startPanel;
+    public Image startProgressBar;
+    public AnimationCurve progressCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+    public RectTransform clouds;
+    public float killReportSpeed;
+    public GameObject countDown;
+    public Text countDownTimer;
+    public GameObject battleHeader;
+    public GameObject onlineLoadingMessage;
+    public GameObject offlineLoadingMessage;
+    public GameObject solosImage;
+    public GameObject duosImage;
+    public GameObject connectionFailureObj;
+    public GameObject badPingObj;
+    public GameObject needsReloadObj;
+    public Text playerCountRemaining;
+    public Text nextLevelText;
+    public Text healthText;
+    public Animator dinoButtonAnimator;
+    public Button dinoAttackButton;
+    public Image attackOriginUI;
+    public Image attackOriginUArrows;
+    public Animator emote_animator;
+    public Image emote_icon;
+    public Animator miniMapAnimator;
+    public WeaponSlot pistolSlot;
+    public WeaponSlot smgSlot;
+    public WeaponSlot shotgunSlot;
+    public WeaponSlot rifleSlot;
+    public GameObject pistolHighlight;
+    public GameObject smgHighlight;
+    public GameObject shotgunHighlight;
+    public GameObject rifleHighlight;
+    public ClothingSlot headSlot;
+    public ClothingSlot faceSlot;
+    public ClothingSlot bodySlot;
+    public ClothingSlot legSlot;
+    public ClothingSlot footSlot;
+    public ClothingSlot backpackSlot;
+    public HealthSlot healthSlot;
+
 
     public class TopDog{
+        // The player the top-dog indicator points at.
+        public NetworkedPlayer player;
+
+        public PhotonView photonView { get { return player.photonView; } }
+
+        public Transform transform { get { return player.transform; } }
+
+        public int AiPhotonViewId() {
+            return player.AiPhotonViewId();
+        }
+
+        public bool IsAlive() {
+            return player != null && player.IsAlive();
+        }
 
 
     }
@@ -292,6 +375,34 @@ public partial class UIManager : Photon.PunBehaviour {
         if (emote_icon != null) {
             emote_icon.sprite = sprite;
             _emote_set_up = true;
+        }
+    }
+
+    /// <summary>
+    /// Shows the spectate panel, fading it in from transparent over fadeTime seconds.
+    /// </summary>
+    public void ShowSpectateCanvas(float fadeTime) {
+        if (spectateGroup == null) {
+            return;
+        }
+        StartCoroutine(FadeInSpectateCanvas(fadeTime));
+    }
+
+    IEnumerator FadeInSpectateCanvas(float fadeTime) {
+        spectateGroup.alpha = 0;
+        spectateGroup.gameObject.SetActive(true);
+        while (spectateGroup.alpha < 1) {
+            spectateGroup.alpha = fadeTime > 0 ? Mathf.MoveTowards(spectateGroup.alpha, 1, Time.deltaTime / fadeTime) : 1;
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Shows or hides the reload hint for the equipped gun.
+    /// </summary>
+    public void SetNeedsReload(bool needsReload) {
+        if (needsReloadObj != null) {
+            needsReloadObj.SetActive(needsReload);
         }
     }
 
@@ -1180,4 +1291,12 @@ public partial class UIManager : Photon.PunBehaviour {
         messageQueue.Enqueue(Localizer.String(messageId, false, replacementText), messageDuration);
     }
 
+    /// <summary>
+    /// The dino button's state, passed to its animator as the int "state".
+    /// </summary>
+    public enum PromptState {
+        HIDDEN,
+        DINO_READY,
+        FREE_DINO
+    }
 }

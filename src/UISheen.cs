@@ -3,6 +3,9 @@ using System.Collections;
 using UnityEngine.AI;
 
 public partial class UISheen : MonoBehaviour {
+    private float startTime;
+    public Animator anim;
+
 
     void OnEnable() {
         // A random offset of 1 to 3 seconds is added only to the first wait, so sheens on several

@@ -4,6 +4,21 @@ using UnityEngine.XR.iOS;
 
 public partial class UnityARCameraManager : MonoBehaviour
 {
+	private UnityEngine.Camera m_camera;
+	private UnityARSessionNativeInterface m_session;
+	public static UnityARCameraManager _instance;
+	private UnityEngine.Material savedClearMaterial;
+	private bool sessionStarted;
+	public UnityEngine.XR.iOS.UnityARPlaneDetection planeDetection;
+	public UnityEngine.XR.iOS.UnityARAlignment startAlignment;
+	public bool getPointCloud;
+	public bool enableLightEstimation;
+	public bool enableAutoFocus;
+	public int maximumNumberOfTrackedImages;
+	public UnityEngine.XR.iOS.UnityAREnvironmentTexturing environmentTexturing;
+	public ARReferenceImagesSet detectionImages;
+	public ARReferenceObjectsSetAsset detectionObjects;
+
 	/// <summary>
 	/// Caches the first manager found in the scene; a later search runs only while the cache is
 	/// null.

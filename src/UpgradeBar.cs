@@ -3,6 +3,32 @@ using UnityEngine;
 using TMPro;
 
 public partial class UpgradeBar : MonoBehaviour {
+    public int[] price;
+    public UnityEngine.UI.Image[] speedStars1;
+    public UnityEngine.UI.Image[] speedStars2;
+    public UnityEngine.UI.Image[] armorStars1;
+    public UnityEngine.UI.Image[] armorStars2;
+    public UnityEngine.UI.Image[] ammoStars1;
+    public UnityEngine.UI.Image[] ammoStars2;
+    public UnityEngine.UI.Image[] coinsStars1;
+    public UnityEngine.UI.Image[] coinsStars2;
+    public TextMeshProUGUI speedCost;
+    public TextMeshProUGUI armorCost;
+    public TextMeshProUGUI ammoCost;
+    public TextMeshProUGUI coinsCost;
+    public GameObject speedButton;
+    public GameObject armorButton;
+    public GameObject ammoButton;
+    public GameObject coinsButton;
+    public GameObject speedEnabled;
+    public GameObject armorEnabled;
+    public GameObject ammoEnabled;
+    public GameObject coinMultEnabled;
+    public TextMeshProUGUI gemsText;
+    public GameObject speedPanel;
+    public GameObject armorPanel;
+    public GameObject ammoPanel;
+    public GameObject coinsPanel;
 
     private void OnEnable() {
         UpdateUI();

@@ -17,6 +17,23 @@ public static class Util
         ON  = 1,
     }
     public static E_LOGLEVEL LogLevel = E_LOGLEVEL.OFF;
+
+    /// <summary>
+    /// The way a player's health bar faces: the view direction of the camera that looks at the
+    /// arena from behind and above, 45 degrees down.
+    /// </summary>
+    public static Vector3 DefaultHealthBarForward()
+    {
+        return Quaternion.Euler(45f, 0f, 0f) * Vector3.forward;
+    }
+
+    /// <summary>
+    /// Where a player's health bar sits, relative to the head it follows: one unit above it.
+    /// </summary>
+    public static Vector3 DefaultHealthBarOffset()
+    {
+        return Vector3.up * 1.0f;
+    }
     public static string Rot39( string input )
     {
         // Characters not found in this key pass through unchanged, and null input yields an empty
@@ -37,7 +54,7 @@ public static class Util
     /// gives a total of 4, and a roll at or below 1 picks the first choice, about 25% of the time.
     /// If every weight is zero, the roll is 0 and index 0 is returned.
     /// </summary>
-    public static T WeightedChoice<T>( float[] weights, T[] choices )
+    public static T WeightedChoice<T>( float[] weights, params T[] choices )
     {
         float total = 0.0f;
         foreach ( var weight in weights ) {

@@ -6,6 +6,13 @@ using UnityEngine.UI;
 /// </summary>
 public partial class VersionAndPlayers : MonoBehaviour
 {
+    private int step;
+    private UnityEngine.Color textClearColor;
+    private UnityEngine.Color textOpaqueColor;
+    private float timeout;
+    private int playerCount;
+    public Text text;
+
     /// <summary>
     /// Keep the opaque colour and an alpha-0 copy of it, then start transparent so the first
     /// fade-in begins from nothing.

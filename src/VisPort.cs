@@ -2,6 +2,25 @@ using UnityEngine;
 
 public partial class VisPort : MonoBehaviour
 {
+    private bool hidden;
+    private float sizeParam;
+    private float tmpAngle;
+    private bool offScreen;
+    private float dist;
+    private UnityEngine.Quaternion angleTarget;
+    private bool prevHidden;
+    public UnityEngine.Vector3 straight;
+    private UnityEngine.Vector3 scaleTarget;
+    public UnityEngine.Vector3 leftPosition;
+    public UnityEngine.Vector3 rightPosition;
+    public UnityEngine.Vector3 noSize;
+    public UnityEngine.Vector3 fullSize;
+    public Transform visShape;
+    private float nextScreenCheck;
+    public float screenCheckCadence;
+    public float maxSqrDist;
+    public Quaternion straightRot;
+
     void Start()
     {
         GameObject.Destroy(visShape.gameObject);

@@ -3,6 +3,15 @@ using UnityEngine.UI;
 
 public partial class WatchAgainMenu : MonoBehaviour
 {
+    private int price;
+    private int adNum;
+    public GameObject[] freeGemsButtons;
+    public GameObject watchAgainBG;
+    public GameObject[] frames;
+    public GameObject closeButton;
+    public Text priceText;
+    public GameObject frameEarned;
+
     void Start()
     {
         adNum = 0;

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class WaterSpin : MonoBehaviour
 {
+    public float speed;
+
     void Update()
     {
         // speed is in degrees per second about the local up axis, scaled by frame time.

@@ -1,8 +1,84 @@
 using UnityEngine;
 
 public partial class Weapon : MonoBehaviour {
+    public static Weapon.WeaponDescriptor defaultDescriptor;
+    public Weapon.Type type;
+    public Weapon.WeaponDescriptor descriptor;
+    public UnityEngine.ParticleSystem menuMuzzle;
+    public int bursts;
+    private ClothingPart[] _clothingParts;
+    private UnityEngine.Animator _animator;
+    public string id;
+    private GunAttachment[] defaultAttachments;
+    private bool gotAnimator;
+    public float baseRateOfFireStat;
+    public float baseDamageStat;
+    public int defaultLayer;
+    public static float maxMeleeCloseBreadth = 1.5f;
+    public static float minMediumDamage = 0.05f;
+    public static float maxMediumDamage = 0.15f;
+    public static float minLightDamage = 0.05f;
+    public static float maxMeleeDamage = 0.5f;
+    public static float minHeavyPeriod = 0.5f;
+    public static float minMediumPeriod = 0.4f;
+    public static float minLightPeriod = 0.15f;
+    public static float maxMediumAngle = 20f;
+    public static float maxLightAngle = 12f;
+    public Rarity rarity;
+    public float baseAccuracyStat;
+    public int baseCapacity;
+    public float baseMeleeReachStat;
+    public float baseMeleeCloseBreadthStat;
+    public float baseMeleeFarBreadthStat;
+    public GameSound fireSound;
+    public float fireVolume;
+    public E_EFFECTTYPE projectileType;
+    public float animationDelay;
+    public string animationTrigger;
+    public int spreadShots;
+    public Weapon.Effect effect;
+    public E_EFFECTTYPE meleeImpactEffect;
+    public string nameStringId;
+    public string descriptionStringId;
+    public Sprite thumbnailImg;
+    public GameObject icon;
+    public GameObject consumableObject;
+    public WeaponTrail trail;
+    public bool needsAnimatorRebind;
+
     [System.Serializable]
     public partial class WeaponDescriptor {
+        public Weapon.Type type;
+        public float _actualAngle;
+        public int bursts;
+        public Rarity rarity;
+        public int spreadShots;
+        public string baseId;
+        public float _actualDamage;
+        public E_EFFECTTYPE projectileType;
+        public bool silenced;
+        public string animationTrigger;
+        public float animationDelay;
+        public float _actualMeleeReach;
+        public float _actualMeleeCloseBreadth;
+        public float _actualMeleeFarBreadth;
+        public float rateOfFireStat;
+        public float damageStat;
+        public float accuracyStat;
+        public float meleeReachStat;
+        public float meleeCloseBreadthStat;
+        public float meleeFarBreadthStat;
+        public bool isReward;
+        public int worldCounterpartId;
+        public float _actualPeriod;
+        public float _actualRange;
+        public float shotVolume;
+        public int capacity;
+        public GameSound shotSound;
+        public Weapon.Effect effect;
+        public E_EFFECTTYPE meleeImpactEffect;
+        public int gunAppearanceIndex;
+
         public WeaponDescriptor() {
             shotVolume = 0.5f;
             animationTrigger = string.Empty;
@@ -441,5 +517,26 @@ public partial class Weapon : MonoBehaviour {
 
     public string NameString() {
         return Localizer.String(nameStringId);
+    }
+
+    /// <summary>
+    /// The weapon slot; the int is the gun button number (melee 0, light 1, heavy 2, medium 3).
+    /// NONE is no weapon.
+    /// </summary>
+    public enum Type {
+        MELEE,
+        LIGHT,
+        HEAVY,
+        MEDIUM,
+        NONE
+    }
+
+    /// <summary>
+    /// What a hit does beyond damage.
+    /// </summary>
+    public enum Effect {
+        NONE,
+        STUN,
+        DINO
     }
 }

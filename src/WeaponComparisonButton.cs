@@ -3,6 +3,13 @@ using UnityEngine.UI;
 
 public partial class WeaponComparisonButton : MonoBehaviour
 {
+    public bool isHidden;
+    private Image[] _images;
+    private WeaponSlot _weaponSlot;
+    private WeaponPickup comparedPickup;
+    public GameObject selectionFill;
+    private Animator radialFill;
+
     void Awake()
     {
         // This lookup runs before Hide because GetComponentInChildren skips objects that are

@@ -4,6 +4,10 @@ using UnityEngine;
 /// Weapon pickup.
 /// </summary>
 public partial class WeaponPickup : WorldPickup {
+	public Weapon.WeaponDescriptor gunDescriptor;
+	public UnityEngine.Transform gunParent;
+	private bool isDefaultGun;
+
 	public WeaponPickup () { }
 
 	/// <summary>

@@ -6,6 +6,30 @@ using UnityEngine.UI;
 
 public partial class WeaponSlot : MonoBehaviour
 {
+	public WeaponPickup currentComparisonPickup;
+	private Weapon.WeaponDescriptor currentDescriptor;
+	public GameObject ammoStripMaskObj;
+	private Job dryFireJob;
+	private UnityEngine.Animator[] animator;
+	public Image dryFire;
+	public Image[] damageStatImages;
+	public Image[] rateOfFireStatImages;
+	public Image moreAmmo;
+	public Image fullAmmo;
+	public Image noGunNoAmmo;
+	public CanvasGroup flash;
+	public Color[] rarityColors = new Color[0];
+	public Animator radialAnimator;
+	public Image backgroundImage;
+	public Image comparisonBackgroundImage;
+	public Image selectedThumbnail;
+	public Image comparisonThumbnail;
+	public Transform weaponParentTransform;
+	public Transform comparisonGunParentTransform;
+	public Text ammoText;
+	public Text ammoText_plus;
+	public Image currentAmmo;
+
 	void Awake()
 	{
 		animator = GetComponentsInChildren<Animator>();

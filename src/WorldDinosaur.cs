@@ -4,6 +4,37 @@ using UnityEngine.AI;
 using Photon;
 
 public partial class WorldDinosaur : PunBehaviour, IWorldPickup {
+    private int riderId;
+    public bool isHidden;
+    public UnityEngine.Vector3 syncedPosition;
+    private UnityEngine.Quaternion syncedRotation;
+    private static System.Collections.Generic.List<E_DINO_TYPE> availableDinoTypes;
+    public float currentHealth;
+    public E_DINO_TYPE dinoType;
+    private NetworkedPlayer rider;
+    private static int numRaptors;
+    private static int numTris;
+    private static int numRexes;
+    private UnityEngine.Vector3 highlightNoScale;
+    private UnityEngine.Vector3 highlightFullScale;
+    private bool showHighlight;
+    private NetworkedPlayer prevRider;
+    private int prevRiderId;
+    private UnityEngine.AI.NavMeshObstacle _navMeshObstacle;
+    private UnityEngine.Animator _animator;
+    private static int rexLimit;
+    private static int triLimit;
+    private static int raptorLimit;
+    private float noScaleRate;
+    private bool syncInitialized;
+    private bool wasHidden;
+    private float lastMountTime;
+    public BaseDinosaur basePrefab;
+    public Transform highlightCircle;
+    public Transform visualRoot;
+    public WorldPickupTrigger pickupTrigger;
+    public Transform seat;
+
     public WorldDinosaur() {
         prevRiderId = -1;
         riderId = -1;
@@ -356,6 +387,22 @@ public partial class WorldDinosaur : PunBehaviour, IWorldPickup {
                 riderId = mounterId;
                 lastMountTime = Time.time;
             }
+        }
+    }
+
+    /// <summary>
+    /// Master client only. Hands this dinosaur's view to the owner of the mounting player's view,
+    /// so the rider's client drives it while mounted.
+    /// </summary>
+    [PunRPC]
+    void ChangeOwnership( int mounterId ) {
+        if (!PhotonNetwork.isMasterClient) {
+            return;
+        }
+
+        PhotonView view = PhotonView.Find(mounterId);
+        if (view != null) {
+            photonView.TransferOwnership( view.ownerId );
         }
     }
 

@@ -5,6 +5,22 @@ using UnityEngine;
 /// Me: standard default template/base. Extends PunBehaviour for RPC calls.
 /// </summary>
 public partial class WorldPickup : Photon.PunBehaviour, IWorldPickup {
+	public bool isHidden;
+	public bool isSetUp;
+	private UnityEngine.Transform visualParent;
+	public int crateId;
+	public UnityEngine.Vector3 syncedPosition;
+	private UnityEngine.Quaternion syncedRotation;
+	protected bool hasVisual;
+	private UnityEngine.Vector3 scenePosition;
+	protected UnityEngine.Quaternion sceneOrientation;
+	public bool isVisible;
+	private bool syncInitialized;
+	private bool wasHidden;
+	private bool disabledShadows;
+	private float _lastSetupRequest;
+	public WorldPickupTrigger pickupTrigger;
+
 	public WorldPickup () {
 		crateId = -1;
 	}

@@ -1,6 +1,8 @@
 using UnityEngine;
 
 public partial class WorldPickupTrigger : MonoBehaviour {
+	private IWorldPickup wp;
+
 
 	private void Awake() {
 		wp = GetComponentInParent<IWorldPickup>();

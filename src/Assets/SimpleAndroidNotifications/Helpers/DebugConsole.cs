@@ -6,6 +6,17 @@ namespace Assets.SimpleAndroidNotifications.Helpers
 {
     public partial class DebugConsole : MonoBehaviour
     {
+        public bool Show;
+        public bool StackTrace;
+        public Rect ButtonRect;
+        public Rect PosRect;
+        public Rect ViewRect;
+        private bool _subscribed;
+        private bool _expand;
+        private Vector2 _scrollPos;
+        private readonly System.Text.StringBuilder _log = new System.Text.StringBuilder();
+        private readonly System.Text.StringBuilder _fullLog = new System.Text.StringBuilder();
+
         public void Awake()
         {
             Subscribe();

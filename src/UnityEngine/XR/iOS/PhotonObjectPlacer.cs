@@ -5,6 +5,8 @@ using UnityEngine.XR.iOS;
 namespace UnityEngine.XR.iOS
 {
 	public partial class PhotonObjectPlacer : MonoBehaviour {
+		public Transform m_HitTransform;
+		private float nextPlacementTime;
 
 		/// <summary>
 		/// Only the first hit is used; it moves m_HitTransform and returns true.

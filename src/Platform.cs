@@ -1,0 +1,7 @@
+/// <summary>
+/// A platform a UI element is meant for (PlatformSpecificUI).
+/// </summary>
+public enum Platform
+{
+    ANDROID
+}

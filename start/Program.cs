@@ -1,0 +1,141 @@
+// The start: does the Unity engine host's part and no more. It registers the root objects of each
+// scene the code loads (the scene files themselves are not in the repository), loads the start scene,
+// runs frames, and reads typed commands on standard input standing in for the player's taps:
+//   tap Type.Method [args]   calls that public method on the live object of that type (or the static method), then runs a frame
+//   wait N                   runs N frames
+// End of input quits as the app would (OnApplicationQuit, PlayerPrefs saved). What it shows is the Debug.Log output.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public const string StartScene = "Start";
+
+    // The root components of each scene, one GameObject each. Names of types that are not in the build are skipped.
+    static readonly string[] startRoots = {
+        "GameController", "NetworkManagerTorrinex", "LobbyManager", "ServerSideSettings", "Purchaser", "AdController",
+        "MissionsManager", "JoinGamePromptController", "ConnectionOverlay", "SoundManager", "PrefabFactory",
+        "CoroutineManager", "ObjectPoolManager", "PickupPool", "UnbiasedTime", "CloudSaveDataController",
+        "MenusManager", "MenuStart", "MenuTrophyRoad", "CurrencyUI", "CharacterWheel", "DifficultySelect", "ConfirmationWindow",
+        "MenuTransition", "MenuArena", "SoldierStand", "GameModeSelect", "ArSupportWrapper", "FacebookTorrinex", "CaptureManager",
+        "HighScoreSnapshot", "ShareSnapshot", "PromoButton",
+        "MenuCharacter", "MenuFriends", "MenuMatchOverMP", "MenuArSetup", "MenuJoin", "MenuLevelSelectSP", "MenuLevelSelectMP",
+        "ExperienceManager", "TrophyRoadManager", "AchievementTracker", "EventManager", "TorrinexTimer", "InfoAnimController",
+        "StatsWindow", "EmblemsMenu", "EmotesMenu", "EmoteUI", "PerkPrompt", "SocialPrize", "Emailer", "SwatchManager",
+        "TutorialPanels", "TitleAnim", "RewardBox", "RateUsPrompt", "SettingsMenu", "QualityControl",
+        "LootBoxMenuController", "MissionsUI", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu",
+    };
+    static readonly string[] matchRoots = {
+        "MatchManager", "Arena", "UIManager", "PlayAreaWall", "MiniMap", "SpawnSelector", "GameCamera", "InputManager",
+        "TeammateList", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NavMeshHandler",
+        "Arrow", "MessageQueue", "KillReport", "FootstepController", "FollowPlayer", "PlayerController", "EdgeMarkerController",
+    };
+    static readonly string[] tutorialRoots = {
+        "TutorialManager", "TutorialArena", "UIManager", "PlayAreaWall", "MiniMap", "GameCamera", "InputManager",
+        "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NavMeshHandler", "Arrow",
+        "MessageQueue", "FollowPlayer", "PlayerController",
+    };
+    static readonly string[] arRoots = {
+        "ArMatchManager", "ArPlaySurface", "ArModeController", "ArUIController", "UIManager", "PlayAreaWall",
+        "InputManager", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NetworkedARManager",
+    };
+
+    static bool viewsJoined;
+
+    static Type FindType(string name) => typeof(Program).Assembly.GetType(name);
+
+    static Type[] Types(string[] names) => names.Select(FindType).Where(t => t != null).ToArray();
+
+    /// <summary>Registers every scene the code loads, the start scene first (build index 0).</summary>
+    public static void RegisterScenes()
+    {
+        if (!viewsJoined)
+        {
+            // The scene files gave their networked root objects a PhotonView; the stand-in scenes get one here.
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                foreach (Photon.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.MonoBehaviour>())
+                    if (b.transform.parent == null && b.GetComponent<PhotonView>() == null)
+                        b.gameObject.AddComponent<PhotonView>();
+            };
+            viewsJoined = true;
+        }
+        EngineHost.RegisterScene(StartScene, Types(startRoots));
+        foreach (string map in new[] { "DinoMap1", "battleMap2", "battleMap3", "battleMap4" })
+            EngineHost.RegisterScene(map, Types(matchRoots));
+        EngineHost.RegisterScene("ar", Types(arRoots));
+        EngineHost.RegisterScene("Tutorial", Types(tutorialRoots));
+        EngineHost.RegisterScene("Empty");
+    }
+
+    public static int Main(string[] args)
+    {
+        RegisterScenes();
+        SceneManager.LoadScene(StartScene);
+        EngineHost.RunFrames(1);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                continue;
+            try
+            {
+                if (words[0] == "wait")
+                    EngineHost.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                else if (words[0] == "tap" && words.Length > 1)
+                {
+                    Tap(words[1], words.Skip(2).ToArray());
+                    EngineHost.RunFrames(1);
+                }
+                else
+                    Console.WriteLine("unknown command: " + line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("command failed: " + line + ": " + (e.InnerException ?? e).Message);
+            }
+        }
+        EngineHost.Quit();
+        return 0;
+    }
+
+    /// <summary>Calls Type.Method with the given words as arguments, on the live object of that type or statically.</summary>
+    public static object Tap(string target, params string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        Type type = FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target.Substring(0, dot));
+        string methodName = target.Substring(dot + 1);
+        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+            ?? throw new ArgumentException("no public method " + target + " taking " + args.Length + " arguments");
+        object instance = null;
+        if (!method.IsStatic)
+        {
+            instance = UnityEngine.Object.FindObjectOfType(type) ?? throw new InvalidOperationException("no live " + type.Name);
+        }
+        ParameterInfo[] ps = method.GetParameters();
+        object[] values = new object[ps.Length];
+        for (int i = 0; i < ps.Length; i++)
+            values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+        Console.WriteLine("> tap " + target + (args.Length > 0 ? " " + string.Join(" ", args) : ""));
+        object result = method.Invoke(instance, values);
+        if (result is System.Collections.IEnumerator routine && instance is MonoBehaviour behaviour)
+            behaviour.StartCoroutine(routine);
+        return result;
+    }
+
+    static object Convert(string word, Type type)
+    {
+        if (type.IsEnum)
+            return Enum.Parse(type, word, true);
+        if (type == typeof(string))
+            return word;
+        return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+    }
+}
