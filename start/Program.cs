@@ -20,7 +20,7 @@ public static class Program
     static readonly string[] startRoots = {
         "GameController", "NetworkManagerTorrinex", "LobbyManager", "ServerSideSettings", "Purchaser", "AdController",
         "MissionsManager", "JoinGamePromptController", "ConnectionOverlay", "SoundManager", "PrefabFactory",
-        "CoroutineManager", "ObjectPoolManager", "PickupPool", "UnbiasedTime", "CloudSaveDataController",
+        "CoroutineManager", "ObjectPoolManager", "PickupPool", "CloudSaveDataController",
         "MenusManager", "MenuStart", "MenuTrophyRoad", "CurrencyUI", "CharacterWheel", "DifficultySelect", "ConfirmationWindow",
         "MenuTransition", "MenuArena", "SoldierStand", "GameModeSelect", "ArSupportWrapper", "FacebookTorrinex", "CaptureManager",
         "HighScoreSnapshot", "ShareSnapshot", "PromoButton",

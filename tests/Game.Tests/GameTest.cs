@@ -16,11 +16,13 @@ public abstract class GameTest : IDisposable
         dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         EngineHost.Reset();
+        PhotonNetwork.ResetStandIn();
     }
 
     public virtual void Dispose()
     {
         EngineHost.Reset();
+        PhotonNetwork.ResetStandIn();
         try { Directory.Delete(dataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
     }
 }

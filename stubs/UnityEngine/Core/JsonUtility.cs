@@ -104,7 +104,8 @@ namespace UnityEngine
 
 		public static object FromJson(string json, Type type)
 		{
-			if (string.IsNullOrWhiteSpace(json)) throw new ArgumentException("JSON parse error: The document is empty.");
+			// An empty document gives null: the scripts rely on it for a first run with no saved key.
+			if (string.IsNullOrWhiteSpace(json)) return null;
 			if (typeof(Object).IsAssignableFrom(type))
 				throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
 			try

@@ -65,6 +65,9 @@ namespace UnityEngine
 					{
 						foreach (var r in roots)
 							if (ft.IsInstanceOfType(r)) { value = r; break; }
+						// No such object in the scene: the reference was to a prefab, which comes back as a blank placeholder.
+						if (value == null && !ft.IsAbstract && !ft.ContainsGenericParameters)
+							value = GameObject.CreateAsset(f.Name).AddComponentSilently(ft);
 					}
 					else if (typeof(Transform).IsAssignableFrom(ft))
 						value = Child(owner, f.Name, ft == typeof(RectTransform) ? typeof(RectTransform) : null).transform;
