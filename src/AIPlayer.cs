@@ -5,6 +5,7 @@ using UnityEngine.AI;
 
 public class AIPlayer : NetworkedPlayer
 {
+    public new static string prefabPath = "Prefabs/AIPlayer";
     public UnityEngine.AI.NavMeshAgent navAgent;
     private float fireIntentStart;
     private float fireDelay;

@@ -7,7 +7,7 @@ public partial class Arena : Photon.PunBehaviour
 {
 	public float width;
 	private float depth;
-	public LootArea[] lootAreas;
+	public LootArea[] lootAreas = new LootArea[0];
 	private static Arena currentArena;
 	public SurfaceType defaultSurface;
 	public UnityEngine.Color clearColor;

@@ -6,14 +6,15 @@ public partial class CharacterSelectButtons : MonoBehaviour
     private CharacterWheel.CharacterEntry curCharacterEntry;
     private Head.UnlockDefinition def;
     public Text nameText;
-    public Text[] buttonTexts;
-    public Image[] buttonImages;
-    public GameObject[] buttons;
+    // Scene data: the two unlock button slots and their icons.
+    public Text[] buttonTexts = SceneObjects.Blank<Text>("buttonText", 2);
+    public Image[] buttonImages = SceneObjects.Blank<Image>("buttonImage", 2);
+    public GameObject[] buttons = SceneObjects.Blank("button", 2);
     public GameObject battleButton;
     public GameObject diamondButton;
-    public GameObject[] gemImages;
-    public GameObject[] vidImages;
-    public GameObject[] trophyImages;
+    public GameObject[] gemImages = SceneObjects.Blank("gemImage", 2);
+    public GameObject[] vidImages = SceneObjects.Blank("vidImage", 2);
+    public GameObject[] trophyImages = SceneObjects.Blank("trophyImage", 2);
     public Sprite moneySprite;
     public Sprite gemSprite;
     public GameObject instaSubWindow;

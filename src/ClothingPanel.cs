@@ -32,8 +32,23 @@ public partial class ClothingPanel : MonoBehaviour {
         Depopulate();
     }
 
+    // Was empty; filled as CharacterPanel.Populate does for heads: one entry a clothing item of the prefab factory.
     IEnumerator Populate() {
-        yield break;
+        var entries = PrefabFactory.Instance.clothingEntries;
+        totalIndices = entries.Length;
+
+        for(int i = 0; i < entries.Length; i++) {
+            var entry = Instantiate( entryProto, entryParent );
+            entry.gameObject.SetActive( true );
+            entry.Populate( entries[i].id, i );
+            if(i % 2 == 0) yield return null;
+        }
+
+        yield return null;
+
+        ScrollToIndex( 0 );
+
+        populated = true;
     }
 
     /// <summary>

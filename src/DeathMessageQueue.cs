@@ -24,11 +24,12 @@ public class DeathMessageQueue : MonoBehaviour
     }
 
     /// <summary>
-    /// A player who died outside the play area; nobody killed them.
+    /// A player who died outside the play area; nobody killed them. KillReport labels the victim
+    /// of a zone death "AI", so the player's name goes in the first slot.
     /// </summary>
     public void EnqueueBoundsDeath(string playerName)
     {
-        Add(string.Empty, playerName, KillType.ZONE);
+        Add(playerName, string.Empty, KillType.ZONE);
     }
 
     private void Add(string killerName, string killeeName, KillType killType)

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class Emailer : MonoBehaviour
 {
     private static Emailer emailer;
-    private string subject;
+    public string subject = string.Empty;
     public string body;
 
     public static Emailer Instance()

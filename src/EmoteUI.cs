@@ -3,12 +3,31 @@ using UnityEngine;
 public partial class EmoteUI : MonoBehaviour
 {
 	private EmoteIcon currentEmote;
-	public EmoteIcon[] emoteIcons = new EmoteIcon[0];
+	// Scene data: the icons of the emote screen (the scene is not in the repository): the emotes of the price table
+	// below that the prefab factory lists, the first-priced first, and the default emote 5.
+	public EmoteIcon[] emoteIcons = { Icon(6, EmotePurchaseType.DIAMONDS, 50), Icon(2, EmotePurchaseType.DIAMONDS, 100),
+		Icon(21, EmotePurchaseType.TROPHY, 250), Icon(5, EmotePurchaseType.NONE, 0) };
 	public static EmoteUI emoteUI;
 	public UnityEngine.UI.Text buttonText;
 	public GameObject adImg;
 	public GameObject diamondImg;
 	public GameObject trophyImg;
+
+	static EmoteIcon Icon(int id, EmotePurchaseType purchaseType, int purchaseAmount)
+	{
+		EmoteIcon icon = new GameObject("EmoteIcon" + id).AddComponent<EmoteIcon>();
+		icon.emoteID = id;
+		icon.purchaseType = purchaseType;
+		icon.purchaseAmount = purchaseAmount;
+		icon.lockImg = SceneObjects.Blank("lockImg", 1)[0];
+		icon.checkmark = SceneObjects.Blank("checkmark", 1)[0];
+		icon.outline = SceneObjects.Blank("outline", 1)[0];
+		icon.preview = SceneObjects.Blank("preview", 1)[0];
+		icon.preview.SetActive(false);
+		icon.preview.AddComponent<UnityEngine.UI.Image>();
+		icon.preview.AddComponent<AnimationSprites>().frames = new Sprite[1];
+		return icon;
+	}
 
 	public static EmoteUI Instance()
 	{

@@ -19,7 +19,7 @@ public partial class GameController : MonoBehaviour
     public static int matchesRun;
     public static int selectedEmoteType;
     public static int earnableCoins;
-    public static int earnableCoinsLimit;
+    public static int earnableCoinsLimit = 100;
     public static int menuTutorialStatus;
     public static int numCoins;
     public static string defaultHeadId;

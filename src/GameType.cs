@@ -7,9 +7,11 @@ public enum GameType
     SOLO,
     DUO,
     SQUAD,
-    FFA,
-    Individual,
-    OfflineSingle,
+    // FFA and Individual are older names of the solo match (MatchManager sets no teams only for
+    // SOLO; the UI's "no teammates" and "counts players" checks ask for Individual/FFA).
+    FFA = SOLO,
+    Individual = SOLO,
+    OfflineSingle = SQUAD + 1,
     ARMSRACE,
     AR,
     COUNT

@@ -331,6 +331,7 @@ public partial class HighScoreSnapshot : Snapshot
         }
 
         n.SetSubject("Dinos Royale!");
+        n.SetCallback(FinishedSharing);
 
         n.Share();
         // Stored after Share is called.

@@ -15,7 +15,7 @@ public partial class MatchManager : Photon.PunBehaviour
     public GameType gameType;
     public static bool isInTutorial;
     protected int totalPlayers;
-    public ScoreboardEntry _myScore;
+    public ScoreboardEntry _myScore = new ScoreboardEntry();
     protected bool matchStarted;
     private static MatchManager matchManager;
     private int mapId;

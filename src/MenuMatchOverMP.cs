@@ -12,7 +12,7 @@ public partial class MenuMatchOverMP : Menu
     private bool noThanksPressed;
     private int placement;
     private bool newTrophy;
-    public UnityEngine.UI.Button[] playAgainButtons;
+    public UnityEngine.UI.Button[] playAgainButtons = new UnityEngine.UI.Button[0];
     public Animator pictureButton;
     public Animator dmAnimator;
     public int pointsPerKill = 10;

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[RequireComponent(typeof(Animator))]
 public partial class MenuTransition : MonoBehaviour {
 	private bool _transitioning;
 	private static MenuTransition menuTransition;

@@ -9,7 +9,24 @@ public partial class MissionsManager : MonoBehaviour {
 	private Dictionary<string, MissionGoal> hitPlayers = new Dictionary<string, MissionGoal>();
 	private HashSet<int> equippedIds = new HashSet<int>();
 	private static MissionsManager missionsManager;
-	public MissionConstraint[] missionConstraints;
+	public MissionConstraint[] missionConstraints = {
+		new MissionConstraint { goal = MissionGoal.KILLS, weight = 5, minGlobalGoal = 5, maxGlobalGoal = 15, minRunGoal = 2, maxRunGoal = 5 },
+		new MissionConstraint { goal = MissionGoal.PISTOL_KILLS, weight = 2, minGlobalGoal = 2, maxGlobalGoal = 6, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.SMG_KILLS, weight = 2, minGlobalGoal = 2, maxGlobalGoal = 6, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.SHOTGUN_KILLS, weight = 2, minGlobalGoal = 2, maxGlobalGoal = 6, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.RIFLE_KILLS, weight = 2, minGlobalGoal = 2, maxGlobalGoal = 6, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.GRENADE_KILLS, weight = 1, minGlobalGoal = 1, maxGlobalGoal = 3, minRunGoal = 1, maxRunGoal = 1 },
+		new MissionConstraint { goal = MissionGoal.HEALS, weight = 2, minGlobalGoal = 3, maxGlobalGoal = 8, minRunGoal = 1, maxRunGoal = 3 },
+		new MissionConstraint { goal = MissionGoal.WIN_EASY, weight = 2, globalScopeOnly = true, minGlobalGoal = 1, maxGlobalGoal = 3 },
+		new MissionConstraint { goal = MissionGoal.WIN_MEDIUM, weight = 2, globalScopeOnly = true, minGlobalGoal = 1, maxGlobalGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.WIN_HARD, weight = 1, globalScopeOnly = true, minGlobalGoal = 1, maxGlobalGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.WIN_PRO, weight = 1, globalScopeOnly = true, minGlobalGoal = 1, maxGlobalGoal = 1 },
+		new MissionConstraint { goal = MissionGoal.COINS, weight = 3, globalScopeOnly = true, minGlobalGoal = 50, maxGlobalGoal = 150 },
+		new MissionConstraint { goal = MissionGoal.EQUIP_RARE, weight = 2, minGlobalGoal = 2, maxGlobalGoal = 5, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.EQUIP_SMG, weight = 1, minGlobalGoal = 2, maxGlobalGoal = 4, minRunGoal = 1, maxRunGoal = 2 },
+		new MissionConstraint { goal = MissionGoal.EQUIP_HEALTH, weight = 2, minGlobalGoal = 3, maxGlobalGoal = 8, minRunGoal = 1, maxRunGoal = 3 },
+		new MissionConstraint { goal = MissionGoal.OPEN_LOOT, weight = 1, globalScopeOnly = true, minGlobalGoal = 1, maxGlobalGoal = 2 },
+	};
 	public GameObject notificationPrompt;
 
 	/// <summary>

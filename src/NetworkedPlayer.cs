@@ -187,7 +187,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
     public float range;
     private bool everRodeDino;
     private float nextVisCast;
-    public static string prefabPath;
+    public static string prefabPath = "Prefabs/NetworkedPlayer";
     private bool masterIsResponsive;
     private static int leaderAiPhotonViewId;
     private float nextFootstepTime;

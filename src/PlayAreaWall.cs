@@ -41,14 +41,14 @@ public partial class PlayAreaWall : Photon.MonoBehaviour
     private int arViewSize;
     private int arViewSizeTarget;
     private UnityEngine.Vector4 arViewCenter;
-    public SafeAreaLine[] safeLines;
-    public GameObject[] stages;
+    public SafeAreaLine[] safeLines = new SafeAreaLine[0];
+    public GameObject[] stages = new GameObject[0];
     public Color outerColor;
     public Color outerWaterColor;
     public Transform safeZoneTransform;
     public Transform arFrameTransform;
     public Transform arPhysicalTransform;
-    public Material wallMaterial;
+    public Material wallMaterial = new Material((Shader)null);
     public float minRadiusTime;
     private float nextRadiusTime;
     private static float bigDamageCutoff = 0.05f;

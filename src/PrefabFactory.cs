@@ -117,9 +117,10 @@ public partial class PrefabFactory : MonoBehaviour {
     }
 
     #region CONTENTS
-    public PrefabEntry[] headEntries;
-    public PrefabEntry[] clothingEntries;
-    public PrefabEntry[] weaponEntries;
+    // The scene's catalogue is not in the repository: the defaults (region DEFAULT CATALOGUE) declare what the code names.
+    public PrefabEntry[] headEntries = DefaultHeadEntries();
+    public PrefabEntry[] clothingEntries = DefaultClothingEntries();
+    public PrefabEntry[] weaponEntries = DefaultWeaponEntries();
 
     public ClothingRarityTable rarityTable;
 
@@ -130,12 +131,12 @@ public partial class PrefabFactory : MonoBehaviour {
     #region PROTOTYPES AND REFERENCES
     public Material skinMat;
 
-    public Body maleBody;
-    public Body femaleBody;
+    public Body maleBody = DefaultBody(true);
+    public Body femaleBody = DefaultBody(false);
 
     public GameObject ragdollPrefab;
 
-    public Weapon defaultWeapon;
+    public Weapon defaultWeapon = DefaultWeaponEntries()[0].gameObject.GetComponent<Weapon>();
 
     public ParticleSystem muzzleFlashEffectPrefab;
     public ParticleSystem electrifiedMuzzleFlashPrefab;
@@ -869,8 +870,8 @@ public partial class PrefabFactory : MonoBehaviour {
         return e.id;
     }
 
-    public Emote[] emotes;
-    public Emblem[] emblems;
+    public Emote[] emotes = DefaultEmotes();
+    public Emblem[] emblems = DefaultEmblems();
 
     public int SelectRandomEmblemId()
     {
@@ -971,4 +972,158 @@ public partial class PrefabFactory : MonoBehaviour {
 
         return null;
     }
+
+    #region DEFAULT CATALOGUE
+    // The prefabs the scene's PrefabFactory lists are not in the repository. Each default below is the blank placeholder
+    // the engine gives for a missing prefab, given what the code reads from it: the head ids the code names (defaults,
+    // achievement and VIP heads) under the display names of CharacterSelectButtons' price table, the emote ids of
+    // EmoteUI's price table, an emblem for each achievement hook, the "unarmed" weapon, one item per clothing lock state.
+
+    static Transform Part(Transform parent, string name)
+    {
+        Transform t = parent.Find(name);
+        if (t == null)
+        {
+            t = new GameObject(name).transform;
+            t.SetParent(parent, false);
+        }
+        return t;
+    }
+
+    static Head.UnlockDefinition Unlock(Head.UnlockType type, int count)
+    {
+        Head.UnlockDefinition d = new Head.UnlockDefinition();
+        d.unlockType = type;
+        d.count = count;
+        return d;
+    }
+
+    static PrefabEntry HeadEntry(string id, string charName, bool male, params Head.UnlockDefinition[] unlocks)
+    {
+        Head head = Resources.Load<Head>("Heads/" + id);
+        head.id = id;
+        head.charName = charName;
+        head.male = male;
+        head.unlockDefinitions = unlocks;
+        head.headModel_normal = Part(head.transform, "normal").gameObject;
+        head.headModel_shooting = Part(head.transform, "shooting").gameObject;
+        return new PrefabEntry { id = id, descriptor = id, sortString = charName, gameObject = head.gameObject };
+    }
+
+    static PrefabEntry[] DefaultHeadEntries()
+    {
+        return new PrefabEntry[] {
+            HeadEntry("barbarian_head", "Barbarian", true),
+            HeadEntry("gary_head", "Gary", true),
+            HeadEntry("koman_head", "Koman", true, Unlock(Head.UnlockType.GEMS, 100)),
+            HeadEntry("venom_head", "Plague", true, Unlock(Head.UnlockType.GEMS, 500), Unlock(Head.UnlockType.VIDEOS_WATCHED, 3)),
+            HeadEntry("cowboy_head", "Maverick", true, Unlock(Head.UnlockType.LEAGUE, 300), Unlock(Head.UnlockType.SHARES, 3)),
+            HeadEntry("robot_head", "Mufabulosa", false, Unlock(Head.UnlockType.FOLLOW_INSTA, 1), Unlock(Head.UnlockType.SUBSCRIBE_YOUTUBE, 1)),
+            HeadEntry("thanos_head", "Thanos", true, Unlock(Head.UnlockType.VIP, 1)),
+        };
+    }
+
+    static Body DefaultBody(bool male)
+    {
+        Body body = Resources.Load<Body>(male ? "Bodies/body_male" : "Bodies/body_female");
+        if (body.GetComponent<Animator>() == null)
+        {
+            body.gameObject.AddComponent<Animator>();
+        }
+        body.id = string.Empty;
+        body.male = male;
+        body.bodyPivot = Part(body.transform, "body_pivot");
+        body.bodyPivotAnim = Part(body.bodyPivot, "body_pivot_anim");
+        body.headPivot = Part(body.bodyPivotAnim, "head_pivot_anim");
+        body.rightArmPivot = Part(body.bodyPivotAnim, "arm_right_pivot");
+        body.weaponPivot = Part(body.rightArmPivot, "weapon_pivot");
+        body.leftArmPivot = Part(body.bodyPivotAnim, "arm_left_pivot");
+        body.legsPivot = Part(body.transform, "legs_pivot");
+        body.rightLegPivot = Part(body.legsPivot, "leg_right_pivot");
+        body.leftLegPivot = Part(body.legsPivot, "leg_left_pivot");
+        return body;
+    }
+
+    static PrefabEntry[] DefaultWeaponEntries()
+    {
+        Weapon unarmed = Resources.Load<Weapon>("Weapons/unarmed");
+        unarmed.id = "unarmed";
+        unarmed.type = Weapon.Type.MELEE;
+        return new PrefabEntry[] { new PrefabEntry { id = unarmed.id, descriptor = unarmed.id, gameObject = unarmed.gameObject } };
+    }
+
+    static PrefabEntry ClothingEntry(string id, Clothing.Type type, Rarity rarity, Clothing.UnlockType unlockType)
+    {
+        Clothing c = Resources.Load<Clothing>("Clothing/" + id);
+        c.id = id;
+        c.type = type;
+        c.rarity = rarity;
+        c.unlockType = unlockType;
+        c.bodyParts = c.rightArmParts = c.leftArmParts = c.rightLegParts = c.leftLegParts = c.headParts_A = c.headParts_B = new ClothingPart[0];
+        c.worldModel = Part(c.transform, "worldModel").gameObject;
+        return new PrefabEntry { id = id, descriptor = id, gameObject = c.gameObject };
+    }
+
+    static PrefabEntry[] DefaultClothingEntries()
+    {
+        return new PrefabEntry[] {
+            ClothingEntry("helmet_common", Clothing.Type.HEAD_ARMOR, Rarity.COMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("vest_rare", Clothing.Type.BODY_ARMOR, Rarity.RARE, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("shirt_share", Clothing.Type.SHIRT, Rarity.COMMON, Clothing.UnlockType.SHARE_SOCIAL),
+            ClothingEntry("shoes_youtube", Clothing.Type.SHOES, Rarity.UNCOMMON, Clothing.UnlockType.YOUTUBE_SUBSCRIBE),
+        };
+    }
+
+    static Emote EmotePrefab(int id, float rarity)
+    {
+        Emote e = Resources.Load<Emote>("Emotes/emote_" + id);
+        e.id = id;
+        e.rarity = rarity;
+        e.unlockDefinitions = new Head.UnlockDefinition[0];
+        return e;
+    }
+
+    static Emote[] DefaultEmotes()
+    {
+        return new Emote[] { EmotePrefab(5, 0f), EmotePrefab(6, 0.5f), EmotePrefab(2, 0.5f), EmotePrefab(21, 0.9f) };
+    }
+
+    static Emblem EmblemPrefab(int id, params AchievementDefinition[] achievements)
+    {
+        Emblem e = Resources.Load<Emblem>("Emblems/emblem_" + id);
+        e.id = id;
+        e.achievementDefinitions = achievements;
+        return e;
+    }
+
+    static AchievementDefinition Achievement(E_ACH_GOAL goal, E_ACH_SCOPE scope, float amount, params E_ACH_MOD[] modifiers)
+    {
+        AchievementDefinition a = new AchievementDefinition();
+        a.goal = goal;
+        a.scope = scope;
+        a.amount = amount;
+        a.modifiers = modifiers;
+        return a;
+    }
+
+    static Emblem[] DefaultEmblems()
+    {
+        return new Emblem[] {
+            EmblemPrefab(0),
+            EmblemPrefab(1, Achievement(E_ACH_GOAL.UNLOCK_CHARACTERS, E_ACH_SCOPE.TOTAL, 1)),
+            EmblemPrefab(2, Achievement(E_ACH_GOAL.KILLS, E_ACH_SCOPE.ROUND, 5)),
+            EmblemPrefab(3, Achievement(E_ACH_GOAL.KILLS, E_ACH_SCOPE.TOTAL, 100)),
+            EmblemPrefab(4, Achievement(E_ACH_GOAL.OFFLINE_MATCHES, E_ACH_SCOPE.TOTAL, 10)),
+            EmblemPrefab(5, Achievement(E_ACH_GOAL.OFFLINE_WINS, E_ACH_SCOPE.TOTAL, 1)),
+            EmblemPrefab(6, Achievement(E_ACH_GOAL.WIN, E_ACH_SCOPE.ROUND, 1, E_ACH_MOD.CHARACTER_KOMAN, E_ACH_MOD.WEAPON_FLAIL)),
+            EmblemPrefab(7, Achievement(E_ACH_GOAL.SPEND_GEMS, E_ACH_SCOPE.TOTAL, 500)),
+            EmblemPrefab(8, Achievement(E_ACH_GOAL.UNLOCK_EMOTES, E_ACH_SCOPE.TOTAL, 2)),
+            EmblemPrefab(9, Achievement(E_ACH_GOAL.DIAMOND_MEM, E_ACH_SCOPE.TOTAL, 1)),
+            EmblemPrefab(10, Achievement(E_ACH_GOAL.RED_ZONE, E_ACH_SCOPE.TOTAL, 300)),
+            EmblemPrefab(11, Achievement(E_ACH_GOAL.USE_EMOTE, E_ACH_SCOPE.TOTAL, 10)),
+            EmblemPrefab(12, Achievement(E_ACH_GOAL.FULL_GEAR_SCORE, E_ACH_SCOPE.TOTAL, 1)),
+            EmblemPrefab(13, Achievement(E_ACH_GOAL.LEAGUE, E_ACH_SCOPE.TOTAL, 1000)),
+        };
+    }
+    #endregion
 }

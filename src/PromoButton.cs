@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Text;
 
 public partial class PromoButton : MonoBehaviour {
-    private string destinationUrl;
+    private string destinationUrl = string.Empty;
     private bool incomplete;
     public string destinationQueryUrl_and;
     public GameObject objectToTexture;

@@ -61,7 +61,7 @@ public partial class Purchaser : MonoBehaviour, IStoreListener
     public Text heroPackPrice;
     public Text noAdsPrice;
     public Text fireicePackPrice;
-    public Text[] noAdsHeroPrice;
+    public Text[] noAdsHeroPrice = SceneObjects.Blank<Text>("noAdsHeroPrice", 2);
     public GameObject diamondStoreSection;
     public Text diamondMemPriceWeekly;
     public Text diamondMemPriceMonthly;

@@ -9,9 +9,13 @@ public partial class QualityControl : MonoBehaviour
     private QualityControl.QualityPreset currentQuality;
     private float spinUpTime;
     private float avgFps;
-    public QualityControl.QualityPreset[] qualityPresets;
-    public float fpsLowerLimit;
-    public float fpsUpperLimit;
+    public QualityControl.QualityPreset[] qualityPresets = {
+        new QualityPreset { name = "Low", noShadows = true, lowQualityShaders = true, lowQualityCanopies = true },
+        new QualityPreset { name = "Medium", noShadows = true },
+        new QualityPreset { name = "High" },
+    };
+    public float fpsLowerLimit = 25f;
+    public float fpsUpperLimit = 50f;
 
     [System.Serializable]
     public partial class QualityPreset

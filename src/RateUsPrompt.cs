@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class RateUsPrompt : MonoBehaviour
 {
-	private int gameLaunchesRateUs;
+	private int gameLaunchesRateUs = 1;
 	private string link;
 	public string appStoreLinkAnd;
 	public GameObject prompt;

@@ -247,6 +247,7 @@ public partial class ShareSnapshot : Snapshot {
         }
         
         nativeShare.SetSubject("Dinos Royale!");
+        nativeShare.SetCallback(FinishedSharing);
         nativeShare.Share();
     }
 

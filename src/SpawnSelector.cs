@@ -8,7 +8,7 @@ public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEvent
 	private UnityEngine.Vector3[] markerPositions;
 	private UnityEngine.Vector3 markerTarget;
 	public static SpawnSelector _instance;
-	public SpawnMarker[] markers;
+	public SpawnMarker[] markers = new SpawnMarker[0];
 	public Transform marker;
 	public Transform origin;
 	public Transform right;

@@ -23,7 +23,7 @@ public partial class StatsWindow : MonoBehaviour
     public UnityEngine.UI.Image trophyCountFill;
     public GameObject trophyNotification;
     public UnityEngine.UI.Image emblemIcon;
-    public GameObject[] emblemsBadges;
+    public GameObject[] emblemsBadges = new GameObject[0];
     public UnityEngine.UI.Image emoteIcon;
 
     private void Awake()

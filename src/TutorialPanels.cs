@@ -1,12 +1,13 @@
 using UnityEngine;
 
+[RequireComponent(typeof(Animation))]
 public partial class TutorialPanels : MonoBehaviour
 {
     private UnityEngine.Animation anim;
     private int curPanel;
     public bool isOpen;
     private static TutorialPanels tutPanels;
-    public GameObject[] tutorialPanels;
+    public GameObject[] tutorialPanels = new GameObject[0];
     public float panelSwitchDelay;
     private float nextPanelSwitchTime;
 

@@ -3,15 +3,17 @@ using UnityEngine;
 using TMPro;
 
 public partial class UpgradeBar : MonoBehaviour {
-    public int[] price;
-    public UnityEngine.UI.Image[] speedStars1;
-    public UnityEngine.UI.Image[] speedStars2;
-    public UnityEngine.UI.Image[] armorStars1;
-    public UnityEngine.UI.Image[] armorStars2;
-    public UnityEngine.UI.Image[] ammoStars1;
-    public UnityEngine.UI.Image[] ammoStars2;
-    public UnityEngine.UI.Image[] coinsStars1;
-    public UnityEngine.UI.Image[] coinsStars2;
+    // Scene data: one price a step up to the cap of 5 (the scene's figures are not in the repository; the first is
+    // within the starting gems, as the menu tutorial sends a new player here), and five stars a row.
+    public int[] price = { 50, 100, 200, 400, 800 };
+    public UnityEngine.UI.Image[] speedStars1 = SceneObjects.Blank<UnityEngine.UI.Image>("speedStar1_", 5);
+    public UnityEngine.UI.Image[] speedStars2 = SceneObjects.Blank<UnityEngine.UI.Image>("speedStar2_", 5);
+    public UnityEngine.UI.Image[] armorStars1 = SceneObjects.Blank<UnityEngine.UI.Image>("armorStar1_", 5);
+    public UnityEngine.UI.Image[] armorStars2 = SceneObjects.Blank<UnityEngine.UI.Image>("armorStar2_", 5);
+    public UnityEngine.UI.Image[] ammoStars1 = SceneObjects.Blank<UnityEngine.UI.Image>("ammoStar1_", 5);
+    public UnityEngine.UI.Image[] ammoStars2 = SceneObjects.Blank<UnityEngine.UI.Image>("ammoStar2_", 5);
+    public UnityEngine.UI.Image[] coinsStars1 = SceneObjects.Blank<UnityEngine.UI.Image>("coinsStar1_", 5);
+    public UnityEngine.UI.Image[] coinsStars2 = SceneObjects.Blank<UnityEngine.UI.Image>("coinsStar2_", 5);
     public TextMeshProUGUI speedCost;
     public TextMeshProUGUI armorCost;
     public TextMeshProUGUI ammoCost;

@@ -293,7 +293,7 @@ public partial class Weapon : MonoBehaviour {
         rifleBonus = Mathf.RoundToInt(Mathf.LerpUnclamped(0f, 25f, capacityStat / 10f));
 
         // A positive stat always grants at least 1 of each bonus, even when rounding gives 0; for
-        // example a stat of 0.5 gives 3, 1 and 1.
+        // example a stat of 0.5 gives 2, 1 and 1 (2.5 rounds to the even 2).
         if (capacityStat > 0f) {
             if (smgBonus == 0) {
                 smgBonus = 1;

@@ -26,22 +26,24 @@ public static class Program
         "HighScoreSnapshot", "ShareSnapshot", "PromoButton",
         "MenuCharacter", "MenuFriends", "MenuMatchOverMP", "MenuArSetup", "MenuJoin", "MenuLevelSelectSP", "MenuLevelSelectMP",
         "ExperienceManager", "TrophyRoadManager", "AchievementTracker", "EventManager", "TorrinexTimer", "InfoAnimController",
-        "StatsWindow", "EmblemsMenu", "EmotesMenu", "EmoteUI", "PerkPrompt", "SocialPrize", "Emailer", "SwatchManager",
+        "StatsWindow", "EmotesMenu", "EmoteUI", "PerkPrompt", "SocialPrize", "Emailer", "SwatchManager",
         "TutorialPanels", "TitleAnim", "RewardBox", "RateUsPrompt", "SettingsMenu", "QualityControl",
-        "LootBoxMenuController", "MissionsUI", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu",
+        "LootBoxMenuController", "MissionsUI", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu", "TutBut",
+        "UpgradeBar", "CharacterSelectButtons", "QuitBack", "WatchAgainMenu", "StorePageButton",
     };
     static readonly string[] matchRoots = {
         "MatchManager", "Arena", "UIManager", "PlayAreaWall", "MiniMap", "SpawnSelector", "GameCamera", "InputManager",
         "TeammateList", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NavMeshHandler",
         "Arrow", "MessageQueue", "KillReport", "FootstepController", "FollowPlayer", "PlayerController", "EdgeMarkerController",
+        "DeathMessageQueue", "KillerInfoPanel",
     };
     static readonly string[] tutorialRoots = {
         "TutorialManager", "TutorialArena", "UIManager", "PlayAreaWall", "MiniMap", "GameCamera", "InputManager",
         "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NavMeshHandler", "Arrow",
-        "MessageQueue", "FollowPlayer", "PlayerController",
+        "MessageQueue", "FollowPlayer", "PlayerController", "DeathMessageQueue", "KillReport",
     };
     static readonly string[] arRoots = {
-        "ArMatchManager", "ArPlaySurface", "ArModeController", "ArUIController", "UIManager", "PlayAreaWall",
+        "ArMatchManager", "ArPlaySurface", "ArModeController", "ArUIController", "UIManager", "PlayAreaWall", "MiniMap",
         "InputManager", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NetworkedARManager",
     };
 

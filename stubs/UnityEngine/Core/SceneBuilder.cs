@@ -29,7 +29,7 @@ namespace UnityEngine
 				var c = go.AddComponentSilently(type);
 				if (c != null) roots.Add(c);
 			}
-			foreach (var c in roots) Fill(c, roots);
+			foreach (var c in roots) Fill(c, roots, 0);
 			foreach (var go in objects)
 				if (!go.m_Destroyed && go.activeInHierarchy) EngineHost.Activate(go);
 		}
@@ -46,7 +46,9 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
-		static void Fill(Component owner, List<Component> roots)
+		const int MaxPlaceholderDepth = 3;
+
+		static void Fill(Component owner, List<Component> roots, int depth)
 		{
 			for (var t = owner.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 			{
@@ -65,9 +67,16 @@ namespace UnityEngine
 					{
 						foreach (var r in roots)
 							if (ft.IsInstanceOfType(r)) { value = r; break; }
-						// No such object in the scene: the reference was to a prefab, which comes back as a blank placeholder.
-						if (value == null && !ft.IsAbstract && !ft.ContainsGenericParameters)
-							value = GameObject.CreateAsset(f.Name).AddComponentSilently(ft);
+						// No root of that type: the scene held it as a child of its owner; a blank, inactive child
+						// carries it (it comes alive when the code shows it), its own references filled the same way.
+						if (value == null && !ft.IsAbstract && !ft.ContainsGenericParameters && depth < MaxPlaceholderDepth)
+						{
+							var holder = Child(owner, f.Name, null);
+							holder.m_ActiveSelf = false;
+							var placeholder = holder.AddComponentSilently(ft);
+							if (placeholder != null) Fill(placeholder, roots, depth + 1);
+							value = placeholder;
+						}
 					}
 					else if (typeof(Transform).IsAssignableFrom(ft))
 						value = Child(owner, f.Name, ft == typeof(RectTransform) ? typeof(RectTransform) : null).transform;

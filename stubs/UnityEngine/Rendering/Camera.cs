@@ -1,7 +1,7 @@
 // Stands in for UnityEngine.Camera. Nothing is drawn: a camera holds its settings and does the real projection math
 // from its transform (perspective or orthographic) between world, viewport and screen points. Camera.main is the
 // first enabled camera tagged MainCamera, failing that the first enabled camera. Render() clears the target texture to
-// the background colour when the camera clears to a solid colour; no scene is drawn over it.
+// the background colour when the camera clears to a solid colour; no scene is drawn over it; then OnPostRender is sent.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -99,6 +99,8 @@ namespace UnityEngine
 		{
 			if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor)
 				targetTexture.Fill(backgroundColor);
+			// As in Unity, the scripts on the camera's object hear that it has rendered.
+			gameObject.SendMessage("OnPostRender", SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Half the view's width and height at distance z in front of the camera.
