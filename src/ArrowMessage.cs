@@ -13,7 +13,7 @@ public partial class Arrow : MonoBehaviour
     private float desiredScreenDist;
     public GameObject visual;
     public TextMeshProUGUI arrowMessageText;
-    public Material pointerMat;
+    public Material pointerMat = new Material((Shader)null);
 
     /// <summary>
     /// Records where the arrow first sits on screen and at what depth, so FixScreenPositioning can

@@ -28,7 +28,7 @@ public partial class ClothingPanelEntry : MonoBehaviour {
     public GameObject locked_share;
     public GameObject locked_twitter;
     public GameObject locked_youtube;
-    public Color[] rarityColors;
+    public Color[] rarityColors = new Color[0];
     public Image rarityBackground;
     public Image rarityForeground;
     public GameObject selectedImage;

@@ -8,8 +8,8 @@ public partial class ClothingSlot : MonoBehaviour {
     public ClothingPickup currentComparisonPickup;
     public Clothing.ClothingComboDescriptor currentDescriptor;
     private UnityEngine.Animator[] animator;
-    public Image[] armorStatImages;
-    public Image[] speedStatImages;
+    public Image[] armorStatImages = new Image[0];
+    public Image[] speedStatImages = new Image[0];
     public CanvasGroup flash;
     public Color[] rarityColors = new Color[0];
     public Animator radialAnimator;

@@ -1,9 +1,11 @@
 using UnityEngine;
 using UnityEngine.SpatialTracking;
 
+// The scene's camera object carries the Camera that Awake reads; the map scenes' camera is the LEGACY one.
+[RequireComponent(typeof(Camera))]
 public partial class GameCamera : MonoBehaviour
 {
-	public GameCamera.CameraType cameraType;
+	public GameCamera.CameraType cameraType = GameCamera.CameraType.LEGACY;
 	public UnityEngine.Vector3 forward;
 	public static UnityEngine.Vector3 right;
 	public static UnityEngine.Camera gameCamera;

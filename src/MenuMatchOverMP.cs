@@ -520,6 +520,19 @@ public partial class MenuMatchOverMP : Menu
         ResultsSound();
         MatchOverAD();
     }
+    /// <summary>
+    /// Leaving the results pays the pending prize total (this match's coins, a tripling, a trophy
+    /// prize) into the coin count; nothing else hands numPrizeCoins on.
+    /// </summary>
+    public override void CloseMenu()
+    {
+        base.CloseMenu();
+        if (numPrizeCoins > 0)
+        {
+            global::CurrencyUI.Instance().GiveRewardedCoins(numPrizeCoins, 0, 0f);
+            numPrizeCoins = 0;
+        }
+    }
     public void androidGGinit()
     {
         Purchaser.GGIsReward = false;

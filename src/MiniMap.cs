@@ -3,10 +3,12 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
+// The minimap is a UI object: Update/RotateMap turn and move its own RectTransform.
+[RequireComponent(typeof(RectTransform))]
 public partial class MiniMap : MonoBehaviour
 {
 	private UnityEngine.Vector2 rawPosition;
-	public Transform[] teammateDots;
+	public Transform[] teammateDots = new Transform[0];
 	private dotPulse[] dotPulses;
 	private System.Collections.Generic.List<NetworkedPlayer> teammates = new System.Collections.Generic.List<NetworkedPlayer>();
 	private UnityEngine.Material minimapMaterial;

@@ -135,6 +135,8 @@ public partial class NetworkedPlayer : PunBehaviour
 
     private void equipClothingWithDescriptor(Clothing.ClothingComboDescriptor descriptor)
     {
+        // PickUpClothing (.8) fills the armour slot, drops the replaced piece and updates stats and UI.
+        StartCoroutine(PickUpClothing(descriptor));
         StartCoroutine(waitThenEquipClothingWithDescriptor(descriptor));
     }
 
@@ -178,6 +180,9 @@ public partial class NetworkedPlayer : PunBehaviour
 
     private void equipGunWithDescriptor(Weapon.WeaponDescriptor descriptor, bool alreadyCarrying)
     {
+        // PickUpWeapon (.8) fills the weapon slots, drops the replaced gun and updates the UI; it reads alreadyCarrying.
+        this.alreadyCarrying = alreadyCarrying;
+        StartCoroutine(PickUpWeapon(descriptor));
         StartCoroutine(waitThenEquipGunWithDescriptor(descriptor,alreadyCarrying));
     }
 

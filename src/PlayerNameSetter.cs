@@ -6,8 +6,17 @@ using UnityEngine.UI;
 
 public partial class PlayerNameSetter : MonoBehaviour
 {
-    public InputField inputField;
+    // Scene data: the name field and its character limit (16 is my figure; "Player NNN" fits). Unity's unset
+    // limit is 0, which made SetupName drop every saved name for a new random one at each start.
+    public InputField inputField = NameField(16);
     public string[] badWordSources;
+
+    static InputField NameField(int characterLimit)
+    {
+        InputField field = SceneObjects.Blank<InputField>("inputField", 1)[0];
+        field.characterLimit = characterLimit;
+        return field;
+    }
     /// <summary>
     /// Runs on every enable, so the name is filtered again each time the menu object reappears.
     /// </summary>

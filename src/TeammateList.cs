@@ -4,7 +4,7 @@ using UnityEngine;
 public partial class TeammateList : MonoBehaviour
 {
 	public static TeammateList _instance;
-	public TeammateListEntry[] entries;
+	public TeammateListEntry[] entries = new TeammateListEntry[0];
 
 	public static TeammateList Instance
 	{

@@ -12,8 +12,8 @@ public partial class WeaponSlot : MonoBehaviour
 	private Job dryFireJob;
 	private UnityEngine.Animator[] animator;
 	public Image dryFire;
-	public Image[] damageStatImages;
-	public Image[] rateOfFireStatImages;
+	public Image[] damageStatImages = new Image[0];
+	public Image[] rateOfFireStatImages = new Image[0];
 	public Image moreAmmo;
 	public Image fullAmmo;
 	public Image noGunNoAmmo;

@@ -29,7 +29,7 @@ public static class Program
         "StatsWindow", "EmotesMenu", "EmoteUI", "PerkPrompt", "SocialPrize", "Emailer", "SwatchManager",
         "TutorialPanels", "TitleAnim", "RewardBox", "RateUsPrompt", "SettingsMenu", "QualityControl",
         "LootBoxMenuController", "MissionsUI", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu", "TutBut",
-        "UpgradeBar", "CharacterSelectButtons", "QuitBack", "WatchAgainMenu", "StorePageButton",
+        "UpgradeBar", "CharacterSelectButtons", "CharacterPanel", "ClothingPanel", "QuitBack", "WatchAgainMenu", "StorePageButton",
     };
     static readonly string[] matchRoots = {
         "MatchManager", "Arena", "UIManager", "PlayAreaWall", "MiniMap", "SpawnSelector", "GameCamera", "InputManager",
