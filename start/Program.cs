@@ -49,6 +49,12 @@ public static class Program
 
     static bool viewsJoined;
 
+    // Names the code finds root objects by (GameObject.Find).
+    static readonly Dictionary<string, string> rootNames = new Dictionary<string, string> { ["FollowPlayer"] = "MainCameraTarget" };
+
+    // Start-scene buttons held under a menu that survives scene loads, so they can be pressed again after a match.
+    static readonly Dictionary<string, string> startParents = new Dictionary<string, string> { ["TutBut"] = "MenuStart", ["PerkPrompt"] = "MenuStart" };
+
     static Type FindType(string name) => typeof(Program).Assembly.GetType(name);
 
     static Type[] Types(string[] names) => names.Select(FindType).Where(t => t != null).ToArray();
@@ -59,11 +65,20 @@ public static class Program
         if (!viewsJoined)
         {
             // The scene files gave their networked root objects a PhotonView; the stand-in scenes get one here.
+            // They also gave some roots the name the code finds them by, and held some buttons under a menu that
+            // survives scene loads.
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 foreach (Photon.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.MonoBehaviour>())
                     if (b.transform.parent == null && b.GetComponent<PhotonView>() == null)
                         b.gameObject.AddComponent<PhotonView>();
+                foreach (var named in rootNames)
+                    if (FindType(named.Key) is Type t && UnityEngine.Object.FindObjectOfType(t) is Component c)
+                        c.gameObject.name = named.Value;
+                if (scene.name == StartScene)
+                    foreach (var held in startParents)
+                        if (UnityEngine.Object.FindObjectOfType(FindType(held.Key)) is Component child && UnityEngine.Object.FindObjectOfType(FindType(held.Value)) is Component parent)
+                            child.transform.SetParent(parent.transform);
             };
             viewsJoined = true;
         }
