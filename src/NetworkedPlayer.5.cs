@@ -72,6 +72,8 @@ public partial class NetworkedPlayer : PunBehaviour
             baseDinoObj.photonView.RPC("DestroyPooled", PhotonTargets.AllBuffered);
         }
         SetDino(null);
+        fireEffect.SetDino(null);
+        _mounting = false;
         Immobilize(1f, false);
         Invulnerate(1f);
         StartCoroutine(FadeInPlayer(1.5f));
@@ -121,7 +123,10 @@ public partial class NetworkedPlayer : PunBehaviour
         fireEffect.SetDino(baseDinoObj.part);
         // The copy gets the world dino's current health, so mounting does not heal it.
         baseDinoObj.stats.health = dino.currentHealth;
+        // The rider now holds the dino (IsOnDino, the hidden world dino, the dismount button) and may act again.
+        SetDino(dino);
         dino.photonView.RPC("Mount", PhotonTargets.AllBuffered, photonView.viewID);
+        _mounting = false;
     }
 
     [PunRPC]

@@ -40,7 +40,9 @@ public partial class UIManager : Photon.PunBehaviour {
     public Image startProgressBar;
     public AnimationCurve progressCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
     public RectTransform clouds;
-    public float killReportSpeed;
+    // Scene tuning value: seconds after the match start before EvaluateGameState may call a winner (the
+    // players spawn over the first frames); the start bar fills when the room closes, 4 s before the end.
+    public float killReportSpeed = 4f;
     public GameObject countDown;
     public Text countDownTimer;
     public GameObject battleHeader;

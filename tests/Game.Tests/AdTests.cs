@@ -6,7 +6,7 @@ public class AdTests : GameTest
     [Fact]
     public void RewardedVideoButtonsGrantNothingAndTheOffersFallBack()
     {
-        Output.BootStart();
+        BootStart();
         GameController.matchesRun = 1;
         GameController.menuTutorialStatus = 2;
         int gems = GameController.numGems, coins = GameController.numCoins;
@@ -34,7 +34,7 @@ public class AdTests : GameTest
     [Fact]
     public void AdHooksStayIdleUntilTheJavaSideNamesAnAdMode()
     {
-        Output.BootStart();
+        BootStart();
         Assert.Equal("0", Purchaser.GGInt);
         Assert.False(AdController.Instance().UsingInterstitials());
         Assert.False(AdController.Instance().ShowInterstitialAd());

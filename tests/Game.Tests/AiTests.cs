@@ -8,9 +8,7 @@ public class AiTests : GameTest
 {
     static void BootMatch()
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(5);
+        BootStart();
         GameController.SelectedGameType = GameType.SOLO;
         NetworkManagerTorrinex.Instance().JoinRandomGame();
         EngineHost.RunFrames(10);

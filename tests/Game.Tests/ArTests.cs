@@ -7,7 +7,7 @@ public class ArTests : GameTest
 {
     static void Boot()
     {
-        MultiplayerTests.Boot();
+        BootStart(2);
         MultiplayerTests.GivePrompts(JoinGamePromptController.Instance());
         GameController.arMode = false;
         GameController.arTwistAngle = 0f;

@@ -15,7 +15,7 @@ public class BootTests : GameTest
         PlayerPrefs.SetString("leagueInfo", "{\"trophies\":30,\"highestTrophies\":45}");
         PlayerPrefs.SetString("playerStats", "{\"onlineKills\":7}");
         PlayerPrefs.SetString("activeMission2", "{\"slot\":2,\"goal\":6,\"goalAmount\":4,\"goalProgress\":1,\"scope\":0,\"rewardValue\":30,\"started\":true,\"endDate\":" + System.DateTime.Now.AddHours(3).ToFileTime() + "}");
-        MenuTestKit.Boot();
+        BootStart(3);
 
         Assert.Equal((77, 12, 5, 2, 3), (GameController.numCoins, GameController.numGems, GameController.speedLevel, GameController.armorLevel, GameController.menuTutorialStatus));
         Assert.Equal((30, 45), (TrophyRoadManager.trophies, TrophyRoadManager.highestTrophies));

@@ -6,7 +6,7 @@ public class CloudBackupTests : GameTest
     [Fact]
     public void BackupAsksToSignInAndFailsSignInThenStoreAndRestoreEndInTheirErrorMessages()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         GameController gc = GameController.Instance;
         gc.OnBackupUnlockablesPressed();
         Assert.True(gc.cloudPrompt.activeSelf);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in's state is global, as Unity's is: tests run one at a time.
@@ -17,6 +18,14 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         EngineHost.Reset();
         PhotonNetwork.ResetStandIn();
+    }
+
+    /// <summary>Boots the start scene as the program does and runs the given frames.</summary>
+    public static void BootStart(int frames = 5)
+    {
+        Program.RegisterScenes();
+        SceneManager.LoadScene(Program.StartScene);
+        EngineHost.RunFrames(frames);
     }
 
     public virtual void Dispose()

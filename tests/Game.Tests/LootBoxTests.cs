@@ -9,7 +9,7 @@ public class LootBoxTests : GameTest
     [Fact]
     public void OpeningACrateGivesGemsCountsTheMissionAndAdvancesTheMenuTutorialOnce()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         var menu = new GameObject("LootBoxMenu");
         menu.SetActive(false);
         GameObject crate = MenuTestKit.Child(menu, "Crate");

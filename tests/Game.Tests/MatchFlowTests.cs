@@ -8,9 +8,7 @@ public class MatchFlowTests : GameTest
 {
     static void BootMatch(GameType type)
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(5);
+        BootStart();
         GameController.SelectedGameType = type;
         NetworkManagerTorrinex.Instance().JoinRandomGame();
         EngineHost.RunFrames(10);
@@ -153,9 +151,7 @@ public class MatchFlowTests : GameTest
     [Fact]
     public void EachHostedMapNumberLoadsItsSceneAndAnUnknownOneGoesBackToStart()
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(5);
+        BootStart();
         var scenes = new Dictionary<Level, string> { { Level.MAP1, "DinoMap1" }, { Level.MAP2, "battleMap2" }, { Level.MAP3, "battleMap3" } };
         var hosted = new HashSet<int>();
         for (int i = 0; i < 6; i++)

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// J17 for the local player: a weapon swap and health packs.
+/// J17, J18, J19 for the local player: weapon and armour swaps, health packs, riding a dinosaur, zone damage.
 /// The player and pickup prefabs the build lacks are built on the Resources placeholders at their paths,
 /// with the components and references the prefabs carried; the match makes the player through NetworkedPlayer.Create.
 /// </summary>
@@ -17,17 +17,27 @@ public class MatchPlayerTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static void MakePlayerPrefab()
+    static void MakePlayerPrefab() => MakePrefab<NetworkedPlayer>(NetworkedPlayer.prefabPath);
+
+    /// <summary>A player (or bot) prefab: its collider, nav obstacle, effects, health UI and zone audio/particles on child objects.</summary>
+    static T MakePrefab<T>(string path) where T : NetworkedPlayer
     {
-        GameObject prefab = Resources.Load<GameObject>(NetworkedPlayer.prefabPath);
-        if (prefab.GetComponent<NetworkedPlayer>() != null)
-            return;
+        GameObject prefab = Resources.Load<GameObject>(path);
+        if (prefab.GetComponent<T>() != null)
+            return prefab.GetComponent<T>();
         prefab.AddComponent<CapsuleCollider>();
-        NetworkedPlayer np = prefab.AddComponent<NetworkedPlayer>();
+        prefab.AddComponent<UnityEngine.AI.NavMeshObstacle>();
+        T np = prefab.AddComponent<T>();
         np.fireEffect = Child<FireEffect>(prefab, "fireEffect");
         np.healthBar = Child<HealthBar>(prefab, "healthBar");
         np.clothingParts = Child<Transform>(prefab, "clothingParts");
         np.HealthUI = Child<Animator>(prefab, "healthUI");
+        np.zoneAudio = Child<AudioSource>(prefab, "zoneAudio");
+        np.zoneDamageSource = Child<AudioSource>(prefab, "zoneDamageSource");
+        np.zoneDamage0 = Child<ParticleSystem>(prefab, "zoneDamage0");
+        np.zoneDamage1 = Child<ParticleSystem>(prefab, "zoneDamage1");
+        np.zoneDamage2 = Child<ParticleSystem>(prefab, "zoneDamage2");
+        return np;
     }
 
     static T MakePickupPrefab<T>(string path) where T : WorldPickup
@@ -46,9 +56,7 @@ public class MatchPlayerTests : GameTest
     static NetworkedPlayer BootMatch()
     {
         MatchManager.isInTutorial = false;
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(5);
+        BootStart();
         MakePlayerPrefab();                               // after PrefabFactory has set the default (unarmed) gun
         GameController.SelectedGameType = GameType.SOLO;
         NetworkManagerTorrinex.Instance().JoinRandomGame();
@@ -95,6 +103,41 @@ public class MatchPlayerTests : GameTest
         Assert.False(first.IsHidden());                   // the replaced gun is dropped back into the world
     }
 
+    /// <summary>A head-armour pickup, made as ClothingPickup.CreateRandom makes one, from a descriptor of the default catalogue's helmet.</summary>
+    static ClothingPickup Helmet(float armor)
+    {
+        var d = new Clothing.ClothingComboDescriptor { type = Clothing.Type.HEAD_ARMOR, armorStat = armor,
+            clothingParts = new[] { new Clothing.ClothingDescriptor { id = "helmet_common", type = Clothing.Type.HEAD_ARMOR } } };
+        ClothingPickup p = PickupPool.Instance.NewClothingPickup();
+        p.photonView.RPC("SetUp", PhotonTargets.All, JsonUtility.ToJson(d));
+        p.isHidden = false;
+        return p;
+    }
+
+    [Fact]
+    public void ASecondHelmetReplacesTheWornOneWhichDropsBackAsAPickup()
+    {
+        MakePickupPrefab<ClothingPickup>("Prefabs/ClothingPickup").clothingParent = Resources.Load<GameObject>("Prefabs/ClothingPickup").transform;
+        NetworkedPlayer me = BootMatch();
+        ClothingPickup first = Helmet(0.1f), second = Helmet(0.4f);
+        EngineHost.RunFrames(2);
+
+        first.DoPickup(me.photonView.viewID);             // master PickUp -> EquipClothingWithDescriptor -> PickUpClothing
+        EngineHost.RunFrames(3);
+        Assert.Equal(first.photonView.viewID, me.ClothingDescriptors()[0].worldCounterpartId);
+        float armoured = (float)Field("damageResistance").GetValue(me);
+        first.DoPickup(me.photonView.viewID);             // a pickup already taken gives nothing again (nor drops the worn one)
+        EngineHost.RunFrames(3);
+        Assert.True(first.IsHidden());
+
+        second.DoPickup(me.photonView.viewID);
+        EngineHost.RunFrames(3);
+        Assert.Equal(second.photonView.viewID, me.ClothingDescriptors()[0].worldCounterpartId);
+        Assert.True(second.IsHidden());
+        Assert.False(first.IsHidden());                   // the replaced helmet is dropped back into the world
+        Assert.True((float)Field("damageResistance").GetValue(me) > armoured);
+    }
+
     static System.Reflection.FieldInfo Field(string name) =>
         typeof(NetworkedPlayer).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
@@ -122,5 +165,93 @@ public class MatchPlayerTests : GameTest
         Assert.True(me.UseHealth());
         Assert.Equal(1, HealthPacks(me));
         Assert.Equal(0.3f + ServerSideSettings.CurrentSettings().healAmount, (float)Field("healthTarget").GetValue(me), 4);   // health climbs to it
+    }
+
+    /// <summary>Boots a match whose countdown fills it with bots (their prefab, and the crate and health pack each
+    /// spawned player gets, as the prefabs carried them), then runs on past the countdown: the match goes on.</summary>
+    static NetworkedPlayer BootMatchWithBots()
+    {
+        MakePrefab<AIPlayer>(AIPlayer.prefabPath).aiController = Resources.Load<GameObject>(AIPlayer.prefabPath).AddComponent<AIController>();
+        MakePickupPrefab<CratePickup>("Prefabs/CratePickup");
+        MakePickupPrefab<HealthPickup>("Prefabs/HealthPickup");
+        NetworkedPlayer me = BootMatch();
+        EngineHost.RunFrames(60 * 15);
+        Assert.True(MatchManager.Instance().MatchStarted());
+        Assert.True(me.IsAlive() && me.enabled);
+        return me;
+    }
+
+    [Fact]
+    public void OutsideTheSafeZoneThePlayerLosesTheStagesZoneDamageAndInsideNone()
+    {
+        NetworkedPlayer me = BootMatchWithBots();
+        EngineHost.RunFrames(60 * 30);                    // the first zone start time (30 s)
+        Assert.True(PlayAreaWall.playZoneActive);
+        Assert.Contains(Object.FindObjectsOfType<AIPlayer>(), b => b.IsAlive());   // the match goes on
+        me.transform.position = PlayAreaWall.playZoneCenter;
+        EngineHost.RunFrames(60);
+        Assert.Equal(1f, me.health);
+        Assert.False(me.zoneDamage0.isPlaying);
+
+        me.transform.position = PlayAreaWall.playZoneCenter + Vector3.right * (PlayAreaWall.playZoneRadius + 10f);
+        for (int i = 0; i < 60 && me.health == 1f; i++)
+            EngineHost.RunFrames(1);
+        // The local player checks every 0.5 s and loses the stage's damage rate times that period.
+        Assert.Equal(1f - 0.5f * ServerSideSettings.CurrentSettings().zoneDamages[0], me.health, 5);
+        Assert.True(me.zoneDamage0.isPlaying);            // the out-of-zone effect, lowest severity
+    }
+
+    /// <summary>The raptor prefabs: the arena's world dino ("Prefabs/Dinos/Raptor_World") and the rider's networked copy,
+    /// named by its E_DINO_TYPE, that the world dino points at as its basePrefab.</summary>
+    static void MakeRaptorPrefabs()
+    {
+        GameObject world = Resources.Load<GameObject>("Prefabs/Dinos/Raptor_World");
+        world.AddComponent<UnityEngine.AI.NavMeshObstacle>();
+        WorldDinosaur dino = world.AddComponent<WorldDinosaur>();
+        dino.dinoType = E_DINO_TYPE.RAPTOR;
+        GameObject copy = Resources.Load<GameObject>(E_DINO_TYPE.RAPTOR.ToString());
+        dino.basePrefab = copy.AddComponent<BaseDinosaur>();
+        dino.basePrefab.saddleTransform = Child<Transform>(copy, "saddle");
+        dino.visualRoot = Child<Animator>(world, "visualRoot").transform;
+        dino.seat = Child<Transform>(world, "seat");
+        dino.pickupTrigger = Child<WorldPickupTrigger>(world, "trigger");
+    }
+
+    [Fact]
+    public void APlayerMountsAFreeDinoThatNoOneElseCanMountAndDismountsLeavingItWithItsHealth()
+    {
+        MakeRaptorPrefabs();
+        NetworkedPlayer me = BootMatchWithBots();
+        UIManager ui = UIManager.Instance();
+        foreach (Component slot in new Component[] { ui.pistolSlot, ui.smgSlot, ui.shotgunSlot, ui.rifleSlot, ui.headSlot, ui.faceSlot,
+                                                     ui.bodySlot, ui.legSlot, ui.footSlot, ui.backpackSlot, ui.healthSlot })
+            slot.gameObject.SetActive(true);              // the HUD slots are shown in play (mounting clears their comparisons)
+        WorldDinosaur dino = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
+        dino.Drop(me.transform.position + Vector3.forward * 2f, Quaternion.identity, 80f);
+        EngineHost.RunFrames(2);
+
+        // In reach, the dino button offers the mount; pressing it asks the master, which starts the rider's mount.
+        dino.RegisterWithPlayer(me);
+        ui.OnDinoButtonPressed();
+        EngineHost.RunFrames(90);                         // the mount (0.5 s), then past the 1 s between mounts
+        Assert.Same(dino, me.currentDino);
+        Assert.True(me.IsOnDino());
+        Assert.True(dino.IsHidden());
+        var ridden = (BaseDinosaur)Field("baseDinoObj").GetValue(me);
+        Assert.Equal(80f, ridden.health);
+
+        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().First(b => b.IsAlive());
+        dino.photonView.RPC("Mount", PhotonTargets.MasterClient, bot.photonView.viewID);   // already ridden: refused
+        EngineHost.RunFrames(60);
+        Assert.Null(bot.currentDino);
+        Assert.Same(dino, me.currentDino);
+
+        ridden.Damage(30f, out float overflow);
+        ui.OnDinoButtonPressed();                         // now the dismount button
+        EngineHost.RunFrames(60);
+        Assert.False(me.IsOnDino());
+        Assert.False(me.MovementLocked());                // free to move (and mount) again
+        Assert.False(dino.IsHidden());
+        Assert.Equal(50f, dino.currentHealth);
     }
 }

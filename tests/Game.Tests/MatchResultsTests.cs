@@ -8,9 +8,7 @@ public class MatchResultsTests : GameTest
     [Fact]
     public void TheResultsCoinsArePaidOnceWhenThePlayerLeavesTheResults()
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(60);
+        GameTest.BootStart(60);
         Program.Tap("TutBut.OnPressed", "false");
         Program.Tap("DifficultySelect.SelectDifficulty", "2");
         EngineHost.RunFrames(60);

@@ -42,9 +42,7 @@ public class MatchTests : GameTest
     static void PlayOffline(Difficulty difficulty)
     {
         MatchManager.isInTutorial = false;
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(60);
+        GameTest.BootStart(60);
         MakeCatalogue();
         TutBut play = new GameObject("Play").AddComponent<TutBut>();
         play.perkPrompt = PerkPrompt.Instance();

@@ -6,13 +6,6 @@ using UnityEngine.SceneManagement;
 /// <summary>What the menu tests share: booting the start scene, and the menu parts the scene held below its roots.</summary>
 static class MenuTestKit
 {
-    public static void Boot(int frames = 3)
-    {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(frames);
-    }
-
     /// <summary>A component as the scene held it: its null GameObject and engine-component fields get blank children;
     /// setup sets the rest before it wakes.</summary>
     public static T Make<T>(Transform parent = null, Action<T> setup = null) where T : Component

@@ -19,7 +19,7 @@ public class MissionsTests : GameTest
     [Fact]
     public void CompletedStarterMissionPaysOnceThenPromptsAndSchedulesReminders()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         NotificationManager.Scheduled.Clear();
         MissionsManager mm = MissionsManager.Instance();
         MissionsManager.Mission loot = mm.GetActiveMission(1);
@@ -53,7 +53,7 @@ public class MissionsTests : GameTest
     [Fact]
     public void NewMissionComesFromTheConstraintsAndStartingItPaysTheAcceptCoins()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         MissionsManager mm = MissionsManager.Instance();
         MissionsManager.Mission m = mm.ReplaceMission(0);
         MissionConstraint c = mm.missionConstraints.First(x => x.goal == m.goal);

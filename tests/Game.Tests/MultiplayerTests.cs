@@ -7,13 +7,6 @@ using Xunit;
 /// <summary>J25-J28: connecting (always offline), rooms, party lobbies and friends.</summary>
 public class MultiplayerTests : GameTest
 {
-    internal static void Boot()
-    {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(2);
-    }
-
     static string SceneOf(int level)
     {
         return new[] { "DinoMap1", "battleMap2", "battleMap3" }[level - (int)Level.MAP1];
@@ -22,7 +15,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void ConnectGoesOfflineAndQuickJoinHostsTheNextLevelInALocalRoom()
     {
-        Boot();
+        BootStart(2);
         NetworkManagerTorrinex nm = NetworkManagerTorrinex.Instance();
         Assert.True(PhotonNetwork.offlineMode);
         Assert.True(NetworkManagerTorrinex.IsInOfflineMode());
@@ -44,7 +37,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void OnlineQuickJoinFindsNoServerAndFailedJoinsFallBackOrPrompt()
     {
-        Boot();
+        BootStart(2);
         NetworkManagerTorrinex nm = NetworkManagerTorrinex.Instance();
         ConnectionOverlay overlay = ConnectionOverlay.Instance();
         PlayerPrefs.SetInt("hasPlayedFirstGame", 1);
@@ -71,7 +64,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void PartyLobbyFailsWithoutChatAndBadCodesKeepJoinCovered()
     {
-        Boot();
+        BootStart(2);
         LobbyManager lm = LobbyManager.Instance();
         GameLobbyMenu menu = lm.gameLobbyMenu;
         Assert.NotNull(menu);
@@ -121,7 +114,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void ReadyBotsOnlyPartyCountsDownAndHostsAPrivateRoomForItself()
     {
-        Boot();
+        BootStart(2);
         GameController.SelectedGameType = GameType.DUO;
         var lobby = new LobbyManager.GameLobby("AB3CDE5F", GameType.DUO, null);
         lobby.friendId = PlayerPrefs.GetString("friendId");
@@ -169,7 +162,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void FriendsAreAddedAndRemovedThroughThePromptAndTheInviteLinkIsShared()
     {
-        Boot();
+        BootStart(2);
         NetworkManagerTorrinex nm = NetworkManagerTorrinex.Instance();
         EngineHost.RunFrames(16 * 60); // the chat keep-alive makes the chat client (it finds no server)
         GivePrompts(JoinGamePromptController.Instance());
@@ -213,7 +206,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void RegionIsSavedAndReconnectsOfflineWhileFailedOnlineConnectsEndInTheConnectivityPrompt()
     {
-        Boot();
+        BootStart(2);
         NetworkManagerTorrinex nm = NetworkManagerTorrinex.Instance();
         RegionPanel panel = UnityEngine.Object.FindObjectOfType<RegionPanel>();
 

@@ -7,7 +7,7 @@ public class PlayerNameTests : GameTest
     [Fact]
     public void FirstRunGetsAGeneratedNameAndEnteredNamesAreFilteredOrReplaced()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         string first = PlayerPrefs.GetString("playerName");
         Assert.Matches(new Regex("^Player [0-9]{3}$"), first);
         Assert.Equal(first, PhotonNetwork.playerName);

@@ -10,9 +10,7 @@ public class ProgressionTests : GameTest
 {
     void Boot(int gems = 100)
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(30);
+        GameTest.BootStart(30);
         GameController.numGems = gems;
         GameController.speedLevel = 0;
     }

@@ -20,12 +20,6 @@ static class Output
         return writer.ToString();
     }
 
-    public static void BootStart(int frames = 5)
-    {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(frames);
-    }
 }
 
 public class PurchaseTests : GameTest
@@ -38,7 +32,7 @@ public class PurchaseTests : GameTest
     [Fact]
     public void EveryBuyButtonReachesTheStoreAndIsDeclined()
     {
-        Output.BootStart();
+        BootStart();
         Purchaser p = Purchaser.Instance();
         Assert.True(p.IsInitialized());
         int gems = GameController.numGems, coins = GameController.numCoins;
@@ -70,7 +64,7 @@ public class PurchaseTests : GameTest
     [Fact]
     public void OnlyAPurchaseHandedToProcessPurchaseGrantsAndUnknownOrNoAdsProductsGrantNothing()
     {
-        Output.BootStart();
+        BootStart();
         int gems = GameController.numGems, coins = GameController.numCoins;
         Deliver("kProductIDGemsPack", ProductType.Consumable);
         Assert.Equal(gems + 300, GameController.numGems);
@@ -94,7 +88,7 @@ public class PurchaseTests : GameTest
     {
         Directory.CreateDirectory(dataDir);
         PlayerPrefs.SetInt("diamondMember", 1);
-        Output.BootStart();
+        BootStart();
         Assert.False(Purchaser.Instance().IsDiamondMember());
         PremiumPrizePanel prize = Purchaser.Instance().diamondPrize;
         prize.blueButton = prize.purpleButton = prize.gameObject.AddComponent<UnityEngine.UI.Button>();
@@ -109,7 +103,7 @@ public class PurchaseTests : GameTest
     [Fact]
     public void TheStoreWindowShowsNoPricesAndTheFirstLevelPackOfferFromLevelFive()
     {
-        Output.BootStart();
+        BootStart();
         Purchaser p = Purchaser.Instance();
         p.noAdsHeroPrice = new[] { new GameObject().AddComponent<UnityEngine.UI.Text>(), new GameObject().AddComponent<UnityEngine.UI.Text>() };
         p.ShowCoins();

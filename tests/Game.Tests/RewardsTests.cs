@@ -8,7 +8,7 @@ public class RewardsTests : GameTest
     [Fact]
     public void FreeRewardBoxGivesCoinsThenWaitsSevenMinutesAndStaysHiddenWithoutVideo()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         RewardBox box = UnityEngine.Object.FindObjectOfType<RewardBox>();
         TorrinexTimer timer = TorrinexTimer.Instance();
         Assert.True(timer.PrizeAvailable());
@@ -30,7 +30,7 @@ public class RewardsTests : GameTest
     public void CoinRefillPaysEachMissedIntervalAndFastTrackMakesTheNextDueNow()
     {
         PlayerPrefs.SetString("nextReupTicks", DateTime.Now.AddMinutes(-130).Ticks.ToString());
-        MenuTestKit.Boot();
+        BootStart(3);
         EngineHost.RunFrames(130); // no refill in the first two seconds
         TimeSpan wait = EventManager.GetTimeUntilReup(out int coins);
         Assert.Equal((TimeSpan.Zero, 60), (wait, coins));
@@ -47,7 +47,7 @@ public class RewardsTests : GameTest
     [Fact]
     public void EarnableCoinsStayBetweenZeroAndTheLimitAndRewardedCoinsAreSaved()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         GameController.earnableCoins = 90;
         GameController.AddEarnableCoins(25);
         Assert.Equal(100, GameController.earnableCoins);

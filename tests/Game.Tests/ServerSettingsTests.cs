@@ -6,7 +6,7 @@ public class ServerSettingsTests : GameTest
     [Fact]
     public void FailedFetchKeepsDefaultsAndARoomsSettingsWinInsideIt()
     {
-        Output.BootStart(400);   // the settings request ends in its error path here
+        BootStart(400);   // the settings request ends in its error path here
         ServerSideSettings.Settings s = ServerSideSettings.CurrentSettings();
         Assert.Equal(14, s.maxPlayers);
         Assert.True(s.UsePopupAds());
@@ -37,7 +37,7 @@ public class ServerSettingsTests : GameTest
     [Fact]
     public void AlertsAndNewsShowOnlyWhatIsNewerThanWhatWasSeen()
     {
-        Output.BootStart();
+        BootStart();
         ServerSideSettings sss = ServerSideSettings.Instance();
         sss.social = ServerSideSettings.Social.FromJson(
             "{\"alerts\":[{\"id\":2,\"title\":\"second\",\"body\":\"b\"},{\"id\":1,\"title\":\"first\",\"body\":\"a\"}]," +

@@ -39,7 +39,7 @@ public class ServicesTests : GameTest
     {
         Assert.True(CoroutineManager.instance != null);   // made on first use when no scene holds one
         Assert.Same(CoroutineManager.instance, Object.FindObjectOfType<CoroutineManager>());
-        Output.BootStart();
+        BootStart();
         Assert.Same(Object.FindObjectOfType<CoroutineManager>(), CoroutineManager.instance);
         var sm = Object.FindObjectOfType<SoundManager>();
         sm.soundDict = new[] { new SoundManager.GameSoundEntry { gameSound = GameSound.Menu_Forward, soundClip = AudioClip.Create("fwd", 44100, 1, 44100, false) } };

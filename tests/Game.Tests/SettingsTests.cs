@@ -10,7 +10,7 @@ public class SettingsTests : GameTest
         PlayerPrefs.SetInt("sound", 0);
         PlayerPrefs.SetInt("aimAssist", 0);
         PlayerPrefs.SetInt("qualitySetting", 0);
-        MenuTestKit.Boot();
+        BootStart(3);
         SettingsMenu menu = Object.FindObjectOfType<SettingsMenu>();
         Assert.True(menu.soundToggleAnim.GetCurrentAnimatorStateInfo(0).IsName("toggleSlideOff"));
         Assert.False(menu.hapticsToggleAnim.GetCurrentAnimatorStateInfo(0).IsName("toggleSlideOff"));

@@ -18,7 +18,7 @@ public class ShareTests : GameTest
     [Fact]
     public void SharingARenderedSnapshotWritesTheImageAndCountsTheShare()
     {
-        Output.BootStart(130);
+        BootStart(130);
         HighScoreSnapshot hs = Prepared(HighScoreSnapshot.Instance(), HighScoreSnapshot.Instance().camera, HighScoreSnapshot.Instance().sharesCount);
         hs.Share();
         Assert.False(File.Exists(HighScoreSnapshot.screenshotPath));   // nothing rendered yet: nothing shared
@@ -37,7 +37,7 @@ public class ShareTests : GameTest
     [Fact]
     public void TheShareSnapshotIsSharedOnlyWhenTheServerAllowsSharing()
     {
-        Output.BootStart(130);
+        BootStart(130);
         ShareSnapshot ss = Prepared(ShareSnapshot.Instance(), ShareSnapshot.Instance().camera, ShareSnapshot.Instance().sharesCount);
         ss.camera.gameObject.AddComponent<SnapshotShareCamera>().shareSnapshot = ss;
         ss.camera.Render();

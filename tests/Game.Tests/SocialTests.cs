@@ -6,7 +6,7 @@ public class SocialTests : GameTest
     [Fact]
     public void FollowingForAPrizeOpensTheAddressAndGrantsOnReturningToTheApp()
     {
-        Output.BootStart();
+        BootStart();
         SocialPrize prize = SocialPrize.Instance();
         prize.urlInstagram = "https://social.example/follow";
 
@@ -29,9 +29,9 @@ public class SocialTests : GameTest
     [Fact]
     public void RateUsCountsLaunchesAndYesIsRemembered()
     {
-        Output.BootStart();
+        BootStart();
         Assert.Equal(1, PlayerPrefs.GetInt("gameLaunchesRateUs"));
-        Output.BootStart();
+        BootStart();
         RateUsPrompt rate = Object.FindObjectOfType<RateUsPrompt>();
         Assert.Equal(2, PlayerPrefs.GetInt("gameLaunchesRateUs"));
         Assert.False(rate.prompt.activeSelf);
@@ -45,7 +45,7 @@ public class SocialTests : GameTest
     [Fact]
     public void SupportMailAndPromoLinkOpenOnlyWhatTheyHave()
     {
-        Output.BootStart();
+        BootStart();
         Emailer mailer = Emailer.Instance();
         mailer.body = "Hi there";
         string log = Output.Of(() => mailer.SendEmail());

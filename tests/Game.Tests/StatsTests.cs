@@ -6,7 +6,7 @@ public class StatsTests : GameTest
     [Fact]
     public void XpGivesLevelsOnBothScales()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         Assert.Equal(0, GameController.XpToLevel(99));
         Assert.Equal(1, GameController.XpToLevel(100)); // levelXpSteps 0, 100, 105, ...
         Assert.Equal(2, GameController.XpToLevel(205));
@@ -26,7 +26,7 @@ public class StatsTests : GameTest
     {
         PlayerPrefs.SetString("playerStats", "{\"onlineFirstPlaces\":0,\"offlineEasyWins\":3,\"offlineKills\":12}");
         PlayerPrefs.SetInt("highScore", 420);
-        MenuTestKit.Boot();
+        BootStart(3);
         StatsWindow stats = StatsWindow.Instance();
         stats.Open();
         Assert.True(stats.window.activeSelf);

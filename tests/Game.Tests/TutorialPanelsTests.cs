@@ -6,7 +6,7 @@ public class TutorialPanelsTests : GameTest
     [Fact]
     public void PanelsShowOneAtATimeAndAreMarkedSeenAfterTheLast()
     {
-        MenuTestKit.Boot();
+        BootStart(3);
         JoinGamePromptController prompts = JoinGamePromptController.Instance(); // the scene's prompts, below it
         prompts.startPrompt = prompts.deathPrompt = prompts.bottomPrompt = MenuTestKit.Make<JoinGamePrompt>(prompts.transform);
         TutorialPanels panels = TutorialPanels.Instance();

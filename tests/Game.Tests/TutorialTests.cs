@@ -8,9 +8,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void TutorialStepsRunInOrderAndTheLastSavesItAsDone()
     {
-        Program.RegisterScenes();
-        SceneManager.LoadScene(Program.StartScene);
-        EngineHost.RunFrames(5);
+        BootStart();
         PlayerPrefs.SetInt("didTutorial", 1);   // a repeat run: the last step goes back to the menu
         NetworkManagerTorrinex.Instance().DoTutorial(false);
         EngineHost.RunFrames(10);
