@@ -5,35 +5,8 @@ using UnityEngine;
 /// Looks after the connection of an AR match and leaving AR mode. In AR mode the lobby's chat
 /// messages are handed here: a lobby update for an AR game names the room to join.
 /// </summary>
-public partial class ArModeController : MonoBehaviour
+public partial class ArModeController : Singleton<ArModeController>
 {
-	private static ArModeController _instance;
-
-	public static ArModeController Instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<ArModeController>();
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		_instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
-	}
-
 	/// <summary>
 	/// Joins the room named by a lobby update for an AR game, unless already in a room. Messages
 	/// that are not lobby updates are ignored.

@@ -4,35 +4,8 @@ using UnityEngine;
 /// The AR match screen: once every AR client in the room is ready the player places the play
 /// surface; the quit button leaves AR mode.
 /// </summary>
-public partial class ArUIController : MonoBehaviour
+public partial class ArUIController : Singleton<ArUIController>
 {
-	private static ArUIController _instance;
-
-	public static ArUIController Instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<ArUIController>();
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		_instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
-	}
-
 	/// <summary>
 	/// True from the moment every AR client is ready; the play surface asks this only until it is
 	/// placed.

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// at the edge of the screen in the teammate's direction. Markers hide while the teammate is on
 /// screen, dead or gone, and never show for the local player.
 /// </summary>
-public partial class EdgeMarkerController : MonoBehaviour
+public partial class EdgeMarkerController : Singleton<EdgeMarkerController>
 {
 	// The marker copied for each teammate; it stays hidden itself.
 	public Image markerPrototype;
@@ -21,34 +21,13 @@ public partial class EdgeMarkerController : MonoBehaviour
 	}
 
 	private List<Marker> markers = new List<Marker>();
-	private static EdgeMarkerController _instance;
 
-	public static EdgeMarkerController Instance
+	protected override void Awake()
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<EdgeMarkerController>();
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		_instance = this;
+		base.Awake();
 		if (markerPrototype != null)
 		{
 			markerPrototype.gameObject.SetActive(false);
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
 		}
 	}
 
