@@ -2,6 +2,8 @@
 // scene the code loads (the scene files themselves are not in the repository), loads the start scene,
 // runs frames, and reads typed commands on standard input standing in for the player's taps:
 //   tap Type.Method [args]   calls that public method on the live object of that type (or the static method), then runs a frame
+//   tap Type[N].Method ...   the same on the Nth live object of that type (from 0, in the order the scene holds them)
+//   show Type                activates the inactive scene window of that type (standing in for the scene button that opens it)
 //   wait N                   runs N frames
 // End of input quits as the app would (OnApplicationQuit, PlayerPrefs saved). What it shows is the Debug.Log output.
 using System;
@@ -110,6 +112,11 @@ public static class Program
                     Tap(words[1], words.Skip(2).ToArray());
                     EngineHost.RunFrames(1);
                 }
+                else if (words[0] == "show" && words.Length > 1)
+                {
+                    Show(words[1]);
+                    EngineHost.RunFrames(1);
+                }
                 else
                     Console.WriteLine("unknown command: " + line);
             }
@@ -122,11 +129,30 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Calls Type.Method with the given words as arguments, on the live object of that type or statically.</summary>
+    /// <summary>Activates the inactive scene object of that type, as the scene button that opens that window does.</summary>
+    public static void Show(string typeName)
+    {
+        Type type = FindType(typeName) ?? throw new ArgumentException("no type " + typeName);
+        Component window = UnityEngine.Object.FindObjectsOfType(type, true).OfType<Component>().FirstOrDefault(c => !c.gameObject.activeInHierarchy)
+            ?? throw new InvalidOperationException("no inactive " + typeName);
+        Console.WriteLine("> show " + typeName);
+        window.gameObject.SetActive(true);
+    }
+
+    /// <summary>Calls Type.Method (or Type[N].Method) with the given words as arguments, on the live object of that type
+    /// (the Nth, from 0) or statically.</summary>
     public static object Tap(string target, params string[] args)
     {
         int dot = target.LastIndexOf('.');
-        Type type = FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target.Substring(0, dot));
+        string typeName = target.Substring(0, dot);
+        int index = 0;
+        int bracket = typeName.IndexOf('[');
+        if (bracket >= 0)
+        {
+            index = int.Parse(typeName.Substring(bracket + 1).TrimEnd(']'), CultureInfo.InvariantCulture);
+            typeName = typeName.Substring(0, bracket);
+        }
+        Type type = FindType(typeName) ?? throw new ArgumentException("no type " + typeName);
         string methodName = target.Substring(dot + 1);
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
@@ -134,7 +160,15 @@ public static class Program
         object instance = null;
         if (!method.IsStatic)
         {
-            instance = UnityEngine.Object.FindObjectOfType(type) ?? throw new InvalidOperationException("no live " + type.Name);
+            UnityEngine.Object[] live = UnityEngine.Object.FindObjectsOfType(type);
+            if (live.Length == 0)
+                throw new InvalidOperationException("no live " + type.Name);
+            if (index >= live.Length)
+            {
+                Console.WriteLine("no " + type.Name + "[" + index + "]: " + live.Length + " live");
+                return null;
+            }
+            instance = live[index];
         }
         ParameterInfo[] ps = method.GetParameters();
         object[] values = new object[ps.Length];

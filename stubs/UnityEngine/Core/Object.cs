@@ -199,7 +199,7 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			foreach (var o in FindLive(type, true)) return o;
+			foreach (var o in FindLive(type, false)) return o;
 			return null;
 		}
 
@@ -212,19 +212,25 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
+			return FindObjectsOfType(type, false);
+		}
+
+		// includeInactive: also the objects whose GameObject is inactive (as Unity's overload of that name).
+		public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+		{
 			var list = new List<Object>();
-			foreach (var o in FindLive(type, false)) list.Add(o);
+			foreach (var o in FindLive(type, includeInactive)) list.Add(o);
 			return list.ToArray();
 		}
 
-		// Live objects of that type on GameObjects active in the hierarchy, in the order they were made.
-		static IEnumerable<Object> FindLive(Type type, bool first)
+		// Live objects of that type (on GameObjects active in the hierarchy, unless inactive ones are asked for too), in the order they were made.
+		static IEnumerable<Object> FindLive(Type type, bool includeInactive)
 		{
 			var all = EngineHost.s_GameObjects.ToArray();
 			bool wantGo = type == typeof(GameObject) || type == typeof(Object);
 			foreach (var go in all)
 			{
-				if (go.m_Destroyed || !go.activeInHierarchy) continue;
+				if (go.m_Destroyed || !(includeInactive ? !go.IsAsset : go.activeInHierarchy)) continue;
 				if (wantGo) yield return go;
 				if (type == typeof(GameObject)) continue;
 				foreach (var c in go.m_Components.ToArray())
