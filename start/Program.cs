@@ -30,7 +30,7 @@ public static class Program
         "ExperienceManager", "TrophyRoadManager", "AchievementTracker", "EventManager", "TorrinexTimer", "InfoAnimController",
         "StatsWindow", "EmotesMenu", "EmoteUI", "PerkPrompt", "SocialPrize", "Emailer", "SwatchManager",
         "TutorialPanels", "TitleAnim", "RewardBox", "RateUsPrompt", "SettingsMenu", "QualityControl",
-        "LootBoxMenuController", "MissionsUI", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu", "TutBut",
+        "LootBoxMenuController", "TrophyPanel", "PlayerNameSetter", "RegionPanel", "GameLobbyMenu", "TutBut",
         "UpgradeBar", "CharacterSelectButtons", "CharacterPanel", "ClothingPanel", "QuitBack", "WatchAgainMenu", "StorePageButton",
     };
     static readonly string[] matchRoots = {
@@ -47,6 +47,15 @@ public static class Program
     static readonly string[] arRoots = {
         "ArMatchManager", "ArPlaySurface", "ArModeController", "ArUIController", "UIManager", "PlayAreaWall", "MiniMap",
         "InputManager", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NetworkedARManager",
+    };
+
+    // Scene children that a job needs and no placeholder gives, as the scene held them (see SceneBuilder.Held): which
+    // child, under which object, along which path, active at load or not, how many, and the values the scene gave each.
+    static readonly (string, string, string, bool, int, Action<Component, int>)[] startChildren = {
+        ("LootBox", "LootBoxMenuController", "LootBoxMenu/Crate", false, 1, null), ("gems crateTops crateBottoms", "LootBox", "", true, 3, null),
+        ("MissionsUI", "MenuStart", "", false, 1, null), ("MissionSlot", "MissionsUI", "", true, 3, (c, i) => ((MissionSlot)c).slot = i),
+        ("goalTexts rewardTexts timerTexts gemIcons coinIcons", "MissionSlot", "", true, 1, null), ("EmblemsMenu", "StatsWindow", "", true, 1, null),
+        ("EmblemEntry", "EmblemsMenu", "content", true, 14, (c, i) => ((EmblemEntry)c).emblem = UnityEngine.Object.FindObjectOfType<PrefabFactory>().emblems[i]),
     };
 
     static bool viewsJoined;
@@ -84,6 +93,7 @@ public static class Program
             };
             viewsJoined = true;
         }
+        SceneBuilder.Held = startChildren;
         EngineHost.RegisterScene(StartScene, Types(startRoots));
         foreach (string map in new[] { "DinoMap1", "battleMap2", "battleMap3", "battleMap4" })
             EngineHost.RegisterScene(map, Types(matchRoots));

@@ -3,7 +3,11 @@
 // field (public or [SerializeField]) of a root component is filled: a GameObject field gets a blank child named after
 // the field; a Transform or engine component field a blank child carrying that component; a field of a project type
 // (a component class in the global namespace) is joined to the scene's root object of that type, if there is one.
-// Arrays, lists, strings and values stay as the code leaves them. Only after all of that: Awake/OnEnable for all.
+// Arrays, lists, strings and values stay as the code leaves them. Scene children that no placeholder gives are held as
+// the start lists them (Held), under every scene object of the named type, before any reference is filled: they are
+// joined like roots, a GameObject or Transform field joins a held child named after it, and an array the code left
+// empty gets the held objects below its owner (of a project type: those carrying it; else those named after the field).
+// Only after all of that: Awake/OnEnable for all.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,6 +16,11 @@ namespace UnityEngine
 {
 	internal static class SceneBuilder
 	{
+		// The start's list: child (a component type, else blank objects of each name given), under (a type), path (blank
+		// objects between), whether the top one is active at load, how many, and the values the scene gave each.
+		internal static (string child, string under, string path, bool active, int count, Action<Component, int> set)[] Held = { };
+		static readonly List<GameObject> s_Held = new List<GameObject>();
+
 		internal static void Build(Type[] rootTypes, int sceneHandle)
 		{
 			var roots = new List<Component>();
@@ -29,9 +38,41 @@ namespace UnityEngine
 				var c = go.AddComponentSilently(type);
 				if (c != null) roots.Add(c);
 			}
+			s_Held.Clear();
+			foreach (var h in Held) Hold(h, roots);
 			foreach (var c in roots) Fill(c, roots, 0);
 			foreach (var go in objects)
 				if (!go.m_Destroyed && go.activeInHierarchy) EngineHost.Activate(go);
+		}
+
+		static void Hold((string child, string under, string path, bool active, int count, Action<Component, int> set) h, List<Component> scene)
+		{
+			var type = typeof(SceneBuilder).Assembly.GetType(h.child);
+			foreach (var parent in scene.ToArray())
+			{
+				if (parent.GetType().Name != h.under) continue;
+				Component at = parent;
+				foreach (var step in h.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+				{
+					var go = Child(at, step, null);
+					if (at == parent) go.m_ActiveSelf = h.active;
+					s_Held.Add(go);
+					at = go.m_Transform;
+				}
+				var made = new List<GameObject>();
+				foreach (var name in type != null ? new[] { type.Name } : h.child.Split(' '))
+					for (int i = 0; i < h.count; i++)
+					{
+						var go = Child(at, name, null);
+						if (at == parent) go.m_ActiveSelf = h.active;
+						made.Add(go);
+						if (type == null) continue;
+						var c = go.AddComponentSilently(type);
+						h.set?.Invoke(c, i);
+						scene.Add(c);
+					}
+				s_Held.AddRange(made);
+			}
 		}
 
 		static bool IsProjectType(Type t)
@@ -57,6 +98,19 @@ namespace UnityEngine
 				{
 					if (!Serialized(f)) continue;
 					var ft = f.FieldType;
+					if (ft.IsArray && (ft.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft.GetElementType())) && !(f.GetValue(owner) is Array a && a.Length > 0))
+					{
+						var et = ft.GetElementType();
+						var found = new List<object>();
+						foreach (var go in s_Held)
+							if (go.m_Transform.IsChildOf(owner.m_GameObject.m_Transform) && (IsProjectType(et) ? go.GetComponent(et) != null : go.name == f.Name))
+								found.Add(et == typeof(GameObject) ? go : (object)(go.GetComponent(et) ?? go.AddComponentSilently(et)));
+						if (found.Count == 0) continue;
+						var array = Array.CreateInstance(et, found.Count);
+						for (int i = 0; i < found.Count; i++) array.SetValue(found[i], i);
+						f.SetValue(owner, array);
+						continue;
+					}
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 					var current = f.GetValue(owner) as Object;
 					if (current) continue;
@@ -98,6 +152,8 @@ namespace UnityEngine
 
 		static GameObject Child(Component owner, string name, Type transformType)
 		{
+			foreach (var t in owner.m_GameObject.m_Transform.m_Children)
+				if (t.m_GameObject.name == name && s_Held.Contains(t.m_GameObject)) return t.m_GameObject;
 			var go = new GameObject(name);
 			if (transformType == typeof(RectTransform)) go.ReplaceTransform(new RectTransform());
 			var p = owner.m_GameObject.m_Transform;
