@@ -3,24 +3,14 @@ using Xunit;
 
 public class LootBoxTests : GameTest
 {
-    static GameObject[] Three(GameObject parent, string name) =>
-        new[] { MenuTestKit.Child(parent, name + 0), MenuTestKit.Child(parent, name + 1), MenuTestKit.Child(parent, name + 2) };
-
     [Fact]
     public void OpeningACrateGivesGemsCountsTheMissionAndAdvancesTheMenuTutorialOnce()
     {
         BootStart(3);
-        var menu = new GameObject("LootBoxMenu");
-        menu.SetActive(false);
-        GameObject crate = MenuTestKit.Child(menu, "Crate");
-        LootBox box = MenuTestKit.Make<LootBox>(crate.transform, b =>
-        {
-            b.gems = Three(b.gameObject, "gem");
-            b.crateTops = Three(b.gameObject, "top");
-            b.crateBottoms = Three(b.gameObject, "bottom");
-        });
-        LootBoxMenuController controller = MenuTestKit.Make<LootBoxMenuController>(setup: c => c.lootBox = box);
-        GameController.menuTutorialStatus = 0;
+        LootBoxMenuController controller = Object.FindObjectOfType<LootBoxMenuController>();
+        LootBox box = controller.lootBox; // the start holds it two levels below its menu, inactive at load
+        GameObject menu = box.transform.parent.parent.gameObject;
+        Assert.False(menu.activeSelf);
         int gems = GameController.numGems;
 
         controller.Open((int)Rarity.RARE);
@@ -41,13 +31,15 @@ public class LootBoxTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("numLootOpened"));
         Assert.Equal(1, PlayerPrefs.GetInt("menuTutorialStatus"));
         EngineHost.RunFrames(12);
-        Assert.False(crate.activeSelf);
+        Assert.False(box.transform.parent.gameObject.activeSelf);
+        MenusManager.Instance().OpenMenu(MenuType.CHARACTER); // the menu tutorial's next step
+        Assert.Equal(2, GameController.menuTutorialStatus);
 
         controller.Open((int)Rarity.COMMON);
         box.GiveLoot();
         box.FinishLootBox(false); // declined: no gems, counted, the tutorial step not taken again
         Assert.Equal(gems + prize, GameController.numGems);
         Assert.Equal(2, PlayerPrefs.GetInt("numLootOpened"));
-        Assert.Equal(1, GameController.menuTutorialStatus);
+        Assert.Equal(2, GameController.menuTutorialStatus);
     }
 }

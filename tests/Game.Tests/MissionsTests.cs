@@ -1,20 +1,16 @@
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class MissionsTests : GameTest
 {
-    static MissionSlot Slot(int slot) => MenuTestKit.Make<MissionSlot>(setup: s =>
+    /// <summary>The start's missions window, shown as its scene button shows it, and its slot of that number.</summary>
+    static MissionSlot Slot(int slot)
     {
-        s.slot = slot;
-        s.goalTexts = new Text[0];
-        s.rewardTexts = new Text[0];
-        s.timerTexts = new Text[0];
-        s.gemIcons = new GameObject[0];
-        s.coinIcons = new GameObject[0];
-    });
+        Program.Show("MissionsUI");
+        return Object.FindObjectOfType<MissionsUI>().missions[slot];
+    }
 
     [Fact]
     public void CompletedStarterMissionPaysOnceThenPromptsAndSchedulesReminders()
@@ -25,13 +21,12 @@ public class MissionsTests : GameTest
         MissionsManager.Mission loot = mm.GetActiveMission(1);
         Assert.Equal(MissionGoal.OPEN_LOOT, loot.goal);
         MissionSlot slot = Slot(1);
-        slot.Populate(loot);
         Assert.True(slot.activeState.activeSelf);
 
         mm.ProgressMissions(MissionGoal.KILLS, 1); // another goal: this one stays open
         Assert.False(loot.IsCompleted());
         mm.ProgressMissions(MissionGoal.OPEN_LOOT, 1);
-        slot.Populate(loot);
+        EngineHost.RunFrames(20); // the window's timer check shows it completed
         Assert.True(slot.completedState.activeSelf);
 
         int coins = GameController.numCoins;
@@ -62,7 +57,6 @@ public class MissionsTests : GameTest
         Assert.InRange(m.goalAmount, m.scope == MissionScope.MATCH || m.goalAmount == 1 ? c.minRunGoal : c.minGlobalGoal, m.scope == MissionScope.MATCH ? c.maxRunGoal : c.maxGlobalGoal);
 
         MissionSlot slot = Slot(0);
-        slot.Populate(m);
         Assert.True(slot.availableState.activeSelf);
         mm.ProgressMissions(m.goal, 1); // not started: no progress
         Assert.Equal(0, m.goalProgress);

@@ -195,27 +195,14 @@ public class ProgressionTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("unlockedEmote2"));
     }
 
-    /// <summary>The emblems menu sits in the stats window, with an entry for each emblem of the prefab factory.</summary>
-    static EmblemsMenu EmblemsMenuInStatsWindow()
-    {
-        EmblemsMenu menu = Make<EmblemsMenu>("EmblemsMenu");
-        menu.transform.SetParent(StatsWindow.Instance().transform);
-        foreach (Emblem emblem in PrefabFactory.Instance.emblems)
-        {
-            EmblemEntry entry = Make<EmblemEntry>("Emblem" + emblem.id);
-            entry.emblem = emblem;
-            entry.transform.SetParent(menu.content);
-        }
-        return menu;
-    }
-
     [Fact]
     public void ViewingAnUnlockedEmblemMarksItSeenAndEquipSavesItButALockedOneCannotBeEquipped()
     {
         Boot();
-        EmblemsMenu menu = EmblemsMenuInStatsWindow();
+        EmblemsMenu menu = EmblemsMenu.instance; // the start holds it in the stats window, an entry for each emblem
         EmblemEntry[] entries = menu.content.GetComponentsInChildren<EmblemEntry>();
-        EmblemEntry locked = entries.Single(e => e.emblem.id == 3), unlocked = entries.Single(e => e.emblem.id == 1);
+        Assert.Equal(PrefabFactory.Instance.emblems, entries.Select(e => e.emblem));
+        EmblemEntry locked = entries[3], unlocked = entries[1];
         unlocked.emblem.Unlock();
 
         locked.OnPressed1();
@@ -236,7 +223,7 @@ public class ProgressionTests : GameTest
     public void AchievementHooksUnlockEmblemsByRoundAndByTotalScope()
     {
         Boot();
-        // The stats window is closed (no emblems menu is awake): the prefab factory's emblems count.
+        // The emblems menu in the stats window counts them on its entries, which hold the prefab factory's emblems.
         Emblem roundKills = PrefabFactory.Instance.emblems[2], totalMatches = PrefabFactory.Instance.emblems[4], firstCharacter = PrefabFactory.Instance.emblems[1];
 
         AchievementTracker.UpdateKills(new[] { new TrackedKill(), new TrackedKill(), new TrackedKill() });

@@ -7,10 +7,8 @@ public class TutorialPanelsTests : GameTest
     public void PanelsShowOneAtATimeAndAreMarkedSeenAfterTheLast()
     {
         BootStart(3);
-        JoinGamePromptController prompts = JoinGamePromptController.Instance(); // the scene's prompts, below it
-        prompts.startPrompt = prompts.deathPrompt = prompts.bottomPrompt = MenuTestKit.Make<JoinGamePrompt>(prompts.transform);
         TutorialPanels panels = TutorialPanels.Instance();
-        panels.tutorialPanels = new[] { MenuTestKit.Child(panels.gameObject, "p0"), MenuTestKit.Child(panels.gameObject, "p1") };
+        panels.tutorialPanels = new[] { new GameObject("p0"), new GameObject("p1") }; // the scene's panels
 
         MenuStart.Instance.DoPostPopupStuff(); // not seen yet: the panels open
         Assert.True(panels.isOpen);
