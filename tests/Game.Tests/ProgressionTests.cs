@@ -42,22 +42,22 @@ public class ProgressionTests : GameTest
     public void PickingAnUnlockedCharacterSavesItAndRebuildsTheMenuSoldierButALockedOneIsRefused()
     {
         Boot();
-        CharacterPanel panel = Make<CharacterPanel>("CharacterPanel", false);
-        panel.entryProto = Make<CharacterPanelEntry>("Entry");
-        panel.entryProto.characterPanel = panel;
-        panel.gameObject.SetActive(true);
-        EngineHost.RunFrames(10);
-        CharacterPanelEntry[] entries = panel.entryParent.GetComponentsInChildren<CharacterPanelEntry>();
-        Assert.Equal(PrefabFactory.Instance.headEntries.Length, entries.Length);
+        // The start's character panel has filled itself with one entry per head, in catalogue order.
+        CharacterPanel panel = Object.FindObjectOfType<CharacterPanel>();
+        Assert.Equal(PrefabFactory.Instance.headEntries.Length, Object.FindObjectsOfType<CharacterPanelEntry>().Length);
 
-        entries.Single(e => e.id == "koman_head").OnButtonPressed();
-        Assert.NotEqual("koman_head", PlayerPrefs.GetString("selectedHead"));
+        string first = Head.SelectedHeadId();   // a new player's default: gary or barbarian, entry 1 or 0
+        Program.Tap("CharacterPanelEntry[2].OnButtonPressed");   // koman: locked
+        Assert.Equal("Open Costume Boxes to unlock", InfoAnimController.Instance().text.text);
+        Assert.Equal(first, Head.SelectedHeadId());
+        Assert.True(panel.gameObject.activeSelf);
 
-        entries.Single(e => e.id == "gary_head").OnButtonPressed();
+        string other = first == "gary_head" ? "barbarian_head" : "gary_head";
+        Program.Tap(first == "gary_head" ? "CharacterPanelEntry[0].OnButtonPressed" : "CharacterPanelEntry[1].OnButtonPressed");
         EngineHost.RunFrames(2);
-        Assert.Equal("gary_head", PlayerPrefs.GetString("selectedHead"));
+        Assert.Equal(other, PlayerPrefs.GetString("selectedHead"));
         Assert.False(panel.gameObject.activeSelf);
-        Assert.Equal("gary_head", SoldierStand.Instance().bodyParent.GetComponentInChildren<Head>().Id());
+        Assert.Equal(other, SoldierStand.Instance().bodyParent.GetComponentInChildren<Head>().Id());
     }
 
     CharacterSelectButtons Buttons(string headId, int index)
