@@ -32,6 +32,17 @@ public class AdTests : GameTest
     }
 
     [Fact]
+    public void BootAsksTheActivityForTheAdModeAndQuitGoesOnToTheExitAd()
+    {
+        string boot = Output.Of(() => BootStart());
+        Assert.Contains("Android activity: AllgetInt()", boot);
+        Assert.DoesNotContain("[Error]", boot);
+        string quit = Output.Of(() => Program.Tap("QuitBack.Press"));
+        Assert.Contains("Android activity: initExit()", quit);
+        Assert.EndsWith("此处游戏结算界面弹出", quit.Trim());
+    }
+
+    [Fact]
     public void AdHooksStayIdleUntilTheJavaSideNamesAnAdMode()
     {
         BootStart();

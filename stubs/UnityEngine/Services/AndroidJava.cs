@@ -1,11 +1,14 @@
 // Stands in for Unity's Java bridge (AndroidJavaClass, AndroidJavaObject, AndroidJavaRunnable). There is no
-// Java side here: calls reach nothing, do nothing and return default values (null for objects).
+// Java side here: calls reach nothing, do nothing and return default values (null for objects). The
+// UnityPlayer's static currentActivity is a stand-in activity that prints each call it receives.
 namespace UnityEngine
 {
     public delegate void AndroidJavaRunnable();
 
     public class AndroidJavaObject : System.IDisposable
     {
+        private bool isActivity;
+
         public AndroidJavaObject(string className, params object[] args)
         {
         }
@@ -16,10 +19,13 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
+            Call<object>(methodName, args);
         }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
+            if (isActivity)
+                Debug.Log("Android activity: " + methodName + "(" + string.Join(", ", args) + ") reaches no Java side");
             return default(ReturnType);
         }
 
@@ -39,6 +45,8 @@ namespace UnityEngine
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
+            if (fieldName == "currentActivity" && typeof(FieldType) == typeof(AndroidJavaObject))
+                return (FieldType)(object)new AndroidJavaObject { isActivity = true };
             return default(FieldType);
         }
 
