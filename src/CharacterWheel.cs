@@ -96,6 +96,22 @@ public class CharacterWheel : MonoBehaviour
     }
 
     /// <summary>
+    /// Turns the wheel to the next (1) or previous (-1) entry round the ring and focuses it, as a
+    /// swipe does.
+    /// </summary>
+    public void Turn(int direction)
+    {
+        List<CharacterEntry> all = Entries();
+        CharacterEntry from = focusedEntry ?? FindEntry(Head.SelectedHeadId());
+        if (from == null)
+        {
+            return;
+        }
+
+        all[(from.index + direction % all.Count + all.Count) % all.Count].Focus(true);
+    }
+
+    /// <summary>
     /// Unlocks every character sold alone or in a pack under this product id.
     /// </summary>
     public void ProcessIAP(string productId)

@@ -62,8 +62,7 @@ public class ProgressionTests : GameTest
 
     CharacterSelectButtons Buttons(string headId, int index)
     {
-        CharacterSelectButtons buttons = Make<CharacterSelectButtons>("CharacterSelectButtons");
-        CharacterWheel.Instance.characterSelectButtons = buttons;
+        CharacterSelectButtons buttons = Object.FindObjectOfType<CharacterSelectButtons>();
         buttons.UpdateButtonUI(new CharacterWheel.CharacterEntry(CharacterWheel.Instance, HeadOf(headId), index));
         return buttons;
     }
@@ -72,10 +71,12 @@ public class ProgressionTests : GameTest
     public void UnlockingACharacterWithGemsPaysTheTablePriceSavesTheUnlockAndSelectsIt()
     {
         Boot(gems: 130);
-        CharacterSelectButtons buttons = Buttons("koman_head", 2);
+        PlayerPrefs.SetString("selectedHead", "gary_head");
+        CharacterSelectButtons buttons = Object.FindObjectOfType<CharacterSelectButtons>();
+        Program.Tap("CharacterWheel.Turn", "1");   // the swipe from gary to koman, the next on the wheel
         Assert.Equal("100", buttons.buttonTexts[0].text);
 
-        buttons.ButtonPressed(0);
+        Program.Tap("CharacterSelectButtons.ButtonPressed", "0");
         Assert.Equal(30, GameController.numGems);
         Assert.Equal(1, PlayerPrefs.GetInt("koman_head"));
         Assert.Equal("koman_head", PlayerPrefs.GetString("selectedHead"));
