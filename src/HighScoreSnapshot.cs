@@ -12,7 +12,8 @@ public partial class HighScoreSnapshot : Snapshot
     public UnityEngine.Transform bodyParent;
     public static HighScoreSnapshot _instance;
     private int lastRank;
-    public UnityEngine.MeshRenderer[] snapshotRenderers;
+    // Scene data: the renderers that showed the picture are not in the repository; none here.
+    public UnityEngine.MeshRenderer[] snapshotRenderers = new UnityEngine.MeshRenderer[0];
     private ClothingPanelEntry prizeEntry;
     public Camera camera;
     public MenuMatchOverMP mmo;

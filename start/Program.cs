@@ -81,6 +81,12 @@ public static class Program
                     foreach (var held in startParents)
                         if (UnityEngine.Object.FindObjectOfType(FindType(held.Key)) is Component child && UnityEngine.Object.FindObjectOfType(FindType(held.Value)) is Component parent)
                             child.transform.SetParent(parent.transform);
+                // The snapshot cameras carried the scripts that hand each render on to their snapshot.
+                if (scene.name == StartScene)
+                {
+                    HighScoreSnapshot.Instance().camera.gameObject.AddComponent<SnapshotCamera>().highScoreSnapshot = HighScoreSnapshot.Instance();
+                    ShareSnapshot.Instance().camera.gameObject.AddComponent<SnapshotShareCamera>().shareSnapshot = ShareSnapshot.Instance();
+                }
             };
             viewsJoined = true;
         }

@@ -5,31 +5,25 @@ using Xunit;
 
 public class ShareTests : GameTest
 {
-    static T Prepared<T>(T snap, Camera camera, SharesCount count) where T : Snapshot
-    {
-        count.gameObject.AddComponent<UnityEngine.UI.Text>();
-        // What the snapshot scene holds: a render texture, and the camera's script that hands the render on.
-        typeof(T).GetField("_screenshotPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(T).GetField("snapshotRenderTexture").SetValue(snap, new RenderTexture(16, 8, 24));
-        camera.clearFlags = CameraClearFlags.SolidColor;
-        return snap;
-    }
+    // The picture's path is built once per run; each test has its own data folder.
+    static void NewPath<T>() => typeof(T).GetField("_screenshotPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     [Fact]
     public void SharingARenderedSnapshotWritesTheImageAndCountsTheShare()
     {
-        BootStart(130);
-        HighScoreSnapshot hs = Prepared(HighScoreSnapshot.Instance(), HighScoreSnapshot.Instance().camera, HighScoreSnapshot.Instance().sharesCount);
+        BootStart(30);   // the start's own first snapshot comes at 1 s
+        NewPath<HighScoreSnapshot>();
+        HighScoreSnapshot hs = HighScoreSnapshot.Instance();
         hs.Share();
         Assert.False(File.Exists(HighScoreSnapshot.screenshotPath));   // nothing rendered yet: nothing shared
         Assert.False(PlayerPrefs.HasKey("numShares"));
 
-        hs.camera.gameObject.AddComponent<SnapshotCamera>().highScoreSnapshot = hs;
-        hs.camera.Render();
-        string log = Output.Of(() => hs.Share());
+        Program.Tap("HighScoreSnapshot.MakeHighestSnapshot");
+        EngineHost.RunFrames(30);
+        string log = Output.Of(() => Program.Tap("HighScoreSnapshot.Share"));
         Assert.StartsWith(Application.persistentDataPath, HighScoreSnapshot.screenshotPath);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(HighScoreSnapshot.screenshotPath)[..4]);
-        Assert.Contains("highScore.png", log);
+        Assert.Contains("files [" + HighScoreSnapshot.screenshotPath + "]", log);
         Assert.Equal(1, PlayerPrefs.GetInt("numShares"));
         Assert.EndsWith("1/5", hs.sharesCount.GetComponent<UnityEngine.UI.Text>().text);
     }
@@ -38,8 +32,8 @@ public class ShareTests : GameTest
     public void TheShareSnapshotIsSharedOnlyWhenTheServerAllowsSharing()
     {
         BootStart(130);
-        ShareSnapshot ss = Prepared(ShareSnapshot.Instance(), ShareSnapshot.Instance().camera, ShareSnapshot.Instance().sharesCount);
-        ss.camera.gameObject.AddComponent<SnapshotShareCamera>().shareSnapshot = ss;
+        NewPath<ShareSnapshot>();
+        ShareSnapshot ss = ShareSnapshot.Instance();
         ss.camera.Render();
         var sharingUI = new GameObject("sharing").AddComponent<SharingUI>();
         ss.Share();
@@ -51,8 +45,6 @@ public class ShareTests : GameTest
         ss.Share();
         Assert.True(File.Exists(ShareSnapshot.screenshotPath));
         Assert.Equal(1, PlayerPrefs.GetInt("numShares"));
-        sharingUI.gameObject.SetActive(true);
-        Assert.True(sharingUI.gameObject.activeSelf);
         ServerSideSettings.CurrentSettings().allowSharing2 = false;
     }
 }

@@ -2,7 +2,7 @@
 // extension: .txt, .json, .bytes, .csv, .xml, .html, .yaml) loads as a TextAsset. The prefabs and art the build does
 // not have come back as blank placeholders: a GameObject prefab as a blank inactive-as-prefab object (not in any scene,
 // never updated; Instantiate makes a live copy), a prefab asked for by a component type carries that component, any
-// other asset type a blank instance if it can be made. Each path answers the same object each time.
+// other asset type a blank instance if it can be made (a render texture at the engine's default 256x256). Each path answers the same object each time.
 using System;
 using System.Collections.Generic;
 using System.IO;

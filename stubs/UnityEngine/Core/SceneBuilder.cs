@@ -2,7 +2,8 @@
 // component type, named after the type; then, standing in for the missing scene file, each null serialized reference
 // field (public or [SerializeField]) of a root component is filled: a GameObject field gets a blank child named after
 // the field; a Transform or engine component field a blank child carrying that component; a field of a project type
-// (a component class in the global namespace) is joined to the scene's root object of that type, if there is one.
+// (a component class in the global namespace) is joined to the scene's root object of that type, if there is one; a
+// texture field gets a blank texture, as Resources gives for missing art.
 // Arrays, lists, strings and values stay as the code leaves them. Only after all of that: Awake/OnEnable for all.
 using System;
 using System.Collections.Generic;
@@ -57,6 +58,8 @@ namespace UnityEngine
 				{
 					if (!Serialized(f)) continue;
 					var ft = f.FieldType;
+					if (typeof(Texture).IsAssignableFrom(ft) && !(f.GetValue(owner) as Object))
+						f.SetValue(owner, Resources.Load(t.Name + "/" + f.Name, ft));
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 					var current = f.GetValue(owner) as Object;
 					if (current) continue;

@@ -101,6 +101,9 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 
+		// A blank render texture, as the engine makes a new one: 256x256 with a 24-bit depth buffer.
+		private RenderTexture() : this(256, 256, 24) { }
+
 		public bool Create() { created = true; return true; }
 		public void Release() { created = false; }
 		public bool IsCreated() { return created; }
