@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 
 /// <summary>
@@ -156,8 +160,15 @@ public class CloudSaveDataController : MonoBehaviour
             return;
         }
 
-        // A signed-in account: this build carries no client for the platform's saved games, so the
-        // progress still stays on this device.
-        Debug.LogFormat("Cloud save skipped: no saved-games client for {0}; the progress stays on this device.", Social.localUser.userName);
+        // A signed-in account: the progress goes to the platform's saved games, replacing the last save.
+        byte[] bytes = Encoding.UTF8.GetBytes(data.ToJson());
+        ISavedGameClient savedGames = PlayGamesPlatform.Instance.SavedGame;
+        savedGames.OpenWithAutomaticConflictResolution("progress", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, (status, game) =>
+        {
+            if (status == SavedGameRequestStatus.Success)
+            {
+                savedGames.CommitUpdate(game, new SavedGameMetadataUpdate(), bytes, (written, saved) => { });
+            }
+        });
     }
 }

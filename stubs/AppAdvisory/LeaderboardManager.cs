@@ -1,6 +1,6 @@
 // Stands in for AppAdvisory's leaderboard manager (AppAdvisory.social), a sign-in and leaderboard service.
-// No such service is here: signing in fails (through UnityEngine.Social, which never signs in) and scores
-// are not reported.
+// No such service is here: signing in goes through UnityEngine.Social (the machine's local user), and a score
+// is reported by printing it.
 using UnityEngine;
 
 namespace AppAdvisory.social
@@ -25,7 +25,7 @@ namespace AppAdvisory.social
                 Debug.Log("Leaderboard: not signed in, score " + score + " not reported");
                 return;
             }
-            Debug.Log("Leaderboard: score " + score + " not reported (no leaderboard service)");
+            Debug.Log("Leaderboard: score " + score + " reported to " + LEADERBOARDID + " for " + Social.localUser.userName);
         }
     }
 }

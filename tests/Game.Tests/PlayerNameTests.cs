@@ -5,11 +5,11 @@ using Xunit;
 public class PlayerNameTests : GameTest
 {
     [Fact]
-    public void FirstRunGetsAGeneratedNameAndEnteredNamesAreFilteredOrReplaced()
+    public void FirstRunTakesTheSignedInNameAndEnteredNamesAreFilteredOrReplaced()
     {
         BootStart(3);
         string first = PlayerPrefs.GetString("playerName");
-        Assert.Matches(new Regex("^Player [0-9]{3}$"), first);
+        Assert.Equal(Social.localUser.userName, first); // the generated name, replaced once by the account's
         Assert.Equal(first, PhotonNetwork.playerName);
         Assert.DoesNotMatch(new Regex("^Player "), GameController.RandomName(true)); // bots take the name generator's
 

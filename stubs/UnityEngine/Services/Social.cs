@@ -1,5 +1,6 @@
 // Stands in for Unity's social platform API (UnityEngine.Social, UnityEngine.SocialPlatforms): no Game Center
-// or Google Play Games account is here, so the local user never signs in and Authenticate reports failure.
+// or Google Play Games account is here; the machine's local user signs in (Authenticate succeeds), with a stable
+// id and a user name taken from the machine (user and host names).
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -45,7 +46,7 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
     }
 
-    /// <summary>The platform in use when no social service is present: one local user who is never signed in.</summary>
+    /// <summary>The platform in use when no social service is present: the machine's one local user.</summary>
     public class Local : ISocialPlatform
     {
         private readonly LocalUser user = new LocalUser();
@@ -55,16 +56,17 @@ namespace UnityEngine.SocialPlatforms
 
     public class LocalUser : ILocalUser
     {
-        public string userName { get { return string.Empty; } }
-        public string id { get { return string.Empty; } }
-        public bool authenticated { get { return false; } }
+        public string userName { get { return Environment.UserName; } }
+        public string id { get { return Environment.UserName + "@" + Environment.MachineName; } }
+        public bool authenticated { get; private set; }
 
         public void Authenticate(Action<bool> callback)
         {
-            Debug.Log("Social: no social platform to sign in to");
+            authenticated = true;
+            Debug.Log("Social: signed in as " + userName + " (id " + id + ")");
             if (callback != null)
             {
-                callback(false);
+                callback(true);
             }
         }
     }
