@@ -23,7 +23,7 @@ public static class DDBHelper
     /// DDB_ACCESS_KEY and DDB_SECRET_KEY; by default the local table server (stubs/dynalite).
     /// </summary>
     public static string endpoint = Setting("DDB_ENDPOINT", "http://127.0.0.1:4567/");
-    public static string region = Setting("DDB_REGION", "us-east-1");
+    static string region = Setting("DDB_REGION", "us-east-1");
     static string accessKey = Setting("DDB_ACCESS_KEY", "local");
     static string secretKey = Setting("DDB_SECRET_KEY", "local");
 
@@ -48,6 +48,7 @@ public static class DDBHelper
             signedHeaders + "\n" + Hex(SHA256.HashData(body));
         string stringToSign = "AWS4-HMAC-SHA256\n" + amzDate + "\n" + scope + "\n" + Hex(SHA256.HashData(Encoding.UTF8.GetBytes(canonicalRequest)));
 
+        // The signing key is derived step by step from the secret; its last step, over the string to sign, is the signature.
         byte[] key = Encoding.UTF8.GetBytes("AWS4" + secretKey);
         foreach (string part in new[] { amzDate.Substring(0, 8), region, "dynamodb", "aws4_request", stringToSign })
         {
