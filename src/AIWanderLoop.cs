@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.AI;
 
 public partial class AIWanderLoop : MonoBehaviour {
-	public Transform[] nodes;
+	// Scene data: the route's nodes (the level's geometry is not here, so they stand blank at the origin).
+	public Transform[] nodes = SceneObjects.Blank<Transform>("node", 4);
 
 	/// <summary>
 	/// Compares squared distances to avoid a square root; the order is the same. Returns null if

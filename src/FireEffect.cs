@@ -15,8 +15,9 @@ public partial class FireEffect : MonoBehaviour
 	private NetworkedPlayer meleeHit;
 	private Transform attackOrigin;
 	private UnityEngine.Vector3 meleeBasePt;
-	public UnityEngine.RaycastHit[] raycastHitsArray;
-	public System.Collections.Generic.List<UnityEngine.RaycastHit> raycastHitsSorted;
+	// Prefab data: the buffers the tracers' casts fill.
+	public UnityEngine.RaycastHit[] raycastHitsArray = new UnityEngine.RaycastHit[20];
+	public System.Collections.Generic.List<UnityEngine.RaycastHit> raycastHitsSorted = new System.Collections.Generic.List<UnityEngine.RaycastHit>();
 	public float damage;
 	public bool isPlaying;
 	private float shootStartTime;

@@ -7,19 +7,19 @@ using System.Collections;
 public class Job
 {
     private IEnumerator coroutine;
-    private bool wait;
     private int runs;
 
     public bool running { get; private set; }
 
     /// <summary>
-    /// With start the job runs at once; with wait its first step is put off to the next frame,
-    /// so a job made while a state is being entered does not act before that entry finishes.
+    /// With start the job runs at once. Its first step always comes on the next frame, so a job
+    /// made while a state or a match is being entered (the tutorial's StartMatch, which places
+    /// the player that MatchManager.Start makes after starting it) does not act before that entry
+    /// finishes; wait asks for that explicitly.
     /// </summary>
     public Job(IEnumerator coroutine, bool start = true, bool wait = false)
     {
         this.coroutine = coroutine;
-        this.wait = wait;
         if (start)
         {
             Start();
@@ -51,10 +51,7 @@ public class Job
     /// </summary>
     private IEnumerator Run(int run)
     {
-        if (wait)
-        {
-            yield return null;
-        }
+        yield return null;
         while (running && run == runs)
         {
             bool moved;

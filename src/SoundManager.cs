@@ -6,7 +6,8 @@ public partial class SoundManager : MonoBehaviour
     private static SoundManager soundManager;
 
     public AudioSource audioSource2D;
-    public AnimationCurve attenuationFalloffCurve;
+    // Scene data: the volume over the falloff distance, full to silent.
+    public AnimationCurve attenuationFalloffCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
     public float attenuationFalloffEnd;
     public float attenuationFalloffStart;
     private bool fading;

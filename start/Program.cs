@@ -37,7 +37,7 @@ public static class Program
         "MatchManager", "Arena", "UIManager", "PlayAreaWall", "MiniMap", "SpawnSelector", "GameCamera", "InputManager",
         "TeammateList", "PlayerIndicators", "ShadowsManager", "ColliderDictionaryManager", "EffectsManager", "NavMeshHandler",
         "Arrow", "MessageQueue", "KillReport", "FootstepController", "FollowPlayer", "PlayerController", "EdgeMarkerController",
-        "DeathMessageQueue", "KillerInfoPanel",
+        "DeathMessageQueue",
     };
     static readonly string[] tutorialRoots = {
         "TutorialManager", "TutorialArena", "UIManager", "PlayAreaWall", "MiniMap", "GameCamera", "InputManager",
@@ -58,6 +58,28 @@ public static class Program
         ("EmblemEntry", "EmblemsMenu", "content", true, 14, (c, i) => ((EmblemEntry)c).emblem = UnityEngine.Object.FindObjectOfType<PrefabFactory>().emblems[i]),
     };
 
+    // The prefabs the code instantiates by path, with the components each carried (what the code reads off it), on the
+    // prefab and on child objects of its own; the engine stand-in builds them when the path is loaded and fills their
+    // null references as it does a scene root's.
+    static readonly (string path, Type[] components, Type[] childComponents)[] prefabs = {
+        (NetworkedPlayer.prefabPath, new[] { typeof(PhotonView), typeof(CapsuleCollider), typeof(UnityEngine.AI.NavMeshObstacle), typeof(NetworkedPlayer) }, new[] { typeof(FireEffect) }),
+        (AIPlayer.prefabPath, new[] { typeof(PhotonView), typeof(CapsuleCollider), typeof(UnityEngine.AI.NavMeshObstacle), typeof(UnityEngine.AI.NavMeshAgent), typeof(AIPlayer), typeof(AIController) }, new[] { typeof(FireEffect) }),
+        ("Prefabs/WeaponPickup", new[] { typeof(PhotonView), typeof(WeaponPickup) }, null),
+        ("Prefabs/ClothingPickup", new[] { typeof(PhotonView), typeof(ClothingPickup) }, null),
+        ("Prefabs/AmmoPickup", new[] { typeof(PhotonView), typeof(AmmoPickup) }, null),
+        ("Prefabs/HealthPickup", new[] { typeof(PhotonView), typeof(HealthPickup) }, null),
+        ("Prefabs/GrenadePickup", new[] { typeof(PhotonView), typeof(GrenadePickup) }, null),
+        ("Prefabs/CratePickup", new[] { typeof(PhotonView), typeof(CratePickup) }, null),
+        ("Prefabs/NetworkedProjectile", new[] { typeof(PhotonView), typeof(Rigidbody), typeof(SphereCollider), typeof(NetworkedProjectile) }, null),
+        ("NetworkedCameraMarker", new[] { typeof(PhotonView) }, null),
+    };
+
+    // The dinosaurs: each world dinosaur (by its path) and the rider's networked copy it points at as its basePrefab,
+    // named by its E_DINO_TYPE.
+    static readonly (string path, E_DINO_TYPE type)[] dinos = {
+        ("Prefabs/Dinos/Raptor_World", E_DINO_TYPE.RAPTOR), ("Prefabs/Dinos/Tric_World", E_DINO_TYPE.TRI), ("Prefabs/Dinos/Rex_World", E_DINO_TYPE.REX),
+    };
+
     static bool viewsJoined;
 
     // Names the code finds root objects by (GameObject.Find).
@@ -70,14 +92,14 @@ public static class Program
 
     static Type[] Types(string[] names) => names.Select(FindType).Where(t => t != null).ToArray();
 
-    /// <summary>Registers every scene the code loads, the start scene first (build index 0).</summary>
+    /// <summary>Registers every scene the code loads, the start scene first (build index 0), and the prefabs.</summary>
     public static void RegisterScenes()
     {
         if (!viewsJoined)
         {
             // The scene files gave their networked root objects a PhotonView; the stand-in scenes get one here.
-            // They also gave some roots the name the code finds them by, and held some buttons under a menu that
-            // survives scene loads.
+            // They also gave some roots the name the code finds them by, held the match UI's canvas and camera, and held some
+            // buttons under a menu that survives scene loads.
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 foreach (Photon.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.MonoBehaviour>())
@@ -86,6 +108,12 @@ public static class Program
                 foreach (var named in rootNames)
                     if (FindType(named.Key) is Type t && UnityEngine.Object.FindObjectOfType(t) is Component c)
                         c.gameObject.name = named.Value;
+                // The scenes with the match UI held its canvas and camera: an object tagged UICamera with the Camera on a child.
+                if (UnityEngine.Object.FindObjectOfType<UIManager>() is UIManager ui)
+                {
+                    new GameObject("Canvas", typeof(Canvas)).transform.SetParent(ui.transform);
+                    new GameObject("Camera", typeof(Camera)).transform.SetParent(new GameObject("UICamera") { tag = "UICamera" }.transform);
+                }
                 if (scene.name == StartScene)
                     foreach (var held in startParents)
                         if (UnityEngine.Object.FindObjectOfType(FindType(held.Key)) is Component child && UnityEngine.Object.FindObjectOfType(FindType(held.Value)) is Component parent)
@@ -106,6 +134,18 @@ public static class Program
         EngineHost.RegisterScene("ar", Types(arRoots));
         EngineHost.RegisterScene("Tutorial", Types(tutorialRoots));
         EngineHost.RegisterScene("Empty");
+        foreach (var prefab in prefabs)
+            EngineHost.RegisterPrefab(prefab.path, prefab.components, prefab.childComponents);
+        foreach (var dino in dinos)
+        {
+            EngineHost.RegisterPrefab(dino.type.ToString(), new[] { typeof(PhotonView), typeof(BaseDinosaur) });
+            EngineHost.RegisterPrefab(dino.path, new[] { typeof(PhotonView), typeof(UnityEngine.AI.NavMeshObstacle), typeof(WorldDinosaur) }, null, world =>
+            {
+                WorldDinosaur worldDino = world.GetComponent<WorldDinosaur>();
+                worldDino.dinoType = dino.type;
+                worldDino.basePrefab = Resources.Load<BaseDinosaur>(dino.type.ToString());
+            });
+        }
     }
 
     public static int Main(string[] args)

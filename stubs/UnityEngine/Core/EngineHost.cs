@@ -1,7 +1,7 @@
 // Stands in for the engine's player loop. Keeps the registry of live objects and behaviours, calls the scripts'
 // messages by name (reflection, cached per type), runs the frame loop (Start, FixedUpdate, Update, coroutines, Invoke,
 // LateUpdate, end-of-frame, destroys, scene loads, then Time advances by a fixed 1/60 s step) and lets the start
-// program and the tests drive it: RegisterScene, Step, RunFrames, Quit, Reset.
+// program and the tests drive it: RegisterScene, RegisterPrefab, Step, RunFrames, Quit, Reset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +44,13 @@ namespace UnityEngine
 		public static void RegisterScene(string sceneName, params Type[] rootComponentTypes)
 		{
 			SceneManager.Register(sceneName, rootComponentTypes);
+		}
+
+		// A prefab the code loads by path: the engine stand-in builds it with these components (and those it carried on
+		// child objects) when the path is loaded, then sets the values the prefab held.
+		public static void RegisterPrefab(string path, Type[] componentTypes, Type[] childComponentTypes = null, Action<GameObject> values = null)
+		{
+			Resources.RegisterPrefab(path, componentTypes, childComponentTypes, values);
 		}
 
 		public static void RunFrames(int n)
@@ -265,7 +272,7 @@ namespace UnityEngine
 
 		internal static void LogException(Exception e)
 		{
-			Debug.LogError(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
+			Debug.LogError(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace + (Environment.GetEnvironmentVariable("DBGST") != null ? Environment.StackTrace : ""));
 		}
 
 		// ---- life cycle ----

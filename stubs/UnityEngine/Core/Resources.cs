@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.Resources and TextAsset. A data file under <app folder>/Resources/ (path without
-// extension: .txt, .json, .bytes, .csv, .xml, .html, .yaml) loads as a TextAsset. The prefabs and art the build does
-// not have come back as blank placeholders: a GameObject prefab as a blank inactive-as-prefab object (not in any scene,
+// extension: .txt, .json, .bytes, .csv, .xml, .html, .yaml) loads as a TextAsset. A prefab the host registered
+// (EngineHost.RegisterPrefab) is built with its components. The other prefabs and art the build does not have come back as blank placeholders: a GameObject prefab as a blank inactive-as-prefab object (not in any scene,
 // never updated; Instantiate makes a live copy), a prefab asked for by a component type carries that component, any
 // other asset type a blank instance if it can be made (a render texture at the engine's default 256x256). Each path answers the same object each time.
 using System;
@@ -14,12 +14,47 @@ namespace UnityEngine
 	{
 		static readonly string[] s_Extensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml" };
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+		// The prefabs the host registered (path: components, those on child objects, the values the prefab held), and those built so far.
+		static readonly Dictionary<string, Tuple<Type[], Type[], Action<GameObject>>> s_Prefabs = new Dictionary<string, Tuple<Type[], Type[], Action<GameObject>>>();
+		static readonly Dictionary<string, GameObject> s_Built = new Dictionary<string, GameObject>();
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
 		internal static void ResetCache()
 		{
 			s_Cache.Clear();
+			s_Prefabs.Clear();
+			s_Built.Clear();
+		}
+
+		internal static void RegisterPrefab(string path, Type[] componentTypes, Type[] childComponentTypes, Action<GameObject> values)
+		{
+			s_Prefabs[path] = Tuple.Create(componentTypes ?? new Type[0], childComponentTypes ?? new Type[0], values);
+			s_Built.Remove(path);
+		}
+
+		// Whether a registered prefab carries a component of that type: such objects are made at run time, never held by a scene.
+		internal static bool IsPrefabComponent(Type type)
+		{
+			foreach (var entry in s_Prefabs.Values)
+				foreach (var types in new[] { entry.Item1, entry.Item2 })
+					foreach (var t in types)
+						if (type.IsAssignableFrom(t)) return true;
+			return false;
+		}
+
+		// The registered prefab at that path, built once (its values set after it is built, so they may load other prefabs).
+		static GameObject RegisteredPrefab(string path)
+		{
+			GameObject go;
+			if (s_Built.TryGetValue(path, out go) && go) return go;
+			Tuple<Type[], Type[], Action<GameObject>> entry;
+			if (!s_Prefabs.TryGetValue(path, out entry)) return null;
+			int slash = path.LastIndexOf('/');
+			go = SceneBuilder.BuildPrefab(path.Substring(slash + 1), entry.Item1, entry.Item2);
+			s_Built[path] = go;
+			if (entry.Item3 != null) entry.Item3(go);
+			return go;
 		}
 
 		static string FindFile(string path)
@@ -67,6 +102,9 @@ namespace UnityEngine
 				if (file != null) return TextAsset.FromFile(file, shortName);
 				if (type == typeof(TextAsset)) return null;
 			}
+			var prefab = RegisteredPrefab(path);
+			if (prefab != null)
+				return type == typeof(Object) || type == typeof(GameObject) ? prefab : typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
 			if (type == typeof(Object) || type == typeof(GameObject))
 				return GameObject.CreateAsset(shortName);
 			if (typeof(Component).IsAssignableFrom(type))

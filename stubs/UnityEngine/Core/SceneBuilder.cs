@@ -2,7 +2,8 @@
 // component type, named after the type; then, standing in for the missing scene file, each null serialized reference
 // field (public or [SerializeField]) of a root component is filled: a GameObject field gets a blank child named after
 // the field; a Transform or engine component field a blank child carrying that component; a field of a project type
-// (a component class in the global namespace) is joined to the scene's root object of that type, if there is one; a
+// (a component class in the global namespace) is joined to the scene's root object of that type, if there is one, else
+// gets a blank inactive child carrying it, unless the registered prefabs carry that type (made at run time, so null); a
 // texture field gets a blank texture, as Resources gives for missing art.
 // Arrays, lists, strings and values stay as the code leaves them. Scene children that no placeholder gives are held as
 // the start lists them (Held), under every scene object of the named type, before any reference is filled: they are
@@ -76,6 +77,27 @@ namespace UnityEngine
 			}
 		}
 
+		// A registered prefab, as the engine deserializes one: an asset carrying the given components, and those it
+		// carried on child objects of its own (one active child each, named after the type); null references are filled
+		// by the same rule, a project type joined to the prefab's own component of that type.
+		internal static GameObject BuildPrefab(string name, Type[] componentTypes, Type[] childComponentTypes)
+		{
+			var go = GameObject.CreateAsset(name);
+			var own = new List<Component>();
+			foreach (var type in componentTypes)
+			{
+				var c = go.GetComponent(type) ?? go.AddComponentSilently(type);
+				if (c != null) own.Add(c);
+			}
+			foreach (var type in childComponentTypes)
+			{
+				var c = Child(go.transform, type.Name, null).AddComponentSilently(type);
+				if (c != null) own.Add(c);
+			}
+			foreach (var c in own) Fill(c, own, 0);
+			return go;
+		}
+
 		static bool IsProjectType(Type t)
 		{
 			return t.Namespace == null;
@@ -126,7 +148,8 @@ namespace UnityEngine
 							if (ft.IsInstanceOfType(r)) { value = r; break; }
 						// No root of that type: the scene held it as a child of its owner; a blank, inactive child
 						// carries it (it comes alive when the code shows it), its own references filled the same way.
-						if (value == null && !ft.IsAbstract && !ft.ContainsGenericParameters && depth < MaxPlaceholderDepth)
+						// A type that the prefabs carry (players, pickups, dinosaurs) is made at run time: the field stays null.
+						if (value == null && !ft.IsAbstract && !ft.ContainsGenericParameters && depth < MaxPlaceholderDepth && !Resources.IsPrefabComponent(ft))
 						{
 							var holder = Child(owner, f.Name, null);
 							holder.m_ActiveSelf = false;
