@@ -14,19 +14,12 @@ public class AiTests : GameTest
         EngineHost.RunFrames(10);
     }
 
-    // Stands in for the missing bot prefab: view, nav agent, AIPlayer and its AIController, spawned.
+    // A bot as the match adds one (AIPlayer.Create, from the start's prefab), placed and spawned.
     static AIPlayer AddBot(Vector3 at)
     {
-        var go = new GameObject("bot");
-        go.SetActive(false);                    // the prefab's references are set before it wakes
-        go.transform.position = at;
-        go.AddComponent<PhotonView>();
-        go.AddComponent<NavMeshAgent>();
-        AIPlayer bot = go.AddComponent<AIPlayer>();
+        AIPlayer bot = (AIPlayer)AIPlayer.Create();
+        bot.transform.position = at;
         bot.hasSpawned = true;
-        bot.aiController = go.AddComponent<AIController>();
-        bot.aiController.aiPlayer = bot;
-        go.SetActive(true);
         EngineHost.RunFrames(1);                // Start parks the agent until the bot spawns
         bot.navAgent.enabled = true;            // as AIPlayer.Spawn does
         return bot;

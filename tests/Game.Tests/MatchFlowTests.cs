@@ -14,29 +14,21 @@ public class MatchFlowTests : GameTest
         EngineHost.RunFrames(10);
     }
 
-    // Stands in for the missing player prefabs: a view and the player component (bots owned by the room).
-    static T AddPlayer<T>(string name, bool mine) where T : NetworkedPlayer
-    {
-        var go = new GameObject(name);
-        var view = go.AddComponent<PhotonView>();
-        if (mine)
-            view.TransferOwnership(PhotonNetwork.player);
-        var np = go.AddComponent<T>();
-        if (np is AIPlayer ai)
-            ai.fakeName = name;
-        if (mine)
-            NetworkedPlayer.myPlayer = np;
-        return np;
-    }
+    // A bot as the match adds one (AIPlayer.Create, from the start's prefab), with the name the scoreboard shows.
+    static AIPlayer AddBot() => (AIPlayer)AIPlayer.Create();
 
     [Fact]
     public void DuoPartyKeepsTogetherAndBotsFillTheFullestOpenTeam()
     {
-        BootMatch(GameType.DUO);
-        MatchManager mm = MatchManager.Instance();
+        BootStart();
+        GameController.SelectedGameType = GameType.DUO;
+        NetworkManagerTorrinex.Instance().JoinRandomGame();
+        // A party of two joins (the lobby's properties, set once the room is joined).
         PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "partyId", "p1" }, { "partySize", 2 } });
-        NetworkedPlayer me = AddPlayer<NetworkedPlayer>("me", true);
-        AIPlayer[] bots = { AddPlayer<AIPlayer>("bot1", false), AddPlayer<AIPlayer>("bot2", false), AddPlayer<AIPlayer>("bot3", false) };
+        EngineHost.RunFrames(10);
+        MatchManager mm = MatchManager.Instance();
+        NetworkedPlayer me = NetworkedPlayer.myPlayer;
+        AIPlayer[] bots = { AddBot(), AddBot(), AddBot() };
         EngineHost.RunFrames(3);
         Assert.True(me.HasTeam());
         Assert.Equal(me.teamId, NetworkedPlayer.myTeam);
@@ -47,7 +39,7 @@ public class MatchFlowTests : GameTest
         Assert.NotEqual(me.teamId, bots[0].teamId);
         Assert.NotEqual(bots[0].teamId, bots[2].teamId);
         Assert.NotEqual(me.teamId, bots[2].teamId);
-        Assert.Contains(mm.ScoresList(), e => e.name == "bot3" && e.team == bots[2].teamId);
+        Assert.Contains(mm.ScoresList(), e => e.name == bots[2].fakeName && e.team == bots[2].teamId);
     }
 
     // The kill feed's scene object and its row prefab (missing scene data): rows are copies of the match scene's KillReport.
@@ -70,7 +62,7 @@ public class MatchFlowTests : GameTest
     {
         BootMatch(GameType.SOLO);
         string hero = PhotonNetwork.player.NickName;
-        AIPlayer bot = AddPlayer<AIPlayer>("Rex", false);
+        AIPlayer bot = AddBot();
         EngineHost.RunFrames(1);
         Rpc("UpdateMatchScoreboard", (int)ScoreboardOp.UpdateScores, PhotonNetwork.masterClient, bot.AiPhotonViewId(), 0, 0, 0);
         DeathMessageQueue feed = StandInKillFeed();
@@ -79,9 +71,9 @@ public class MatchFlowTests : GameTest
         Rpc("ReportKill", PhotonNetwork.player, -1, PhotonNetwork.masterClient, bot.AiPhotonViewId(), (int)KillType.KILL);
         MatchManager.Instance().MyScore(out ScoreboardEntry mine);
         Assert.Equal(1, mine.kills);
-        Assert.DoesNotContain(MatchManager.Instance().ScoresList(), e => e.name == "Rex");
+        Assert.DoesNotContain(MatchManager.Instance().ScoresList(), e => e.name == bot.fakeName);
         KillReport row = feed.GetComponentsInChildren<KillReport>().Single();
-        Assert.Equal((hero, "Rex"), (row.killerName.text, row.killeeName.text));
+        Assert.Equal((hero, bot.fakeName), (row.killerName.text, row.killeeName.text));
 
         // A zone death names the player; the row leaves after reportDuration.
         Rpc("ReportBoundsDeath", PhotonNetwork.player, -1);
@@ -104,27 +96,26 @@ public class MatchFlowTests : GameTest
     public void ResultsOfAnOfflineMatchAreCountedOnceAndTheMatchOverMenuOpens()
     {
         BootMatch(GameType.SOLO);
+        EngineHost.RunFrames(60 * 15);        // past the countdown: the player has spawned
+        Assert.True(NetworkedPlayer.myPlayer.hasSpawned);
         GameController.difficulty = Difficulty.MEDIUM;
         GameController.coinMultLevel = 0;
         GameController.earnableCoins = 100;
         int offline = GameController.playerStats.offlineMatches, matches = GameController.matchesRun;
 
-        // The match scene's killer panel (missing scene data): its rank label.
-        KillerInfoPanel panel = new GameObject("killerInfo").AddComponent<KillerInfoPanel>();
-        panel.rankText = panel.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
-        UIManager.Instance().killerInfoPanel = panel;
-        panel.gameObject.SetActive(false);   // shown only while presenting a killer
+        KillerInfoPanel panel = UIManager.Instance().killerInfoPanel;   // hidden until it presents a killer
 
-        // Rank 2 of 5, no kills, no gear, medium: 75 XP halved offline to 37; coins 37/10 = 3, raised to 5.
+        // Rank 2 of 5, no kills, the starting (unarmed, common) gun as all its gear, medium: 75 + 2 = 77 XP halved
+        // offline to 38; coins 38/10 = 3, raised to 5.
         MenuMatchOverMP.Instance().Populate(2, 5);
-        Assert.Equal(37, PlayerPrefs.GetInt("highScore"));
+        Assert.Equal(38, PlayerPrefs.GetInt("highScore"));
         Assert.Equal(5, MenuMatchOverMP.xpCoins);
         Assert.Equal(95, GameController.earnableCoins);
         Assert.Equal("#2", panel.rankText.text);
         Assert.Contains("\"offlineMatches\":" + (offline + 1), PlayerPrefs.GetString("playerStats"));
 
         MenuMatchOverMP.Instance().Populate(2, 5);   // a second report of the same match adds nothing
-        Assert.Equal(37, PlayerPrefs.GetInt("highScore"));
+        Assert.Equal(38, PlayerPrefs.GetInt("highScore"));
 
         MatchManager.Instance().EndMatch();
         EngineHost.RunFrames(2);
@@ -138,8 +129,7 @@ public class MatchFlowTests : GameTest
     public void LeavingEarlyGoesToTheEmptySceneAndTheStartMenu()
     {
         BootMatch(GameType.SOLO);
-        AddPlayer<NetworkedPlayer>("me", true);
-        EngineHost.RunFrames(1);
+        Assert.NotNull(NetworkedPlayer.myPlayer);
         MatchManager.Instance().LeaveEarly();
         EngineHost.RunFrames(3);
         Assert.Equal("Empty", SceneManager.GetActiveScene().name);

@@ -5,8 +5,7 @@ using Xunit;
 
 /// <summary>
 /// J17, J18, J19 for the local player: weapon and armour swaps, health packs, riding a dinosaur, zone damage.
-/// The player and pickup prefabs the build lacks are built on the Resources placeholders at their paths,
-/// with the components and references the prefabs carried; the match makes the player through NetworkedPlayer.Create.
+/// The match makes the player, bots, pickups and dinosaurs from the prefabs the start registers.
 /// </summary>
 public class MatchPlayerTests : GameTest
 {
@@ -17,47 +16,11 @@ public class MatchPlayerTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static void MakePlayerPrefab() => MakePrefab<NetworkedPlayer>(NetworkedPlayer.prefabPath);
-
-    /// <summary>A player (or bot) prefab: its collider, nav obstacle, effects, health UI and zone audio/particles on child objects.</summary>
-    static T MakePrefab<T>(string path) where T : NetworkedPlayer
-    {
-        GameObject prefab = Resources.Load<GameObject>(path);
-        if (prefab.GetComponent<T>() != null)
-            return prefab.GetComponent<T>();
-        prefab.AddComponent<CapsuleCollider>();
-        prefab.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-        T np = prefab.AddComponent<T>();
-        np.fireEffect = Child<FireEffect>(prefab, "fireEffect");
-        np.healthBar = Child<HealthBar>(prefab, "healthBar");
-        np.clothingParts = Child<Transform>(prefab, "clothingParts");
-        np.HealthUI = Child<Animator>(prefab, "healthUI");
-        np.zoneAudio = Child<AudioSource>(prefab, "zoneAudio");
-        np.zoneDamageSource = Child<AudioSource>(prefab, "zoneDamageSource");
-        np.zoneDamage0 = Child<ParticleSystem>(prefab, "zoneDamage0");
-        np.zoneDamage1 = Child<ParticleSystem>(prefab, "zoneDamage1");
-        np.zoneDamage2 = Child<ParticleSystem>(prefab, "zoneDamage2");
-        return np;
-    }
-
-    static T MakePickupPrefab<T>(string path) where T : WorldPickup
-    {
-        GameObject prefab = Resources.Load<GameObject>(path);
-        T pickup = prefab.GetComponent<T>();
-        if (pickup == null)
-        {
-            pickup = prefab.AddComponent<T>();
-            pickup.pickupTrigger = Child<WorldPickupTrigger>(prefab, "trigger");
-        }
-        return pickup;
-    }
-
     /// <summary>Joins an offline solo match; MatchManager.Start makes the local player.</summary>
     static NetworkedPlayer BootMatch()
     {
         MatchManager.isInTutorial = false;
         BootStart();
-        MakePlayerPrefab();                               // after PrefabFactory has set the default (unarmed) gun
         GameController.SelectedGameType = GameType.SOLO;
         NetworkManagerTorrinex.Instance().JoinRandomGame();
         EngineHost.RunFrames(10);
@@ -71,7 +34,6 @@ public class MatchPlayerTests : GameTest
     [Fact]
     public void ASecondGunOfATypeReplacesTheFirstWhichDropsBackAsAPickup()
     {
-        MakePickupPrefab<WeaponPickup>("Prefabs/WeaponPickup").gunParent = Resources.Load<GameObject>("Prefabs/WeaponPickup").transform;
         NetworkedPlayer me = BootMatch();
         WeaponSlot slot = UIManager.Instance().smgSlot;
         slot.gameObject.SetActive(true);                  // the HUD slot is shown in play (its placeholder starts hidden)
@@ -117,7 +79,6 @@ public class MatchPlayerTests : GameTest
     [Fact]
     public void ASecondHelmetReplacesTheWornOneWhichDropsBackAsAPickup()
     {
-        MakePickupPrefab<ClothingPickup>("Prefabs/ClothingPickup").clothingParent = Resources.Load<GameObject>("Prefabs/ClothingPickup").transform;
         NetworkedPlayer me = BootMatch();
         ClothingPickup first = Helmet(0.1f), second = Helmet(0.4f);
         EngineHost.RunFrames(2);
@@ -146,7 +107,6 @@ public class MatchPlayerTests : GameTest
     [Fact]
     public void HealthPacksArePickedUpToCapacityAndAPackHealsOnlyAHurtPlayer()
     {
-        MakePickupPrefab<HealthPickup>("Prefabs/HealthPickup");
         NetworkedPlayer me = BootMatch();
         Assert.False(me.UseHealth());                     // no pack yet
 
@@ -171,9 +131,6 @@ public class MatchPlayerTests : GameTest
     /// spawned player gets, as the prefabs carried them), then runs on past the countdown: the match goes on.</summary>
     static NetworkedPlayer BootMatchWithBots()
     {
-        MakePrefab<AIPlayer>(AIPlayer.prefabPath).aiController = Resources.Load<GameObject>(AIPlayer.prefabPath).AddComponent<AIController>();
-        MakePickupPrefab<CratePickup>("Prefabs/CratePickup");
-        MakePickupPrefab<HealthPickup>("Prefabs/HealthPickup");
         NetworkedPlayer me = BootMatch();
         EngineHost.RunFrames(60 * 15);
         Assert.True(MatchManager.Instance().MatchStarted());
@@ -201,26 +158,9 @@ public class MatchPlayerTests : GameTest
         Assert.True(me.zoneDamage0.isPlaying);            // the out-of-zone effect, lowest severity
     }
 
-    /// <summary>The raptor prefabs: the arena's world dino ("Prefabs/Dinos/Raptor_World") and the rider's networked copy,
-    /// named by its E_DINO_TYPE, that the world dino points at as its basePrefab.</summary>
-    static void MakeRaptorPrefabs()
-    {
-        GameObject world = Resources.Load<GameObject>("Prefabs/Dinos/Raptor_World");
-        world.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-        WorldDinosaur dino = world.AddComponent<WorldDinosaur>();
-        dino.dinoType = E_DINO_TYPE.RAPTOR;
-        GameObject copy = Resources.Load<GameObject>(E_DINO_TYPE.RAPTOR.ToString());
-        dino.basePrefab = copy.AddComponent<BaseDinosaur>();
-        dino.basePrefab.saddleTransform = Child<Transform>(copy, "saddle");
-        dino.visualRoot = Child<Animator>(world, "visualRoot").transform;
-        dino.seat = Child<Transform>(world, "seat");
-        dino.pickupTrigger = Child<WorldPickupTrigger>(world, "trigger");
-    }
-
     [Fact]
     public void APlayerMountsAFreeDinoThatNoOneElseCanMountAndDismountsLeavingItWithItsHealth()
     {
-        MakeRaptorPrefabs();
         NetworkedPlayer me = BootMatchWithBots();
         UIManager ui = UIManager.Instance();
         foreach (Component slot in new Component[] { ui.pistolSlot, ui.smgSlot, ui.shotgunSlot, ui.rifleSlot, ui.headSlot, ui.faceSlot,

@@ -6,28 +6,11 @@ using Xunit;
 
 /// <summary>
 /// J14, J15, J16, J19: an offline match from the Play button to a room, its map scene, its first bot,
-/// the spawn pick, a hit on the bot and the shrinking zone. The prefabs and the PrefabFactory
-/// catalogue the build lacks are set on the placeholders at their paths, as the prefabs would hold.
+/// the spawn pick, a hit on the bot and the shrinking zone, with the prefabs the start registers; the
+/// PrefabFactory catalogue entries a test needs are set as the scene would hold them.
 /// </summary>
 public class MatchTests : GameTest
 {
-    static void MakeBotPrefab()
-    {
-        GameObject bot = Resources.Load<GameObject>(AIPlayer.prefabPath);
-        if (bot.GetComponent<AIPlayer>() != null)
-            return;
-        AIPlayer ai = bot.AddComponent<AIPlayer>();
-        ai.fireEffect = bot.AddComponent<FireEffect>();
-        ai.aiController = bot.AddComponent<AIController>();
-    }
-
-    static void MakePlayerPrefab()
-    {
-        GameObject player = Resources.Load<GameObject>(NetworkedPlayer.prefabPath);
-        if (player.GetComponent<NetworkedPlayer>() == null)
-            player.AddComponent<NetworkedPlayer>().fireEffect = player.AddComponent<FireEffect>();
-    }
-
     static void MakeCatalogue()
     {
         PrefabFactory factory = PrefabFactory.Instance;
@@ -54,7 +37,6 @@ public class MatchTests : GameTest
     [Fact]
     public void OfflinePlayCreatesTheLocalRoomLoadsItsMapAndAddsANamedBot()
     {
-        MakeBotPrefab();
         PlayOffline(Difficulty.MEDIUM);
 
         var props = PhotonNetwork.room.CustomProperties;
@@ -79,7 +61,6 @@ public class MatchTests : GameTest
     [Fact]
     public void SpawnIsPickedAtRandomThenWhereThePlayerTaps()
     {
-        MakePlayerPrefab();
         // The map's corners, as the scene places them, before its objects start.
         System.Action<Scene, LoadSceneMode> corners = (scene, mode) =>
         {
@@ -106,10 +87,9 @@ public class MatchTests : GameTest
     [Fact]
     public void AShotThatHitsABotTakesItsDamageTimesTheBotHandicapAndADeadBotTakesNone()
     {
-        MakeBotPrefab();
         PlayOffline(Difficulty.MEDIUM);
         EngineHost.RunFrames(60 * 6);
-        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().Single();
+        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().First();
         float damage = Weapon.ActualDamage(5f, Weapon.Type.HEAVY, 1);
 
         // A human's shot (no bot view id) below HARD hurts a bot 1.5 times as much.
@@ -127,13 +107,9 @@ public class MatchTests : GameTest
     [Fact]
     public void AnAmmoBoxPickedUpOnTheMasterFillsUpToCapacityOnceAndAHiddenBoxGivesNothing()
     {
-        MakeBotPrefab();
-        GameObject box = Resources.Load<GameObject>("Prefabs/AmmoPickup");
-        if (box.GetComponent<AmmoPickup>() == null)
-            box.AddComponent<AmmoPickup>();
         PlayOffline(Difficulty.EASY);
         EngineHost.RunFrames(60 * 6);
-        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().Single();
+        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().First();
         int before = LightAmmo(bot);
 
         AmmoPickup ammo = AmmoPickup.Create(Weapon.Type.LIGHT, false);

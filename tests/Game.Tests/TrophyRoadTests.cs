@@ -25,6 +25,7 @@ public class TrophyRoadTests : GameTest
     [Fact]
     public void MatchRanksMoveTrophiesAndLeagueAndReachedGemPrizeIsClaimedOnce()
     {
+        BootStart();                              // the managers the prizes report through (analytics)
         PlayerPrefs.SetString("leagueInfo", "{\"trophies\":0,\"highestTrophies\":0}");
         GameController.numGems = 100;
         MenuTrophyRoad road = MenuTestKit.Make<MenuTrophyRoad>();

@@ -272,7 +272,7 @@ namespace UnityEngine
 
 		internal static void LogException(Exception e)
 		{
-			Debug.LogError(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace + (Environment.GetEnvironmentVariable("DBGST") != null ? Environment.StackTrace : ""));
+			Debug.LogError(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
 		}
 
 		// ---- life cycle ----
