@@ -165,7 +165,76 @@ public partial class PrefabFactory : MonoBehaviour {
     void Awake () {
         DontDestroyOnLoad(gameObject);
         Weapon.defaultDescriptor = defaultWeapon.GetDescriptor();
+        OrganizeEntries();
         _instance = this;
+    }
+
+    /// <summary>
+    /// Sorts the catalogue into organizedEntries: weapon ids by rarity and by type (the default weapon is no loot), and
+    /// clothing ids by type and rarity. The loot box blacklist holds the clothing unlocked otherwise than by loot box;
+    /// the base items are the others.
+    /// </summary>
+    private void OrganizeEntries()
+    {
+        List<string>[] byRarity = { new List<string>(), new List<string>(), new List<string>() };
+        List<string>[] byType = { new List<string>(), new List<string>(), new List<string>(), new List<string>() };
+        foreach (PrefabEntry e in weaponEntries)
+        {
+            Weapon w = e.gameObject.GetComponent<Weapon>();
+            if (string.Equals(e.id, defaultWeapon.Id()) == false)
+            {
+                byRarity[(int)w.rarity].Add(e.id);
+                byType[(int)w.type].Add(e.id);
+            }
+        }
+
+        List<string> blacklist = new List<string>();
+        foreach (PrefabEntry e in clothingEntries)
+        {
+            if (IsAvailableInLootBox(e.id) == false)
+            {
+                blacklist.Add(e.id);
+            }
+        }
+
+        organizedEntries = new OrganizedEntries();
+        organizedEntries.weaponIds_common = byRarity[(int)Rarity.COMMON].ToArray();
+        organizedEntries.weaponIds_uncommon = byRarity[(int)Rarity.UNCOMMON].ToArray();
+        organizedEntries.weaponIds_rare = byRarity[(int)Rarity.RARE].ToArray();
+        organizedEntries.meleeIds = byType[(int)Weapon.Type.MELEE].ToArray();
+        organizedEntries.lightIds = byType[(int)Weapon.Type.LIGHT].ToArray();
+        organizedEntries.mediumIds = byType[(int)Weapon.Type.MEDIUM].ToArray();
+        organizedEntries.heavyIds = byType[(int)Weapon.Type.HEAVY].ToArray();
+        organizedEntries.lootBoxBlacklist = blacklist.ToArray();
+        organizedEntries.armorList = new OrganizedEntries.ClothingList[(int)Clothing.Type.COUNT];
+        organizedEntries.baseArmorList = new OrganizedEntries.ClothingList[(int)Clothing.Type.COUNT];
+        for (int i = 0; i < (int)Clothing.Type.COUNT; i++)
+        {
+            organizedEntries.armorList[i] = OrganizeClothing((Clothing.Type)i, false);
+            organizedEntries.baseArmorList[i] = OrganizeClothing((Clothing.Type)i, true);
+        }
+    }
+
+    private OrganizedEntries.ClothingList OrganizeClothing(Clothing.Type type, bool baseItemsOnly)
+    {
+        OrganizedEntries.ClothingList list = new OrganizedEntries.ClothingList();
+        list.rarityList = new OrganizedEntries.RarityList[(int)Rarity.COUNT];
+        for (int i = 0; i < list.rarityList.Length; i++)
+        {
+            List<string> ids = new List<string>();
+            foreach (PrefabEntry e in clothingEntries)
+            {
+                Clothing c = e.gameObject.GetComponent<Clothing>();
+                if (c.type == type && (int)c.rarity == i && (baseItemsOnly == false || ClothingCanAppearInLootBox(e.id)))
+                {
+                    ids.Add(e.id);
+                }
+            }
+            list.rarityList[i] = new OrganizedEntries.RarityList();
+            list.rarityList[i].ids = ids.ToArray();
+        }
+
+        return list;
     }
 
     public Head GetHead(string id)
@@ -977,7 +1046,10 @@ public partial class PrefabFactory : MonoBehaviour {
     // The prefabs the scene's PrefabFactory lists are not in the repository. Each default below is the blank placeholder
     // the engine gives for a missing prefab, given what the code reads from it: the head ids the code names (defaults,
     // achievement and VIP heads) under the display names of CharacterSelectButtons' price table, the emote ids of
-    // EmoteUI's price table, an emblem for each achievement hook, the "unarmed" weapon, one item per clothing lock state.
+    // EmoteUI's price table, an emblem for each achievement hook, the "unarmed" weapon, a light, medium and heavy gun of
+    // each rarity the loot draws (ids the code names), an armour item of each type and rarity the loot draws
+    // (Clothing.RandomArmorType) and one item per other clothing lock state. A loot item's descriptor is its prefab's,
+    // as JSON.
 
     static Transform Part(Transform parent, string name)
     {
@@ -1044,12 +1116,34 @@ public partial class PrefabFactory : MonoBehaviour {
         return body;
     }
 
+    static PrefabEntry WeaponEntry(string id, Weapon.Type type, Rarity rarity, float stat)
+    {
+        Weapon w = Resources.Load<Weapon>("Weapons/" + id);
+        w.id = id;
+        w.type = type;
+        w.rarity = rarity;
+        w.bursts = 1;
+        w.baseDamageStat = w.baseRateOfFireStat = w.baseAccuracyStat = stat;
+        return new PrefabEntry { id = id, descriptor = JsonUtility.ToJson(w.GetDescriptor()), gameObject = w.gameObject };
+    }
+
     static PrefabEntry[] DefaultWeaponEntries()
     {
         Weapon unarmed = Resources.Load<Weapon>("Weapons/unarmed");
         unarmed.id = "unarmed";
         unarmed.type = Weapon.Type.MELEE;
-        return new PrefabEntry[] { new PrefabEntry { id = unarmed.id, descriptor = unarmed.id, gameObject = unarmed.gameObject } };
+        return new PrefabEntry[] {
+            new PrefabEntry { id = unarmed.id, descriptor = unarmed.id, gameObject = unarmed.gameObject },
+            WeaponEntry("uzi", Weapon.Type.LIGHT, Rarity.COMMON, 3f),
+            WeaponEntry("crossbow", Weapon.Type.MEDIUM, Rarity.COMMON, 3f),
+            WeaponEntry("ak74", Weapon.Type.HEAVY, Rarity.COMMON, 3f),
+            WeaponEntry("revolver", Weapon.Type.LIGHT, Rarity.UNCOMMON, 5f),
+            WeaponEntry("acidLauncher", Weapon.Type.MEDIUM, Rarity.UNCOMMON, 5f),
+            WeaponEntry("sniperRifle", Weapon.Type.HEAVY, Rarity.UNCOMMON, 5f),
+            WeaponEntry("laserCannon", Weapon.Type.LIGHT, Rarity.RARE, 8f),
+            WeaponEntry("bolaLauncher", Weapon.Type.MEDIUM, Rarity.RARE, 8f),
+            WeaponEntry("miniGun", Weapon.Type.HEAVY, Rarity.RARE, 8f),
+        };
     }
 
     static PrefabEntry ClothingEntry(string id, Clothing.Type type, Rarity rarity, Clothing.UnlockType unlockType)
@@ -1061,14 +1155,25 @@ public partial class PrefabFactory : MonoBehaviour {
         c.unlockType = unlockType;
         c.bodyParts = c.rightArmParts = c.leftArmParts = c.rightLegParts = c.leftLegParts = c.headParts_A = c.headParts_B = new ClothingPart[0];
         c.worldModel = Part(c.transform, "worldModel").gameObject;
-        return new PrefabEntry { id = id, descriptor = id, gameObject = c.gameObject };
+        c.Generate();
+        return new PrefabEntry { id = id, descriptor = JsonUtility.ToJson(c.comboDescriptor), gameObject = c.gameObject };
     }
 
     static PrefabEntry[] DefaultClothingEntries()
     {
         return new PrefabEntry[] {
             ClothingEntry("helmet_common", Clothing.Type.HEAD_ARMOR, Rarity.COMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("helmet_uncommon", Clothing.Type.HEAD_ARMOR, Rarity.UNCOMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("helmet_rare", Clothing.Type.HEAD_ARMOR, Rarity.RARE, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("vest_common", Clothing.Type.BODY_ARMOR, Rarity.COMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("vest_uncommon", Clothing.Type.BODY_ARMOR, Rarity.UNCOMMON, Clothing.UnlockType.LOOTBOX),
             ClothingEntry("vest_rare", Clothing.Type.BODY_ARMOR, Rarity.RARE, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("pants_common", Clothing.Type.LEG_ARMOR, Rarity.COMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("pants_uncommon", Clothing.Type.LEG_ARMOR, Rarity.UNCOMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("pants_rare", Clothing.Type.LEG_ARMOR, Rarity.RARE, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("boots_common", Clothing.Type.SHOES, Rarity.COMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("boots_uncommon", Clothing.Type.SHOES, Rarity.UNCOMMON, Clothing.UnlockType.LOOTBOX),
+            ClothingEntry("boots_rare", Clothing.Type.SHOES, Rarity.RARE, Clothing.UnlockType.LOOTBOX),
             ClothingEntry("shirt_share", Clothing.Type.SHIRT, Rarity.COMMON, Clothing.UnlockType.SHARE_SOCIAL),
             ClothingEntry("shoes_youtube", Clothing.Type.SHOES, Rarity.UNCOMMON, Clothing.UnlockType.YOUTUBE_SUBSCRIBE),
         };

@@ -56,7 +56,23 @@ public static class Program
         ("MissionsUI", "MenuStart", "", false, 1, null), ("MissionSlot", "MissionsUI", "", true, 3, (c, i) => ((MissionSlot)c).slot = i),
         ("goalTexts rewardTexts timerTexts gemIcons coinIcons", "MissionSlot", "", true, 1, null), ("EmblemsMenu", "StatsWindow", "", true, 1, null),
         ("EmblemEntry", "EmblemsMenu", "content", true, 14, (c, i) => ((EmblemEntry)c).emblem = UnityEngine.Object.FindObjectOfType<PrefabFactory>().emblems[i]),
+        // The arenas' corners, square around the first zone (PlayAreaWall: radius 225 in a match, 80 in the tutorial),
+        // and the match arena's loot areas on rings around its middle, of each rarity, reaching dinosaurs of each size.
+        ("origin right forward", "Arena", "", true, 1, (c, i) => c.transform.localPosition = Corner(c.name, 140f)),
+        ("origin right forward", "TutorialArena", "", true, 1, (c, i) => c.transform.localPosition = Corner(c.name, 55f)),
+        ("LootArea", "Arena", "", true, 12, (c, i) =>
+        {
+            LootArea area = (LootArea)c;
+            area.transform.localPosition = Quaternion.Euler(0f, i * 30f, 0f) * Vector3.forward * (40f + 40f * (i % 3));
+            area.radius = 8f;
+            area.rarity = (Rarity)(i % 3);
+            area.reachesSmall = true;
+            area.reachesMedium = i % 2 == 0;
+            area.reachesLarge = i % 4 == 0;
+        }),
     };
+
+    static Vector3 Corner(string name, float half) => new Vector3(name == "right" ? half : -half, 0f, name == "forward" ? half : -half);
 
     // The prefabs the code instantiates by path, with the components each carried (what the code reads off it), on the
     // prefab and on child objects of its own; the engine stand-in builds them when the path is loaded and fills their

@@ -19,7 +19,8 @@ namespace UnityEngine
 	internal static class SceneBuilder
 	{
 		// The start's list: child (a component type, else blank objects of each name given), under (a type), path (blank
-		// objects between), whether the top one is active at load, how many, and the values the scene gave each.
+		// objects between), whether the top one is active at load, how many, and the values the scene gave each (given a
+		// blank object's Transform).
 		internal static (string child, string under, string path, bool active, int count, Action<Component, int> set)[] Held = { };
 		static readonly List<GameObject> s_Held = new List<GameObject>();
 
@@ -68,7 +69,7 @@ namespace UnityEngine
 						var go = Child(at, name, null);
 						if (at == parent) go.m_ActiveSelf = h.active;
 						made.Add(go);
-						if (type == null) continue;
+						if (type == null) { h.set?.Invoke(go.m_Transform, i); continue; }
 						var c = go.AddComponentSilently(type);
 						h.set?.Invoke(c, i);
 						scene.Add(c);
