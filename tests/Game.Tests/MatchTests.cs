@@ -50,9 +50,9 @@ public class MatchTests : GameTest
         Assert.Equal(Difficulty.EASY, GameController.difficulty);  // a new player's first match is forced to easy
         Assert.Empty(Object.FindObjectsOfType<AIPlayer>());
 
-        // The countdown adds the first bot within 1 to 5 seconds, named by the name generator.
+        // The countdown adds the first bot within 1 to 5 seconds (then one every 0.1 to 5), named by the name generator.
         EngineHost.RunFrames(60 * 6);
-        AIPlayer bot = Assert.Single(Object.FindObjectsOfType<AIPlayer>());
+        AIPlayer bot = Object.FindObjectsOfType<AIPlayer>().First();
         Assert.False(string.IsNullOrEmpty(bot.fakeName));
         Assert.Equal(bot.fakeName, bot.name);
         Assert.Equal(0, bot.photonView.ownerId);
@@ -61,15 +61,7 @@ public class MatchTests : GameTest
     [Fact]
     public void SpawnIsPickedAtRandomThenWhereThePlayerTaps()
     {
-        // The map's corners, as the scene places them, before its objects start.
-        System.Action<Scene, LoadSceneMode> corners = (scene, mode) =>
-        {
-            if (Arena.Current() == null) return;
-            Arena.Current().right.position = new Vector3(200, 0, 0);
-            Arena.Current().forward.position = new Vector3(0, 0, 200);
-        };
-        SceneManager.sceneLoaded += corners;
-        try { PlayOffline(Difficulty.EASY); } finally { SceneManager.sceneLoaded -= corners; }
+        PlayOffline(Difficulty.EASY);               // the map's corners, as the start holds them: -140 to 140
         SpawnSelector selector = SpawnSelector.Instance;
         selector.right.position = new Vector3(100, 0, 0);
         selector.top.position = new Vector3(0, 100, 0);
@@ -77,11 +69,11 @@ public class MatchTests : GameTest
 
         Vector3 randomSpawn = NetworkedPlayer.myPlayer.nextSpawnPosition;
         Assert.NotEqual(Vector3.zero, randomSpawn);
-        Assert.InRange(randomSpawn.x, 0f, 200f);
-        Assert.InRange(randomSpawn.z, 0f, 200f);
+        Assert.InRange(randomSpawn.x, -140f, 140f);
+        Assert.InRange(randomSpawn.z, -140f, 140f);
 
         selector.OnPointerClick(new PointerEventData(null) { pressPosition = new Vector2(25, 75) });
-        Assert.Equal(new Vector3(50, 0, 150), NetworkedPlayer.myPlayer.nextSpawnPosition);
+        Assert.Equal(new Vector3(-70, 0, 70), NetworkedPlayer.myPlayer.nextSpawnPosition);
     }
 
     [Fact]

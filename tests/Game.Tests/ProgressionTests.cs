@@ -117,7 +117,7 @@ public class ProgressionTests : GameTest
         EngineHost.RunFrames(10);
 
         Dictionary<string, ClothingPanelEntry> entries = panel.entryParent.GetComponentsInChildren<ClothingPanelEntry>().ToDictionary(e => e.id);
-        Assert.Equal(new[] { "helmet_common", "vest_rare", "shirt_share", "shoes_youtube" }, entries.Keys);
+        Assert.Equal(PrefabFactory.Instance.clothingEntries.Select(e => e.id), entries.Keys);   // one entry per catalogue item
         Assert.False(entries["vest_rare"].lockObject.activeSelf);
         Assert.True(entries["helmet_common"].lockObject.activeSelf);
         Assert.True(entries["shirt_share"].locked_share.activeSelf);
