@@ -131,12 +131,11 @@ public static class Program
                     new GameObject("Camera", typeof(Camera)).transform.SetParent(new GameObject("UICamera") { tag = "UICamera" }.transform);
                 }
                 if (scene.name == StartScene)
+                {
                     foreach (var held in startParents)
                         if (UnityEngine.Object.FindObjectOfType(FindType(held.Key)) is Component child && UnityEngine.Object.FindObjectOfType(FindType(held.Value)) is Component parent)
                             child.transform.SetParent(parent.transform);
-                // The snapshot cameras carried the scripts that hand each render on to their snapshot.
-                if (scene.name == StartScene)
-                {
+                    // The snapshot cameras carried the scripts that hand each render on to their snapshot.
                     HighScoreSnapshot.Instance().camera.gameObject.AddComponent<SnapshotCamera>().highScoreSnapshot = HighScoreSnapshot.Instance();
                     ShareSnapshot.Instance().camera.gameObject.AddComponent<SnapshotShareCamera>().shareSnapshot = ShareSnapshot.Instance();
                 }
