@@ -17,6 +17,7 @@ public class MatchResultsTests : GameTest
         NetworkedPlayer me = NetworkedPlayer.myPlayer;
         Assert.True(me.hasSpawned);
         Assert.True(Object.FindObjectsOfType<AIPlayer>().Length > 1);
+        Assert.Contains(Object.FindObjectsOfType<WorldPickup>(), p => !p.IsHidden());   // the countdown dropped the arena's loot
 
         for (int i = 0; i < 60 * 600 && MenusManager.Instance().GetCurMenuType() != MenuType.MP_MATCH_OVER; i++)
             EngineHost.RunFrames(1);
