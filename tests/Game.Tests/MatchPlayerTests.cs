@@ -127,8 +127,7 @@ public class MatchPlayerTests : GameTest
         Assert.Equal(0.3f + ServerSideSettings.CurrentSettings().healAmount, (float)Field("healthTarget").GetValue(me), 4);   // health climbs to it
     }
 
-    /// <summary>Boots a match whose countdown fills it with bots (their prefab, and the crate and health pack each
-    /// spawned player gets, as the prefabs carried them), then runs on past the countdown: the match goes on.</summary>
+    /// <summary>Boots a match whose countdown fills it with bots, then runs on past the countdown: the match goes on.</summary>
     static NetworkedPlayer BootMatchWithBots()
     {
         NetworkedPlayer me = BootMatch();
