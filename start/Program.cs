@@ -3,7 +3,7 @@
 // runs frames, and reads typed commands on standard input standing in for the player's taps:
 //   tap Type.Method [args]   calls that public method on the live object of that type (or the static method), then runs a frame
 //   tap Type[N].Method ...   the same on the Nth live object of that type (from 0, in the order the scene holds them)
-//   show Type                activates the inactive scene window of that type (standing in for the scene button that opens it)
+//   show Type                activates the inactive scene window of that type and the inactive objects above it (standing in for the scene button that opens it)
 //   wait N                   runs N frames
 // End of input quits as the app would (OnApplicationQuit, PlayerPrefs saved). What it shows is the Debug.Log output.
 using System;
@@ -200,14 +200,17 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Activates the inactive scene object of that type, as the scene button that opens that window does.</summary>
+    /// <summary>Activates the inactive scene object of that type and each inactive object above it, so that it is active in
+    /// the hierarchy, as the scene button that opens that window does.</summary>
     public static void Show(string typeName)
     {
         Type type = FindType(typeName) ?? throw new ArgumentException("no type " + typeName);
         Component window = UnityEngine.Object.FindObjectsOfType(type, true).OfType<Component>().FirstOrDefault(c => !c.gameObject.activeInHierarchy)
             ?? throw new InvalidOperationException("no inactive " + typeName);
         Console.WriteLine("> show " + typeName);
-        window.gameObject.SetActive(true);
+        for (Transform t = window.transform; t != null; t = t.parent)
+            if (!t.gameObject.activeSelf)
+                t.gameObject.SetActive(true);
     }
 
     /// <summary>Calls Type.Method (or Type[N].Method) with the given words as arguments, on the live object of that type
