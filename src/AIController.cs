@@ -170,7 +170,7 @@ public partial class AIController : SimpleFSM
 			}
 			// Example: maxHealth 100 and fleeThreshold 0.5 give a cut-off of 50 health. At 40
 			// health the AI only flees from a hitter with at least 80.
-			if (doesFlee && aiPlayer.health < fleeThreshold * aiPlayer.maxHealth && hitter.health >= aiPlayer.health * 2f)
+			if (doesFlee && aiPlayer.health < fleeThreshold * aiPlayer.maxHealth && hitter != null && hitter.health >= aiPlayer.health * 2f)
 			{
 				if (Time.time >= nextFlee && aiPlayer.NeedsGun())
 				{
