@@ -482,9 +482,9 @@ public class AIPlayer : NetworkedPlayer
             {
                 yield return Util.WaitForSeconds(5f);
             }
-            else if (matchHasStarted == false && MatchManager.Instance() != null)
+            else if (matchHasStarted == false)
             {
-                matchHasStarted = MatchManager.Instance().MatchStarted();
+                matchHasStarted = MatchManager.Instance() != null && MatchManager.Instance().MatchStarted();
                 yield return Util.WaitForSeconds(5f);
             }
             else if (matchHasStarted != false)
@@ -710,7 +710,7 @@ public class AIPlayer : NetworkedPlayer
                 }
 
                 sqrMag = Vector3.SqrMagnitude(transform.position - aiController.target.transform.position);
-                if (sqrMag >= 4f || checkDist)
+                if (sqrMag >= 4f || !checkDist)
                 {
                     // Preference runs heavy, then medium, then light, counting only weapons that
                     // have ammo, and falls back to melee.
