@@ -235,7 +235,7 @@ public partial class AchievementTracker : MonoBehaviour
 	/// <summary>
 	/// Reports the raw amount at ROUND scope first, then the stored running value at TOTAL scope. A
 	/// negative value lowers the stored total in increment mode. Example: stored 7 plus 3 gives
-	/// ROUND 3, then TOTAL 10.
+	/// ROUND 3, then TOTAL 10. Replace mode takes lifetime totals, so it skips the ROUND check.
 	/// </summary>
 	List<Emblem> AddOrIncrementStatistic(E_ACH_GOAL type, E_ACH_MOD modifier, float value, bool replace = false)
 	{
@@ -246,7 +246,7 @@ public partial class AchievementTracker : MonoBehaviour
 		achDef.amount = value;
 		
 		// Emblems from the ROUND check come first in the returned list.
-		List<Emblem> emblems = ProcessAchievement(achDef);
+		List<Emblem> emblems = replace ? new List<Emblem>() : ProcessAchievement(achDef);
 			
 		foreach (Statistic item in instance.statistics)
 		{
@@ -343,7 +343,7 @@ public partial class AchievementTracker : MonoBehaviour
 		// KILLS < 2-MOD: 
 		//
 		
-		Dictionary<E_ACH_MOD[], int> killMods = new Dictionary<E_ACH_MOD[], int>();
+		Dictionary<E_ACH_MOD[], int> killMods = new Dictionary<E_ACH_MOD[], int>(new ModArrayComparer());
 		foreach (TrackedKill kill in kills)
 		{
 			if (killMods.ContainsKey(kill.modifiers))
@@ -613,6 +613,31 @@ public partial class AchievementTracker : MonoBehaviour
 	/// Shared across calls; adding to a returned list changes the result of later calls.
 	/// </summary>
 	static List<Emblem> noEmblems = new List<Emblem>();
+
+	private class ModArrayComparer : IEqualityComparer<E_ACH_MOD[]>
+	{
+		public bool Equals(E_ACH_MOD[] a, E_ACH_MOD[] b)
+		{
+			if (a == b) return true;
+			if (a == null || b == null || a.Length != b.Length) return false;
+			for (int i = 0; i < a.Length; i++)
+			{
+				if (a[i] != b[i]) return false;
+			}
+			return true;
+		}
+
+		public int GetHashCode(E_ACH_MOD[] a)
+		{
+			if (a == null) return 0;
+			int h = 17;
+			foreach (E_ACH_MOD m in a)
+			{
+				h = unchecked(h * 31 + (int)m);
+			}
+			return h;
+		}
+	}
 
 	
 	

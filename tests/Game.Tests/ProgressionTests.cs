@@ -242,4 +242,14 @@ public class ProgressionTests : GameTest
         Assert.True(firstCharacter.IsUnlocked());
         Assert.Equal(10f, AchievementTracker.StatsSerializer.FromPlayerPrefs().Single(st => st.statType == E_ACH_GOAL.OFFLINE_MATCHES).statValue);
     }
+
+    [Fact]
+    public void LifetimeKillsFromTheCloudSaveCountForTheTotalButNotForOneRound()
+    {
+        Boot();
+        GameController.playerStats.offlineKills = 6;
+        AchievementTracker.ProcessPreexistingData(true);
+        Assert.Equal(6f, AchievementTracker.GetProgress(E_ACH_GOAL.KILLS, new[] { E_ACH_MOD.NONE }));
+        Assert.False(PrefabFactory.Instance.emblems[2].IsUnlocked()); // 5 kills in one round
+    }
 }
