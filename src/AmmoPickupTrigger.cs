@@ -31,9 +31,17 @@ public partial class AmmoPickupTrigger : WorldPickupTrigger {
 	protected override void OnTriggerExit(Collider other) {
 		NetworkedPlayer player;
 		if (ColliderDictionaryManager.Instance.TryGet(other, out player) && player != null && player.photonView.isMine) {
-			// Exit removes the whole entry at once, so leaving with any collider resets the count
-			// and a later overlap grants ammo again.
-			playerContacts.Remove(player);
+			// Exit decrements the count and removes the entry only when the last collider leaves,
+			// so a later overlap grants ammo again only after a full exit.
+			int count;
+			if (playerContacts.TryGetValue(player, out count)) {
+				if (count > 1) {
+					playerContacts[player] = count - 1;
+				}
+				else {
+					playerContacts.Remove(player);
+				}
+			}
 		}
 	}
 
