@@ -15,6 +15,7 @@ public partial class ArCullingSetup : MonoBehaviour
 
 		cullingMatrix = GetComponent<Camera>().cullingMatrix;
 		cullingMatrixSet = true;
+		arCamera.cullingMatrix = cullingMatrix;
 
 		Destroy(GetComponent<Camera>());
 	}
