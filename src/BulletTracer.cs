@@ -299,7 +299,7 @@ public partial class BulletTracer : MonoBehaviour {
                         if (!shooter.IsTeammate(netPlayer)) {
                             // Damage is only broadcast for opponents; hitting a teammate only
                             // shows a marker to the local shooter.
-                            netPlayer.photonView.RPC("HitCheck", PhotonTargets.All, damage, transform.position, transform.forward, shooter.photonView.viewID, shooter.AiPhotonViewId(), gunDescriptor.effect);
+                            netPlayer.photonView.RPC("HitCheck", PhotonTargets.All, damage, transform.position, transform.forward, shooter.photonView.viewID, shooter.AiPhotonViewId(), gunDescriptor != null ? gunDescriptor.effect : Weapon.Effect.NONE);
                         } else if (shooter == NetworkedPlayer.myPlayer) {
                             netPlayer.ShowTeammateMarker();
                         }
