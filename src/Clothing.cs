@@ -456,7 +456,7 @@ public partial class Clothing : MonoBehaviour
         // Recycles items of the same type already under bodyParent, which stops two items filling
         // one slot. This runs before the Clothing is reparented onto bodyParent, so it does not
         // find itself.
-        if (purgeExistingItems)
+        if (purgeExistingItems && bodyParent != null)
         {
             foreach (var clothes in bodyParent.GetComponentsInChildren<Clothing>())
             {
