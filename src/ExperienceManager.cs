@@ -45,7 +45,7 @@ public partial class ExperienceManager : MonoBehaviour {
 	/// </summary>
 	void OnApplicationPause(bool hasFocus)
 	{
-		if(hasFocus)
+		if(!hasFocus)
 			return;
 
 		Save();
