@@ -77,8 +77,8 @@ public partial class GameCamera : MonoBehaviour
 			this.forward = base.transform.forward;
 			this.forward.y = 0f;
 			this.back = -this.forward;
-			// Cross of forward and up gives the horizontal right-hand axis.
-			GameCamera.right = Vector3.Cross(this.forward, Vector3.up);
+			// Cross of up and forward gives the horizontal right-hand axis.
+			GameCamera.right = Vector3.Cross(Vector3.up, this.forward);
 			this.left = -GameCamera.right;
 			this.lastRotation = base.transform.rotation;
 		}
