@@ -413,7 +413,7 @@ public partial class GameController : MonoBehaviour
 
             if (dbResponse != null)
             {
-                if (dbResponse.Item != null && dbResponse.Item.clothingList != null && dbResponse.Item.clothingList.SS != null && dbResponse.Item.clothingList.SS.Length > 0)
+                if (dbResponse.Item != null)
                 {
                     if (dbResponse.Item.ammoLevel != null && !string.IsNullOrEmpty(dbResponse.Item.ammoLevel.N))
                     {

@@ -7,7 +7,7 @@ using Xunit;
 public class CloudBackupTests : GameTest
 {
     [Fact]
-    public void BackupStoresTheProfileInTheTableAndRestoreOfThatItemAppliesNothingWithoutClothing()
+    public void BackupStoresTheProfileInTheTableAndRestoreAppliesIt()
     {
         BootStart(3);
         GameController gc = GameController.Instance;
@@ -22,11 +22,11 @@ public class CloudBackupTests : GameTest
         Assert.Equal(GameController.numGems.ToString(), (string)item["gems"]["N"]);
         Assert.Null(item["clothingList"]);
 
-        GameController.GetCoins(7);
         int coins = GameController.numCoins;
+        GameController.GetCoins(7);
         gc.OnRestoreUnlockablesPressed();
         gc.OnCloudPromptAccept();
-        Assert.True(MenuTestKit.RunUntil(() => gc.cloudMessageText.text == Localizer.String("gr_214")));
+        Assert.True(MenuTestKit.RunUntil(() => gc.cloudMessageText.text == Localizer.String("gr_213")));
         Assert.Equal(coins, GameController.numCoins);
     }
 
