@@ -60,6 +60,12 @@ public partial class InputManager : MonoBehaviour
         attackStart = zero;
         moveStart = zero;
         curMove = zero;
+        moveStart_screen = curMove_screen = Vector3.zero;
+        attackStart_screen = curAttack_screen = Vector3.zero;
+        holdingAttack = false;
+        attackDragged = false;
+        moveIndex = -1;
+        attackIndex = -1;
     }
 
     private void OnDestroy()
