@@ -46,6 +46,8 @@ public partial class InputManager2 : MonoBehaviour
         attackStart = zero;
         moveStart = zero;
         curMove = zero;
+        moveIndex = -1;
+        attackIndex = -1;
     }
 
     private void OnDestroy()
@@ -160,12 +162,12 @@ public partial class InputManager2 : MonoBehaviour
         else if (g.fingerIndex == attackIndex) //attack touch
         {
             curAttack = pos;
-            float dist = Vector2.Distance(moveStart, curMove);
+            float dist = Vector2.Distance(attackStart, curAttack);
             if (dist > threshhold)
             {
-                Vector2 tempVec = curMove - moveStart;
+                Vector2 tempVec = curAttack - attackStart;
                 tempVec *= (threshhold / dist);
-                curMove = moveStart + tempVec;
+                curAttack = attackStart + tempVec;
             }
             rightThumbImage.transform.position = uiCanvas.worldCamera.ScreenToWorldPoint(
                 new Vector3(curAttack.x * uiCanvas.pixelRect.width,
