@@ -47,6 +47,7 @@ public partial class LootBox : MonoBehaviour {
 
     public void StartLootBox(int boxType, bool noDuplicates)
     {
+		transform.parent.gameObject.SetActive(true);
 		lootRarity = (Rarity)boxType;
 		this.noDuplicates = noDuplicates;
 

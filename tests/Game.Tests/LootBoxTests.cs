@@ -35,9 +35,8 @@ public class LootBoxTests : GameTest
         MenusManager.Instance().OpenMenu(MenuType.CHARACTER); // the menu tutorial's next step
         Assert.Equal(2, GameController.menuTutorialStatus);
 
-        Program.Show("LootBox"); // the typed `show`, for the scene that showed the crate again
-        Assert.True(box.gameObject.activeInHierarchy);
         controller.Open((int)Rarity.COMMON);
+        Assert.True(box.gameObject.activeInHierarchy); // the crate is shown again
         box.GiveLoot();
         box.FinishLootBox(false); // declined: no gems, counted, the tutorial step not taken again
         Assert.Equal(gems + prize, GameController.numGems);
