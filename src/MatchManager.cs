@@ -475,7 +475,7 @@ public partial class MatchManager : Photon.PunBehaviour
             }
             else
             {
-                if (c.owner == owner)
+                if (c.owner == owner && c.aiPhotonViewId < 0)
                 {
                     i = c;
                     break;
@@ -2673,6 +2673,10 @@ public partial class MatchManager : Photon.PunBehaviour
         // disable animations and such on all the NetworkPlayers
         foreach (NetworkedPlayer np in networkedPlayers)
         {
+            if (np == null)
+            {
+                continue;
+            }
             AIController[] ais = np.GetComponentsInChildren<AIController>();
             for (int i = 0; i < ais.Length; i++)
             {
