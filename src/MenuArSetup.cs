@@ -163,6 +163,7 @@ public partial class MenuArSetup : Menu
 
         if(prevSetupStep != setupStep)
         {
+            prevSetupStep = setupStep;
             return true;
         }
 
