@@ -85,9 +85,9 @@ public partial class MenuFriends : Menu
 			}
 			else
 			{
-				// When s1 is "unknown" this returns 1 even if s2 is also "unknown", so the
-				// comparison is not symmetric for two unknowns.
-				return 1;
+				// When s1 is "unknown" this returns 1, unless s2 is also "unknown", in which
+				// case the two compare equal.
+				return string.Equals(s2.displayName, "unknown") ? 0 : 1;
 			}
 		});
 		this.instructionsText.SetActive(statusList.Count == 0);
