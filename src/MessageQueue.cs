@@ -10,6 +10,7 @@ public partial class MessageQueue : MonoBehaviour
   private Queue<Message> queue = new Queue<Message>();
   public Animator animator;
   public UnityEngine.UI.Text text;
+  private bool showing;
 
   /// <summary>
   /// Shows one message at a time. The next one starts only after the animator is back in its
@@ -17,10 +18,11 @@ public partial class MessageQueue : MonoBehaviour
   /// </summary>
   private void Update()
   {
-    if (queue.Count > 0)
+    if (queue.Count > 0 && !showing)
     {
       if (animator.GetCurrentAnimatorStateInfo(0).IsName("MessageIdle"))
       {
+        showing = true;
         StartCoroutine(ShowMessage(queue.Dequeue()));
       }
     }
@@ -35,6 +37,13 @@ public partial class MessageQueue : MonoBehaviour
     // duration is only approximate.
     yield return new WaitForSeconds(message.duration);
     animator.SetTrigger("Off");
+    showing = false;
+  }
+
+  // Disabling stops the coroutine before it clears the flag.
+  private void OnDisable()
+  {
+    showing = false;
   }
 
   /// <summary>
