@@ -56,6 +56,7 @@ public partial class NavMeshHandler : MonoBehaviour {
 	/// only if that finds nothing.
 	/// </summary>
 	public static bool SamplePosition(Vector3 pt, out NavMeshHit hit, float maxDistance, E_NAV_GROUP navGroup=E_NAV_GROUP.SMALL) {
+		retryWithInfinity = false;
 		if(maxDistance == float.PositiveInfinity) {
 			maxDistance = 20f;
 			retryWithInfinity = true;
