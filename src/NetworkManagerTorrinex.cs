@@ -626,8 +626,8 @@ public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientLi
         {
             // If we didnt already have the friends name, send a message
             FriendStatus f = new FriendStatus(true, PlayerPrefs.GetString("friendId"), PlayerPrefs.GetString("playerName"), Instance().GameVersion());
-            // Assumes chatClient already exists; it is null until Connect_Chat has run.
-            chatClient.SendPrivateMessage(friendId, JsonUtility.ToJson(f));
+            // Sent only when chat is available; the notify entry below resends it later otherwise.
+            SendPrivateMessage(friendId, JsonUtility.ToJson(f));
             friendsList.AddNotify(friendId);
         }
         PlayerPrefs.SetString("friendsList", JsonUtility.ToJson(friendsList));
