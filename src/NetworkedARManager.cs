@@ -511,6 +511,8 @@ public partial class NetworkedARManager : PunBehaviour
         if(wrapper.Progress() != 1 && wrapper.TimedOut())
         {
             Util.LogErrorFormat("Bytes receive '{0}' timed out", wrapper.id);
+            receivingBytesWrappers.Remove(wrapper.id);
+            yield break;
         }
         receivingBytesWrappers.Remove(wrapper.id);
 
