@@ -288,7 +288,7 @@ public partial class NetworkedPlayer : PunBehaviour {
 	protected void TryShowTeamSpawn() {
 		// Compares against the spawn last shown so all team spawn markers are refreshed only when
 		// this teammate's spawn changes.
-		if(this != myPlayer && HasTeam() && this.teamId == myPlayer.teamId) {
+		if(myPlayer != null && this != myPlayer && HasTeam() && this.teamId == myPlayer.teamId) {
 			if(this.nextSpawnPosition != shownSpawn) {
 				myPlayer.ShowTeamSpawns();
 				shownSpawn = this.nextSpawnPosition;
@@ -686,7 +686,7 @@ public partial class NetworkedPlayer : PunBehaviour {
 		if(aimUpMask == 0) {
 			aimUpMask = 1 << LayerMask.NameToLayer("Obstacles");
 		}
-		if(currentWeaponDescriptor.type != Weapon.Type.MELEE && Physics.Raycast(rightArmTransform.position, body.bodyPivot.transform.forward, 1.52f, aimUpMask)) {
+		if(currentWeaponDescriptor != null && currentWeaponDescriptor.type != Weapon.Type.MELEE && Physics.Raycast(rightArmTransform.position, body.bodyPivot.transform.forward, 1.52f, aimUpMask)) {
 			aimingUp = true;
 			body.AimUp();
 		}
@@ -716,7 +716,11 @@ public partial class NetworkedPlayer : PunBehaviour {
 		}
 		foreach(Collider c in colliders)
 			c.enabled = true;
-		healthBar.Show();
+		if(healthBar != null) {
+			healthBar.Show();
+		}
+
+		isHidden = false;
 	}
 
 	protected bool ShouldBeAiming() {
