@@ -60,7 +60,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
 
     // A RUN request while the animator is still in an idle state means a trigger was lost. The
     // next transition is forced, at most once per second.
-    if (state == AnimationState.RUN && Time.time >= _nextAnimSanityCheck) {
+    if (state == AnimationState.RUN && Time.time >= _nextAnimSanityCheck && animator != null) {
       if (animator.GetCurrentAnimatorStateInfo(0).IsName("characterIdle") ||
         animator.GetCurrentAnimatorStateInfo(0).IsName("characterIdle_Unarmed") || animator.GetCurrentAnimatorStateInfo(0).IsName("characterIdle_Heavy")) {
         _forceNextTransition = true;
@@ -409,7 +409,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour {
               // closest one whose ray is not blocked by aimAssistBlockMask wins.
               if (colMan.TryGet<NetworkedPlayer>(aimAssistTargets[i], out np) && np != null && np != myPlayer && np.IsAlive() && !np.IsTeammate(this)) {
                 float dist = Vector3.Distance(transform.position, np.transform.position);
-                if (dist < closestAimAssistTarget && !Physics.Raycast(transform.position + Vector3.up * 2f, new Vector3(attackInput.x, 0, attackInput.y), dist, (int)aimAssistBlockMask)) {
+                if (dist < closestAimAssistTarget && !Physics.Raycast(transform.position + Vector3.up * 2f, np.transform.position - transform.position, dist, (int)aimAssistBlockMask)) {
                   aimAssistTarget = np;
                   closestAimAssistTarget = dist;
                 }
