@@ -341,9 +341,9 @@ public partial class NetworkedPlayer : PunBehaviour
 
         attachMagazineTransform = activeWeaponModel.GetComponent<WeaponModel>().GetMagazineAttachTransform();
         gunEmitTransform = activeWeaponModel.GetComponent<WeaponModel>().GetGunEmitTransform();
-        // The reload hint is shown only on the client that owns the arena view, and only when the
+        // The reload hint is set only for the local player's own gun, and only when the
         // model has no magazine attach point.
-        if (Arena.Current().photonView.ownerId == PhotonNetwork.player.ID) {
+        if (this == myPlayer) {
             UIManager.Instance().SetNeedsReload(attachMagazineTransform == null);
         }
     }
