@@ -43,7 +43,10 @@ public partial class NetworkedPlayer : PunBehaviour
 		yield return Util.WaitForSeconds(0.1f, 0.1f);
 
         if (body == null || body.bodyPivot == null)
+        {
+            _mounting = false;
             yield break;
+        }
 
         /**************************************************
          * The Actual Anim Start
@@ -307,14 +310,26 @@ public partial class NetworkedPlayer : PunBehaviour
         float startLegHeight = 0;
         float endLegHeight = 0;
 
-        if (baseDinoObj == null) yield break;
+        if (baseDinoObj == null)
+        {
+            SetDino(null);
+            fireEffect.SetDino(null);
+            _mounting = false;
+            yield break;
+        }
 
         // Starts from saddle height only if the player is still riding; otherwise the descent
         // starts from 0.
         if (IsOnDino()) startLegHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
 
         // Just in case we're dying...
-        if (baseDinoObj == null) yield break;
+        if (baseDinoObj == null)
+        {
+            SetDino(null);
+            fireEffect.SetDino(null);
+            _mounting = false;
+            yield break;
+        }
 
         float startTime = Time.time;
         float endTime = startTime + shootAimWidth;
