@@ -1051,6 +1051,7 @@ public partial class NetworkedPlayer : Photon.PunBehaviour
         while (cameraMain != null && cameraMain.fieldOfView != targetFov)
         {
             cameraMain.fieldOfView = Mathf.Lerp(cameraMain.fieldOfView, targetFov, 3f * Time.deltaTime);
+            if (Mathf.Abs(cameraMain.fieldOfView - targetFov) < 0.01f) { cameraMain.fieldOfView = targetFov; }
             if (Arrow.Instance() != null) { Arrow.Instance().FixScreenPositioning(); }
             yield return null;
         }
