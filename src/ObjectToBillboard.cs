@@ -38,15 +38,15 @@ public partial class ObjectToBillboard : MonoBehaviour
 
         cam.transform.position = bb.center;
         cam.transform.position = new Vector3(cam.transform.position.x,
-            cam.transform.position.y + 20 * Mathf.Sin(cam.transform.rotation.x),
-            cam.transform.position.z - 10 * Mathf.Cos(cam.transform.rotation.x));
+            cam.transform.position.y + 20 * Mathf.Sin(cam.transform.eulerAngles.x * Mathf.Deg2Rad),
+            cam.transform.position.z - 10 * Mathf.Cos(cam.transform.eulerAngles.x * Mathf.Deg2Rad));
         cam.nearClipPlane = 0.1f;
         cam.farClipPlane = -cam.transform.position.z + 10 + bb.max.z;
         // Half the larger bounds extent plus a 1% margin so the whole object fits in the frame.
         cam.orthographicSize = 1.01f * Mathf.Max((bb.max.y - bb.min.y) / 2, (bb.max.x - bb.min.x) / 2);
 
-        // Waits one frame so the camera renders with the new settings before the pixels are read.
-        yield return null;
+        // Waits until the end of the frame so the camera has rendered with the new settings before the pixels are read.
+        yield return new WaitForEndOfFrame();
 
         Texture2D tex = new Texture2D(imageWidth, imageHeight, TextureFormat.ARGB32, false);
         tex.ReadPixels(new Rect(0, 0, imageWidth, imageHeight), 0, 0);
