@@ -210,6 +210,7 @@ public partial class PerkPrompt : UnityEngine.MonoBehaviour
 
         // Reparent to scaler.
         bonusPrompt_weaponParentTransform.SetParent(bonusPrompt_scalerTransform, true);
+        bonusPrompt_scalerTransform.localScale = Vector3.one * scaler;
 
         // Set weapon and children to UI layer.
         Util.SetLayerRecursively(bonusGun.gameObject, LayerMask.NameToLayer("UI"));
