@@ -675,6 +675,7 @@ public partial class PlayAreaWall : Photon.MonoBehaviour
             }
             MiniMap.Instance().HideSafeZone();
             safeZoneActive = false;
+            closeToLocking = false;
         }
     }
 
