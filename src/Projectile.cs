@@ -411,10 +411,10 @@ public partial class Projectile : MonoBehaviour
 
                                 hitPlayers.Add(hitPlayer_aoe);
                             }
-                            else if (shooter == NetworkedPlayer.myPlayer)
-                            {
-                                hitPlayer.ShowTeammateMarker();
-                            }
+                        }
+                        else if (hitPlayer_aoe != null && shooter == NetworkedPlayer.myPlayer)
+                        {
+                            hitPlayer_aoe.ShowTeammateMarker();
                         }
                     }
                 }
