@@ -111,7 +111,7 @@ public partial class SoundManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Sets loop on the shared source, but the clip is played through PlayOneShot.
+    /// Sets loop, clip and volume on the shared source and plays it.
     /// </summary>
     public static void PlayLoop2D(GameSound sound, float vol = 1f)
     {
@@ -120,7 +120,9 @@ public partial class SoundManager : MonoBehaviour
             if (g.gameSound == sound)
             {
                 soundManager.audioSource2D.loop = true;
-                soundManager.audioSource2D.PlayOneShot(g.soundClip, vol);
+                soundManager.audioSource2D.clip = g.soundClip;
+                soundManager.audioSource2D.volume = vol;
+                soundManager.audioSource2D.Play();
                 break;
             }
         }
@@ -142,6 +144,7 @@ public partial class SoundManager : MonoBehaviour
     }
     public static void PlayMenuMusic()
     {
+        soundManager.fading = false;
         soundManager.menuMusic.clip = soundManager.music;
         if (!soundManager.menuMusic.isPlaying)
         {
