@@ -19,6 +19,8 @@ public partial class TeammateListEntry : MonoBehaviour
 	{
 		this.teammate = teammate;
 		dead = false;
+		number.SetActive(true);
+		skullIcon.SetActive(false);
 
 		icon.color = iconColor;
 		playerName.color = playerNameColor;
