@@ -242,7 +242,7 @@ public static class Util
         int n = list.Count;  
         while (n > 1) {  
             n--;  
-            int k = UnityEngine.Random.Range(0, list.Count);
+            int k = UnityEngine.Random.Range(0, n + 1);
             T value = list[k];  
             list[k] = list[n];  
             list[n] = value;  
