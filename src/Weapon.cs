@@ -333,7 +333,7 @@ public partial class Weapon : MonoBehaviour {
 
     void Awake() {
         defaultLayer = gameObject.layer;
-        defaultAttachments = GetComponentsInChildren<GunAttachment>();
+        defaultAttachments = GetComponentsInChildren<GunAttachment>(true);
     }
 
     public void PlayMenuMuzzle() {
