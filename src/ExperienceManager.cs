@@ -43,9 +43,9 @@ public partial class ExperienceManager : MonoBehaviour {
 	/// <summary>
 	/// Saves only when the app is paused, not when it resumes.
 	/// </summary>
-	void OnApplicationPause(bool hasFocus)
+	void OnApplicationPause(bool pause)
 	{
-		if(!hasFocus)
+		if(!pause)
 			return;
 
 		Save();
