@@ -183,18 +183,18 @@ public partial class AIController : SimpleFSM
 			}
 			else if (doesRetreat && state != retreatState)
 			{
-				int num = 0;
+				int recentHitCount = 0;
 				for (int i = 0; i < recentHitTimes.Length; i++)
 				{
 					if (Time.time - recentHitTimes[i] <= definitionOfRecent)
 					{
-						num++;
+						recentHitCount++;
 					}
 				}
 				// Four or more hits within definitionOfRecent seconds (rolled between 1.5 and 3
 				// per enable) count as being focused. For example, with a window of 2s, hits at
 				// 10.0, 10.5, 11.2 and 11.8 trigger this at 11.8.
-				if (num >= 4)
+				if (recentHitCount >= 4)
 				{
 					if (aiPlayer.NeedsGun())
 					{
@@ -713,14 +713,14 @@ public partial class AIController : SimpleFSM
 			{
 				NetworkedPlayer closest = null;
 				float closestSqrDist = float.PositiveInfinity;
-				int num = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_watchForTargets, targetMask);
+				int hitCount = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_watchForTargets, targetMask);
 				// Results are limited to the 10-slot buffer, so any colliders past the tenth are
 				// not considered.
-				if (num > colliderArray_watchForTargets.Length)
+				if (hitCount > colliderArray_watchForTargets.Length)
 				{
-					num = colliderArray_watchForTargets.Length;
+					hitCount = colliderArray_watchForTargets.Length;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < hitCount; i++)
 				{
 					// Dead players, self and teammates are skipped. The closest remaining enemy
 					// wins by squared distance.
@@ -728,11 +728,11 @@ public partial class AIController : SimpleFSM
 					{
 						continue;
 					}
-					float num2 = Vector3.SqrMagnitude(component.transform.position - base.transform.position);
-					if (num2 < closestSqrDist)
+					float sqrDist = Vector3.SqrMagnitude(component.transform.position - base.transform.position);
+					if (sqrDist < closestSqrDist)
 					{
 						closest = component;
-						closestSqrDist = num2;
+						closestSqrDist = sqrDist;
 					}
 				}
 				if (closest != null)
@@ -879,12 +879,12 @@ public partial class AIController : SimpleFSM
 			}
 			if (target != null && target.IsAlive())
 			{
-				int num = Physics.OverlapSphereNonAlloc(base.transform.position, 2f, colliderArray_antiPosse, targetMask, QueryTriggerInteraction.Ignore);
-				if (num > colliderArray_antiPosse.Length)
+				int hitCount = Physics.OverlapSphereNonAlloc(base.transform.position, 2f, colliderArray_antiPosse, targetMask, QueryTriggerInteraction.Ignore);
+				if (hitCount > colliderArray_antiPosse.Length)
 				{
-					num = colliderArray_antiPosse.Length;
+					hitCount = colliderArray_antiPosse.Length;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < hitCount; i++)
 				{
 					if (mgr.TryGet<NetworkedPlayer>(colliderArray_antiPosse[i], out var component) && !(component == null) && component != aiPlayer && component.IsAlive() && Vector3.Distance(base.transform.position, component.transform.position) < 0.5f * Vector3.Distance(base.transform.position, target.transform.position) && (!(aiPlayer != null) || !aiPlayer.IsTeammate(component)))
 					{
@@ -965,7 +965,7 @@ public partial class AIController : SimpleFSM
 		{
 			if (worldPickup is CratePickup)
 			{
-				bool flag = false;
+				bool tookWeapon = false;
 				aiPlayer.TryGetAmmo((CratePickup)worldPickup);
 				// A crate is searched for its first non-knife weapon when the AI still needs a
 				// gun. Otherwise the AI takes the crate's first item.
@@ -976,13 +976,13 @@ public partial class AIController : SimpleFSM
 						if (content is WeaponPickup && ((WeaponPickup)content).gunDescriptor != null && ((WeaponPickup)content).gunDescriptor.type != Weapon.Type.MELEE)
 						{
 							content.DoPickup(aiPlayer.photonView.viewID);
-							flag = true;
+							tookWeapon = true;
 							break;
 						}
 					}
 				}
 				// An empty crate gives nothing beyond the ammo already tried.
-				if (!flag && ((CratePickup)worldPickup).contents.Count > 0)
+				if (!tookWeapon && ((CratePickup)worldPickup).contents.Count > 0)
 				{
 					((CratePickup)worldPickup).contents[0].DoPickup(aiPlayer.photonView.viewID);
 				}
@@ -1015,12 +1015,12 @@ public partial class AIController : SimpleFSM
 			}
 			IWorldPickup closest = null;
 			float closestSqrDist = float.PositiveInfinity;
-			int num = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_lookForPickups, pickupsMask);
-			if (num > colliderArray_lookForPickups.Length)
+			int hitCount = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_lookForPickups, pickupsMask);
+			if (hitCount > colliderArray_lookForPickups.Length)
 			{
-				num = colliderArray_lookForPickups.Length;
+				hitCount = colliderArray_lookForPickups.Length;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				if (Arena.TryGetIWorldPickupFromCollider(colliderArray_lookForPickups[i], out var worldPickup) && worldPickup != null)
 				{
@@ -1036,7 +1036,7 @@ public partial class AIController : SimpleFSM
 							Util.LogFormat("NO DINOS UNTIL");
 							continue;
 						}
-						bool flag = false;
+						bool isWanted = false;
 						if (weaponPickup != null)
 						{
 							if (weaponPickup.IsHidden() || !aiPlayer.NeedsGunType(weaponPickup.GetGunType()))
@@ -1044,7 +1044,7 @@ public partial class AIController : SimpleFSM
 								continue;
 							}
 							worldPickup = weaponPickup;
-							flag = true;
+							isWanted = true;
 						}
 						if (cratePickup != null)
 						{
@@ -1053,7 +1053,7 @@ public partial class AIController : SimpleFSM
 								continue;
 							}
 							worldPickup = cratePickup;
-							flag = true;
+							isWanted = true;
 						}
 						if (worldDinosaur != null)
 						{
@@ -1062,9 +1062,9 @@ public partial class AIController : SimpleFSM
 								continue;
 							}
 							worldPickup = worldDinosaur;
-							flag = true;
+							isWanted = true;
 						}
-						if (!flag)
+						if (!isWanted)
 						{
 							continue;
 						}
@@ -1075,11 +1075,11 @@ public partial class AIController : SimpleFSM
 					}
 					if (worldPickup != null)
 					{
-						float num2 = Vector3.SqrMagnitude(worldPickup.GetPosition() - base.transform.position);
-						if (num2 < closestSqrDist)
+						float sqrDist = Vector3.SqrMagnitude(worldPickup.GetPosition() - base.transform.position);
+						if (sqrDist < closestSqrDist)
 						{
 							closest = worldPickup;
-							closestSqrDist = num2;
+							closestSqrDist = sqrDist;
 						}
 					}
 				}
@@ -1124,20 +1124,20 @@ public partial class AIController : SimpleFSM
 
 	private IEnumerator Flee()
 	{
-		// Despite its name, this is the end time: fleeing lasts at most 6 to 10 seconds.
-		float startTime = Time.time + UnityEngine.Random.Range(6f, 10f);
+		// Fleeing lasts at most 6 to 10 seconds.
+		float endTime = Time.time + UnityEngine.Random.Range(6f, 10f);
 		float lastFleeTime = Time.time;
 		ColliderDictionaryManager mgr = ColliderDictionaryManager.Instance;
-		while (aiPlayer != null && aiPlayer.health / aiPlayer.maxHealth <= fleeThreshold && Time.time < startTime)
+		while (aiPlayer != null && aiPlayer.health / aiPlayer.maxHealth <= fleeThreshold && Time.time < endTime)
 		{
 			Vector3 sumVector = Vector3.zero;
 			int count = 0;
-			int num = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_flee, targetMask);
-			if (num > colliderArray_flee.Length)
+			int hitCount = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_flee, targetMask);
+			if (hitCount > colliderArray_flee.Length)
 			{
-				num = colliderArray_flee.Length;
+				hitCount = colliderArray_flee.Length;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				if (mgr.TryGet<NetworkedPlayer>(colliderArray_flee[i], out var component) && !(component == null) && component != aiPlayer && component.IsAlive() && !component.isDead)
 				{
@@ -1233,20 +1233,20 @@ public partial class AIController : SimpleFSM
 			}
 			if (aiPlayer.IsOnDino())
 			{
-				float num = aiPlayer.PreferredDinoDistance();
-				float num2 = 0.7f * num;
-				float num3 = 1.2f * num;
+				float preferred = aiPlayer.PreferredDinoDistance();
+				float minDist = 0.7f * preferred;
+				float maxDist = 1.2f * preferred;
 				if (Time.time - lastHit > 5f && Time.time > lastShootTime + 5f)
 				{
-					aiPlayer.SetDestination(FilteredPosition(target.transform.position + UnityEngine.Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.forward * num3));
+					aiPlayer.SetDestination(FilteredPosition(target.transform.position + UnityEngine.Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.forward * maxDist));
 				}
 				else
 				{
 					Vector3 vector = base.transform.position - target.transform.position;
 					float magnitude = vector.magnitude;
-					if (magnitude < num2 || magnitude > num3)
+					if (magnitude < minDist || magnitude > maxDist)
 					{
-						aiPlayer.SetDestination(FilteredPosition(target.transform.position + UnityEngine.Quaternion.Euler(0f, UnityEngine.Random.Range(-15f, 15f), 0f) * vector.normalized * num));
+						aiPlayer.SetDestination(FilteredPosition(target.transform.position + UnityEngine.Quaternion.Euler(0f, UnityEngine.Random.Range(-15f, 15f), 0f) * vector.normalized * preferred));
 					}
 				}
 			}
@@ -1358,7 +1358,7 @@ public partial class AIController : SimpleFSM
 			yield break;
 		}
 		// The direction around the wander loop is chosen once per entry and kept.
-		bool flag = UnityEngine.Random.Range(0, 2) == 0;
+		bool goForward = UnityEngine.Random.Range(0, 2) == 0;
 		WanderLoop wanderLoop = Arena.Current().AiWanderLoop();
 		if (wanderLoop == null)
 		{
@@ -1376,7 +1376,7 @@ public partial class AIController : SimpleFSM
 			// while on an off-mesh link.
 			if (node != null && Vector3.SqrMagnitude(node.position - base.transform.position) <= 100f && aiPlayer.navAgent != null && !aiPlayer.navAgent.isOnOffMeshLink)
 			{
-				if (flag)
+				if (goForward)
 				{
 					node = wanderLoop.NextNode(node, conservativeZonePlayer);
 				}
@@ -1410,22 +1410,22 @@ public partial class AIController : SimpleFSM
 			}
 			NetworkedPlayer closest = null;
 			float closestSqrDist = float.PositiveInfinity;
-			int num = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_watchForTargets, targetMask);
-			if (num > colliderArray_watchForTargets.Length)
+			int hitCount = Physics.OverlapSphereNonAlloc(base.transform.position, 10f, colliderArray_watchForTargets, targetMask);
+			if (hitCount > colliderArray_watchForTargets.Length)
 			{
-				num = colliderArray_watchForTargets.Length;
+				hitCount = colliderArray_watchForTargets.Length;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				if (!mgr.TryGet<NetworkedPlayer>(colliderArray_watchForTargets[i], out var component) || component == null || component == aiPlayer || !component.IsAlive() || component.isDead || component.IsTeammate(aiPlayer))
 				{
 					continue;
 				}
-				float num2 = Vector3.SqrMagnitude(component.transform.position - base.transform.position);
-				if (num2 < closestSqrDist)
+				float sqrDist = Vector3.SqrMagnitude(component.transform.position - base.transform.position);
+				if (sqrDist < closestSqrDist)
 				{
 					closest = component;
-					closestSqrDist = num2;
+					closestSqrDist = sqrDist;
 				}
 			}
 			if (closest != null)

@@ -110,7 +110,7 @@ public class AIPlayer : NetworkedPlayer
     {
         // Reference comparison against the melee descriptor, so melee swings start without the
         // ranged delay.
-        if (((object)currentWeaponDescriptor) == meleeDescriptor)
+        if (currentWeaponDescriptor == meleeDescriptor)
         {
             return 0f;
         }
@@ -716,33 +716,33 @@ public class AIPlayer : NetworkedPlayer
                     // have ammo, and falls back to melee.
                     if (heavyDescriptor != null && heavyAmmo > 0)
                     {
-                        if (((object)currentWeaponDescriptor) != heavyDescriptor)
+                        if (currentWeaponDescriptor != heavyDescriptor)
                         {
                             SwitchToGun(Weapon.Type.HEAVY);
                         }
                     }
                     else if(mediumDescriptor != null && mediumAmmo > 0)
                     {
-                        if (((object)currentWeaponDescriptor) != mediumDescriptor)
+                        if (currentWeaponDescriptor != mediumDescriptor)
                         {
                             SwitchToGun(Weapon.Type.MEDIUM);
                         }
                     }
                     else if (lightDescriptor != null && lightAmmo > 0)
                     {
-                        if (((object)currentWeaponDescriptor) != lightDescriptor)
+                        if (currentWeaponDescriptor != lightDescriptor)
                         {
                             SwitchToGun(Weapon.Type.LIGHT);
                         }
                     }
-                    else if (((object)currentWeaponDescriptor) != meleeDescriptor)
+                    else if (currentWeaponDescriptor != meleeDescriptor)
                     {
                         SwitchToGun(Weapon.Type.MELEE);
                     }
                 }
                 else
                 {
-                    if (((object)currentWeaponDescriptor) != meleeDescriptor)
+                    if (currentWeaponDescriptor != meleeDescriptor)
                     {
                         SwitchToGun(Weapon.Type.MELEE);
                     }
@@ -752,26 +752,26 @@ public class AIPlayer : NetworkedPlayer
             {
                 if (heavyDescriptor != null && heavyAmmo > 0)
                 {
-                    if (((object) currentWeaponDescriptor) != heavyDescriptor)
+                    if (currentWeaponDescriptor != heavyDescriptor)
                     {
                         SwitchToGun(Weapon.Type.HEAVY);
                     }
                 }
                 else if (mediumDescriptor != null && mediumAmmo > 0)
                 {
-                    if (((object) currentWeaponDescriptor) != mediumDescriptor)
+                    if (currentWeaponDescriptor != mediumDescriptor)
                     {
                         SwitchToGun(Weapon.Type.MEDIUM);
                     }
                 }
                 else if (lightDescriptor != null && lightAmmo > 0)
                 {
-                    if (((object) currentWeaponDescriptor) != lightDescriptor)
+                    if (currentWeaponDescriptor != lightDescriptor)
                     {
                         SwitchToGun(Weapon.Type.LIGHT);
                     }
                 }
-                else if (((object) currentWeaponDescriptor) != meleeDescriptor)
+                else if (currentWeaponDescriptor != meleeDescriptor)
                 {
                     SwitchToGun(Weapon.Type.MELEE);
                 }

@@ -12,17 +12,17 @@ public partial class AIWanderLoop : MonoBehaviour {
 	public Transform NearestNode(Vector3 toPoint, bool safeZoneOnly=false) {
 		var closestDist = float.PositiveInfinity;
 		float sqrDist;
-		Transform inst = null;
+		Transform nearest = null;
 		for(var i=0; i<nodes.Length; i++) {
 			if(!PlayAreaWall.IsInArea(nodes[i].transform.position, safeZoneOnly))
 				continue;
 			sqrDist = Vector3.SqrMagnitude(nodes[i].position - toPoint);
 			if(sqrDist < closestDist) {
-				inst = nodes[i];
+				nearest = nodes[i];
 				closestDist = sqrDist;
 			}
 		}
-		return inst;
+		return nearest;
 	}
 	/// <summary>
 	/// Walks forward around the loop from fromNode, skipping nodes outside the allowed area.

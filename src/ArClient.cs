@@ -9,13 +9,13 @@ public partial class ArClient : Photon.PunBehaviour {
 
 	private void OnEnable() {
 		// Compares by reference to pick this player's own client.
-		if ((object)photonView.owner == (object)PhotonNetwork.player) {
+		if (photonView.owner == PhotonNetwork.player) {
 			mine = this;
 		}
 		name = string.Format("ArClient ({0})", photonView.owner.NickName);
 		ArMatchManager.Instance.RegisterClient(this);
 		// The master client starts fully synced. Other clients take their value from the stream.
-		if ((object)photonView.owner == (object)PhotonNetwork.masterClient) {
+		if (photonView.owner == PhotonNetwork.masterClient) {
 			syncProgress = 1f;
 		}
 	}

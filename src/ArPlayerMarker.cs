@@ -11,7 +11,7 @@ public partial class ArPlayerMarker : MonoBehaviour {
 	public UnityEngine.AnimationClip startAnim;
 	public UnityEngine.AnimationClip pulseAnim;
 	public Transform uiMarker;
-	private Vector2 borderPos;
+	private Vector2 screenCenter;
 	public Transform p0;
 	public Transform p1;
 	public Transform p2;
@@ -88,11 +88,11 @@ public partial class ArPlayerMarker : MonoBehaviour {
 			uiMarker.localPosition = Vector3.Lerp(Vector3.Lerp(p0.localPosition, p1.localPosition, viewportPoint.x), Vector3.Lerp(p2.localPosition, p3.localPosition, viewportPoint.x), 1.0f - viewportPoint.y);
 
 			// Rotate the object.
-			borderPos.x = 0.5f;
-			borderPos.y = 0.5f;
+			screenCenter.x = 0.5f;
+			screenCenter.y = 0.5f;
 			// Points the edge marker along the direction from screen centre (0.5, 0.5), turned by
 			// 180 degrees.
-			uiMarker.localRotation = Quaternion.Euler(0f, 0f, 180 + Vector2.SignedAngle(Vector2.right, new Vector2(viewportPoint.x - borderPos.x, viewportPoint.y - borderPos.y)));
+			uiMarker.localRotation = Quaternion.Euler(0f, 0f, 180 + Vector2.SignedAngle(Vector2.right, new Vector2(viewportPoint.x - screenCenter.x, viewportPoint.y - screenCenter.y)));
 		}
 	}
 

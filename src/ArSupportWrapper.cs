@@ -29,15 +29,11 @@ public partial class ArSupportWrapper : MonoBehaviour {
 			return cachedSupportResult;
 		}
 
-		bool isSupported = true;
-
 		// Always reports false as written.
-		isSupported = false;
-
 		didCacheSupportResult = true;
-		cachedSupportResult = isSupported;
+		cachedSupportResult = false;
 
-		return isSupported;
+		return false;
 	}
 
 	public void StartSession(bool start) {

@@ -823,7 +823,7 @@ public partial class Arena : Photon.PunBehaviour
         {
             for (int j = 0; j <= 150; ++j)
             {
-                queryTarget = NormalizedPositionToWalkablePosition(new Vector2((float)i/150f, (float)j/150f), out normalizedPos, E_NAV_GROUP.SMALL);
+                queryTarget = NormalizedPositionToWalkablePosition(new Vector2(i/150f, j/150f), out normalizedPos, E_NAV_GROUP.SMALL);
 
                 if(!NavMeshHandler.CalculatePath(queryTarget, worldPos, E_NAV_GROUP.SMALL, path))
                 {

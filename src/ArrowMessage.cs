@@ -74,7 +74,7 @@ public partial class Arrow : MonoBehaviour
         {
             // Set once an outside-zone target is chosen. The play zone is checked first, so it
             // takes priority over the safe zone.
-            bool useSafeZone = false;
+            bool targetChosen = false;
             if (PlayAreaWall.playZoneActive && 
                 PlayAreaWall.playZoneRadius > 0)
             {
@@ -89,11 +89,11 @@ public partial class Arrow : MonoBehaviour
                 if (targetVector.magnitude > targetRadius)
                 {
                     mode = Mode.PLAY;
-                    useSafeZone = true;
+                    targetChosen = true;
                 }
             }
             
-            if (!useSafeZone &&
+            if (!targetChosen &&
                 PlayAreaWall.safeZoneActive &&
                 PlayAreaWall.safeZoneRadius > 0)
             {
@@ -106,10 +106,10 @@ public partial class Arrow : MonoBehaviour
                 if (targetVector.magnitude > targetRadius)
                 {
                     mode = Mode.SAFE;
-                    useSafeZone = true;
+                    targetChosen = true;
                 }
             }
-            if (!useSafeZone)
+            if (!targetChosen)
             {
                 mode = Mode.OFF;
             }

@@ -350,14 +350,14 @@ public partial class Body : BodyPart {
 			yield break;
 		}
 		float t = 0;
-		float deltaTime = 1 / time;
+		float fadeRate = 1 / time;
 		while (t < 1) {
 			foreach (var rendere in renderers) {
 				if (rendere != null) {
 					rendere.material.color = Color.Lerp(Color.white, Color.cyan, t);
 				}
 			}
-			t += Time.deltaTime * deltaTime;
+			t += Time.deltaTime * fadeRate;
 			yield return null;
 		}
 		foreach (var rendere in renderers) {
@@ -393,14 +393,14 @@ public partial class Body : BodyPart {
 			yield break;
 		}
 		float t = 0;
-		float deltaTime = 1 / time;
+		float fadeRate = 1 / time;
 		while (t < 1) {
 			foreach (var rendere in renderers) {
 				if (rendere != null) {
 					rendere.material.color = Color.Lerp(Color.cyan, Color.white, t);
 				}
 			}
-			t += Time.deltaTime * deltaTime;
+			t += Time.deltaTime * fadeRate;
 			yield return null;
 		}
 		foreach (var rendere in renderers) {
@@ -440,14 +440,14 @@ public partial class Body : BodyPart {
 
 	private void ResolveAttackTransform() {
 		this.attackTransform = null;
-		int num = -1;
+		int bestPriority = -1;
 		// The AttackTransform with the highest priority wins. On a tie, the first one found is
 		// kept. Inactive children count too. If none has a priority above -1, attackTransform
 		// stays null.
 		foreach (AttackTransform a in base.GetComponentsInChildren<AttackTransform>(true)) {
-			if (a.priority > num) {
+			if (a.priority > bestPriority) {
 				this.attackTransform = a.transform;
-				num = a.priority;
+				bestPriority = a.priority;
 			}
 		}
 		if (this.attackTransform != null) {
@@ -466,10 +466,8 @@ public partial class Body : BodyPart {
 	}
 
 	public void TakeDamage(float damage, Vector3 direction) {
-		Vector3 normalized = direction.normalized;
 		// Hit strength is InverseLerp(0, 20, damage), clamped to 0.1..1, so damage 5 gives 0.25
 		// and damage 40 or more gives 1. Damage at or below 2 still gives the 0.1 floor.
-		Vector3 a = normalized * Mathf.Clamp(Mathf.InverseLerp(0f, 20f, damage), 0.1f, 1f) * 0.2f;
 		if (this.headPivot_damage != null) {
 			this.headPivot_damage.localRotation = defaultHeadRotation;
 			// The head tilts about the axis perpendicular to the hit direction and world up, at
@@ -563,20 +561,19 @@ public partial class Body : BodyPart {
 		// A starter hat is rigged as head armour in game. This writes to the clothing object that
 		// was passed in, so the change lasts.
 		if (inGame && clothing.isStarterItem) {
-			Clothing.Type type = clothing.type;
-			if (type == Clothing.Type.HAT){
+			if (clothing.type == Clothing.Type.HAT){
 				clothing.type = Clothing.Type.HEAD_ARMOR;
 			}
 		}
 		if (this.head != null) {
 			// If the head exists but headPivot_damage does not, no clothing is rigged at all.
 			if (this.headPivot_damage != null) {
-				Quaternion not = this.headPivot_damage.localRotation;
+				Quaternion savedHeadRotation = this.headPivot_damage.localRotation;
 				// The head is set straight for rigging so that clothing does not inherit a hit
 				// tilt. The tilt is then restored.
 				this.headPivot_damage.localRotation = Quaternion.identity;
 				clothing.Rig(headPivot, head.NormalTransform(), head.ShootingTransform(), bodyPivot, aimUpPivot != null ? aimUpPivot : rightArmPivot, leftArmPivot, rightLegPivot, leftLegPivot, this.male, purgeExistingItems, false);
-                this.headPivot_damage.localRotation = not;
+                this.headPivot_damage.localRotation = savedHeadRotation;
 				Util.MaximizeBoundsForAR(gameObject);
             }
 		}

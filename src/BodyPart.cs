@@ -28,7 +28,7 @@ public partial class BodyPart : MonoBehaviour {
 	public static BodyPart CreateRandom(){
 		BodyPart bp = null;
 
-		bp = (BodyPart)Head.Create(PrefabFactory.Instance.RandomHeadPrefabId());
+		bp = Head.Create(PrefabFactory.Instance.RandomHeadPrefabId());
 
 		foreach (MeshRenderer mr in bp.GetComponentsInChildren<MeshRenderer>()) {
 			mr.receiveShadows = false;

@@ -68,193 +68,193 @@ public partial class CharacterSelectButtons : MonoBehaviour
         Debug.Log("名字"+charname);
         // Default label for names with no match; it is also what the price tables see for such
         // characters, so they get no price.
-        string sss ="角色";
+        string label ="角色";
         // Every check runs even after a match, so when a name appears twice the last matching
         // branch decides the label.
         if (charname == "    Skully    ")
         {
-            sss = "    骷髅战士    ";
+            label = "    骷髅战士    ";
         }
         if (charname == "    Stacy    ")
         {
-            sss = "    心理医生    ";
+            label = "    心理医生    ";
         }
         if (charname == "    El Diablo Verde    ")
         {
-            sss = "    破坏者    ";
+            label = "    破坏者    ";
         }
         if (charname == "    Major Vis    ")
         {
-            sss = "    惊奇队    ";
+            label = "    惊奇队    ";
         }
         if (charname == "    Dwayne    ")
         {
-            sss = "    德韦恩    ";
+            label = "    德韦恩    ";
         }
         if (charname == "    Lemon    ")
         {
-            sss = "    独眼龙    ";
+            label = "    独眼龙    ";
         }
         if (charname == "    Janice    ")
         {
-            sss = "    白发女    ";
+            label = "    白发女    ";
         }
         if (charname == "    Sir Otto    ")
         {
-            sss = "    魔术师    ";
+            label = "    魔术师    ";
         }
         if (charname == "    Cymarosa    ")
         {
-            sss = "    艺术家    ";
+            label = "    艺术家    ";
         }
         if (charname == "    Pyro    ")
         {
-            sss = "    神隐者    ";
+            label = "    神隐者    ";
         }
         if (charname == "    Grimesse    ")
         {
-            sss = "    嘻哈    ";
+            label = "    嘻哈    ";
         }
         if (charname == "    Wyatt    ")
         {
-            sss = "    沉默者    ";
+            label = "    沉默者    ";
         }
         if (charname == "    Jane    ")
         {
-            sss = "    警长    ";
+            label = "    警长    ";
         }
         if (charname == "    Mufabulosa    ")
         {
-            sss = "    迷失者    ";
+            label = "    迷失者    ";
         }
         // Same name as the branch just above; being later, this one's label is the one kept.
         if (charname == "    Mufabulosa    ")
         {
-            sss = "    机械人    ";
+            label = "    机械人    ";
         }
         if (charname == "    Jim    ")
         {
-            sss = "    迷失者    ";
+            label = "    迷失者    ";
         }
         if (charname == "    Invidia    ")
         {
-            sss = "    舞蹈家    ";
+            label = "    舞蹈家    ";
         }
         if (charname == "    Vic    ")
         {
-            sss = "    维克托    ";
+            label = "    维克托    ";
         }
         if (charname == "    C3L1NA    ")
         {
-            sss = "    变种人    ";
+            label = "    变种人    ";
         }
         if (charname == "    Stienmann    ")
         {
-            sss = "    斯坦曼龙    ";
+            label = "    斯坦曼龙    ";
         }
         if (charname == "    Jetjockey    ")
         {
-            sss = "    喷射骑士    ";
+            label = "    喷射骑士    ";
         }
         if (charname == "    Plague    ")
         {
-            sss = "    暗黑龙    ";
+            label = "    暗黑龙    ";
         }
         if (charname == "    Jem    ")
         {
-            sss = "    杰姆    ";
+            label = "    杰姆    ";
         }
         if (charname == "    Survivor    ")
         {
-            sss = "    幸存者    ";
+            label = "    幸存者    ";
         }
         if (charname == "    Kitten Fluffy Hugs    ")
         {
-            sss = "    粉红猫咪    ";
+            label = "    粉红猫咪    ";
         }
         if (charname == "    Churchill    ")
         {
-            sss = "    小金刚    ";
+            label = "    小金刚    ";
         }
         if (charname == "    Chuck    ")
         {
-            sss = "    查克    ";
+            label = "    查克    ";
         }
         if (charname == "    Narcissa    ")
         {
-            sss = "    红发魔女    ";
+            label = "    红发魔女    ";
         }
         if (charname == "    Maverick    ")
         {
-            sss = "    西部牛仔    ";
+            label = "    西部牛仔    ";
         }
         if (charname == "    Rosco    ")
         {
-            sss = "    青蛙龙    ";
+            label = "    青蛙龙    ";
         }
         if (charname == "    Francine    ")
         {
-            sss = "    弗朗辛    ";
+            label = "    弗朗辛    ";
         }
         if (charname == "    Puggy Huggins    ")
         {
-            sss = "    顽皮小狗    ";
+            label = "    顽皮小狗    ";
         }
         if (charname == "    Gonchy    ")
         {
-            sss = "    潜水员    ";
+            label = "    潜水员    ";
         }
         if (charname == "    Castaway    ")
         {
-            sss = "    流浪汉    ";
+            label = "    流浪汉    ";
         }
         if (charname == "    Francine    ")
         {
-            sss = "    弗朗辛    ";
+            label = "    弗朗辛    ";
         }
         if (charname == "    Sgt Pepper    ")
         {
-            sss = "    中士    ";
+            label = "    中士    ";
         }
         if (charname == "    Herb    ")
         {
-            sss = "    赫本    ";
+            label = "    赫本    ";
         }
         if (charname == "    Amber    ")
         {
-            sss = "    嘻哈哥    ";
+            label = "    嘻哈哥    ";
         }
         if (charname == "    Doom Glove    ")
         {
-            sss = "    末日手套    ";
+            label = "    末日手套    ";
         }
         if (charname == "    Raggenbone    ")
         {
-            sss = "    拉吉    ";
+            label = "    拉吉    ";
         }
         if (charname == "    Sophia    ")
         {
-            sss = "    索菲娅    ";
+            label = "    索菲娅    ";
         }
         if (charname == "    Savage    ")
         {
-            sss = "    萨维吉    ";
+            label = "    萨维吉    ";
         }
         if (charname == "    Warrior    ")
         {
-            sss = "    酋长    ";
+            label = "    酋长    ";
         }
         if (charname == "    Beth    ")
         {
-            sss = "    贝丝    ";
+            label = "    贝丝    ";
         }
         if (charname == "    Koman    ")
         {
-            sss = "    科曼    ";
+            label = "    科曼    ";
         }
         // The label written here is the key later read back by ChangeBtuttonUI and ButtonPressed,
         // so the labels above and the keys in those tables must stay identical, padding included.
-        nameText.text = sss;
+        nameText.text = label;
     }
 
     /// <summary>
@@ -419,209 +419,209 @@ public partial class CharacterSelectButtons : MonoBehaviour
     /// </summary>
     public void  ChangeBtuttonUI()
     {
-        string chatName = nameText.text;
-        if (chatName== "    科曼    ")
+        string nameLabel = nameText.text;
+        if (nameLabel== "    科曼    ")
         {
             // Button1 is expected to bring up the first slot before its text is set.
             Button1();
             buttonTexts[0].text = "100";
         }
-        else if (chatName== "    贝丝    ")
+        else if (nameLabel== "    贝丝    ")
         {
             Button1();
             buttonTexts[0].text = "50";
         }
-        else if (chatName== "    索菲娅    ")
+        else if (nameLabel== "    索菲娅    ")
         {
             Button1();
             buttonTexts[0].text = "150";
         }
-        else if (chatName== "    拉吉    ")
+        else if (nameLabel== "    拉吉    ")
         {
             Button1();
             buttonTexts[0].text = "200";
         }
-        else if (chatName== "    末日手套    ")
+        else if (nameLabel== "    末日手套    ")
         {
             Button1();
             buttonTexts[0].text = "300";
         }
-        else if (chatName== "    嘻哈哥    ")
+        else if (nameLabel== "    嘻哈哥    ")
         {
             Button1();
             buttonTexts[0].text = "100";
         }
-        else if (chatName== "    赫本    ")
+        else if (nameLabel== "    赫本    ")
         {
             Button1();
             buttonTexts[0].text = "300";
         }
-        else if (chatName== "    中士    ")
+        else if (nameLabel== "    中士    ")
         {
             Button1();
             buttonTexts[0].text = "300";
         }
-        else if (chatName== "    流浪汉    ")
+        else if (nameLabel== "    流浪汉    ")
         {
             Button1();
             buttonTexts[0].text = "300";
         }
-        else if (chatName== "    潜水员    ")
+        else if (nameLabel== "    潜水员    ")
         {
             Button1();
             buttonTexts[0].text = "400";
         }
-        else if (chatName== "    顽皮小狗    ")
+        else if (nameLabel== "    顽皮小狗    ")
         {
             Button1();
             buttonTexts[0].text = "400";
         }
-        else if (chatName== "    弗朗辛    ")
+        else if (nameLabel== "    弗朗辛    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    青蛙龙    ")
+        else if (nameLabel== "    青蛙龙    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    西部牛仔    ")
+        else if (nameLabel== "    西部牛仔    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    红发魔女    ")
+        else if (nameLabel== "    红发魔女    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    查克    ")
+        else if (nameLabel== "    查克    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    小金刚    ")
+        else if (nameLabel== "    小金刚    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    粉红猫咪    ")
+        else if (nameLabel== "    粉红猫咪    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    幸存者    ")
+        else if (nameLabel== "    幸存者    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    杰姆    ")
+        else if (nameLabel== "    杰姆    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    暗黑龙    ")
+        else if (nameLabel== "    暗黑龙    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    喷射骑士    ")
+        else if (nameLabel== "    喷射骑士    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    斯坦曼龙    ")
+        else if (nameLabel== "    斯坦曼龙    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    变种人    ")
+        else if (nameLabel== "    变种人    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    维克托    ")
+        else if (nameLabel== "    维克托    ")
         {
             Button1();
             buttonTexts[0].text = "500";
         }
-        else if (chatName== "    舞蹈家    ")
+        else if (nameLabel== "    舞蹈家    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    机械人    ")
+        else if (nameLabel== "    机械人    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    迷失者    ")
+        else if (nameLabel== "    迷失者    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    警长    ")
+        else if (nameLabel== "    警长    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    沉默者    ")
+        else if (nameLabel== "    沉默者    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    嘻哈    ")
+        else if (nameLabel== "    嘻哈    ")
         {
             Button1();
             buttonTexts[0].text = "750";
         }
-        else if (chatName== "    神隐者    ")
+        else if (nameLabel== "    神隐者    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    艺术家    ")
+        else if (nameLabel== "    艺术家    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    魔术师    ")
+        else if (nameLabel== "    魔术师    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    白发女    ")
+        else if (nameLabel== "    白发女    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    独眼龙    ")
+        else if (nameLabel== "    独眼龙    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    德韦恩    ")
+        else if (nameLabel== "    德韦恩    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    惊奇队    ")
+        else if (nameLabel== "    惊奇队    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    破坏者    ")
+        else if (nameLabel== "    破坏者    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    心理医生    ")
+        else if (nameLabel== "    心理医生    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
         }
-        else if (chatName== "    骷髅战士    ")
+        else if (nameLabel== "    骷髅战士    ")
         {
             Button1();
             buttonTexts[0].text = "1000";
@@ -730,168 +730,168 @@ public partial class CharacterSelectButtons : MonoBehaviour
     //设置跳转条件
     public void ButtonPressed(int indx)
     {
-        string chatName = nameText.text;
-        if (chatName == "    科曼    ")
+        string nameLabel = nameText.text;
+        if (nameLabel == "    科曼    ")
         {
             ButtonPressedGems(100);
         }
-        else if (chatName == "    贝丝    ")
+        else if (nameLabel == "    贝丝    ")
         {
             ButtonPressedGems(50);
         }
-        else if (chatName == "    索菲娅    ")
+        else if (nameLabel == "    索菲娅    ")
         {
             ButtonPressedGems(150);
         }
-        else if (chatName == "    拉吉    ")
+        else if (nameLabel == "    拉吉    ")
         {
             ButtonPressedGems(200);
         }
-        else if (chatName == "    末日手套    ")
+        else if (nameLabel == "    末日手套    ")
         {
             ButtonPressedGems(300);
         }
-        else if (chatName == "    嘻哈哥    ")
+        else if (nameLabel == "    嘻哈哥    ")
         {
             ButtonPressedGems(100);
         }
-        else if (chatName == "    赫本    ")
+        else if (nameLabel == "    赫本    ")
         {
             ButtonPressedGems(300);
         }
-        else if (chatName == "    中士    ")
+        else if (nameLabel == "    中士    ")
         {
             ButtonPressedGems(300);
         }
-        else if (chatName == "    流浪汉    ")
+        else if (nameLabel == "    流浪汉    ")
         {
             ButtonPressedGems(300);
         }
-        else if (chatName == "    潜水员    ")
+        else if (nameLabel == "    潜水员    ")
         {
             ButtonPressedGems(400);
         }
-        else if (chatName == "    顽皮小狗    ")
+        else if (nameLabel == "    顽皮小狗    ")
         {
             ButtonPressedGems(400);
         }
-        else if (chatName == "    弗朗辛    ")
+        else if (nameLabel == "    弗朗辛    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    青蛙龙    ")
+        else if (nameLabel == "    青蛙龙    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    西部牛仔    ")
+        else if (nameLabel == "    西部牛仔    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    红发魔女    ")
+        else if (nameLabel == "    红发魔女    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    查克    ")
+        else if (nameLabel == "    查克    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    小金刚    ")
+        else if (nameLabel == "    小金刚    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    粉红猫咪    ")
+        else if (nameLabel == "    粉红猫咪    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    幸存者    ")
+        else if (nameLabel == "    幸存者    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    杰姆    ")
+        else if (nameLabel == "    杰姆    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    暗黑龙    ")
+        else if (nameLabel == "    暗黑龙    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    喷射骑士    ")
+        else if (nameLabel == "    喷射骑士    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    斯坦曼龙    ")
+        else if (nameLabel == "    斯坦曼龙    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    变种人    ")
+        else if (nameLabel == "    变种人    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    维克托    ")
+        else if (nameLabel == "    维克托    ")
         {
             ButtonPressedGems(500);
         }
-        else if (chatName == "    舞蹈家    ")
+        else if (nameLabel == "    舞蹈家    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    机械人    ")
+        else if (nameLabel == "    机械人    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    迷失者    ")
+        else if (nameLabel == "    迷失者    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    警长    ")
+        else if (nameLabel == "    警长    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    沉默者    ")
+        else if (nameLabel == "    沉默者    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    嘻哈    ")
+        else if (nameLabel == "    嘻哈    ")
         {
             ButtonPressedGems(750);
         }
-        else if (chatName == "    神隐者    ")
+        else if (nameLabel == "    神隐者    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    艺术家    ")
+        else if (nameLabel == "    艺术家    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    魔术师    ")
+        else if (nameLabel == "    魔术师    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    白发女    ")
+        else if (nameLabel == "    白发女    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    独眼龙    ")
+        else if (nameLabel == "    独眼龙    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    德韦恩    ")
+        else if (nameLabel == "    德韦恩    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    惊奇队    ")
+        else if (nameLabel == "    惊奇队    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    破坏者    ")
+        else if (nameLabel == "    破坏者    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    心理医生    ")
+        else if (nameLabel == "    心理医生    ")
         {
             ButtonPressedGems(1000);
         }
-        else if (chatName == "    骷髅战士    ")
+        else if (nameLabel == "    骷髅战士    ")
         {
             ButtonPressedGems(1000);
         }

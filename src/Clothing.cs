@@ -399,8 +399,7 @@ public partial class Clothing : MonoBehaviour
     public void Generate()
     {
         Clothing.Type loot_gen_type = this.type;
-        Clothing.Type type = this.type;
-        switch (type)
+        switch (this.type)
         {
           case Clothing.Type.LEG_ARMOR:
           case Clothing.Type.BELT:
@@ -681,8 +680,7 @@ public partial class Clothing : MonoBehaviour
     /// </summary>
     public Quaternion SlotRotation()
     {
-        Clothing.Type type = this.type;
-        if (type == Clothing.Type.HEAD_ARMOR)
+        if (this.type == Clothing.Type.HEAD_ARMOR)
         {
             return Quaternion.Euler(8f, -45f, 0f);
         }

@@ -42,10 +42,10 @@ public partial class ClothingComparisonButton : MonoBehaviour
 
     public void OnPress()
     {
-        ClothingSlot componentInParent = base.GetComponentInParent<ClothingSlot>();
-        if (componentInParent != null)
+        ClothingSlot slot = base.GetComponentInParent<ClothingSlot>();
+        if (slot != null)
         {
-            comparedPickup = componentInParent.currentComparisonPickup;
+            comparedPickup = slot.currentComparisonPickup;
         }
         base.GetComponent<Animator>().SetTrigger("Press");
         if (NetworkedPlayer.myPlayer != null)
@@ -58,10 +58,10 @@ public partial class ClothingComparisonButton : MonoBehaviour
     {
         base.GetComponent<Animator>().SetBool("Active", false);
         radialFill.SetBool("Active", false);
-        ClothingSlot componentInParent = base.GetComponentInParent<ClothingSlot>();
-        if (componentInParent != null)
+        ClothingSlot slot = base.GetComponentInParent<ClothingSlot>();
+        if (slot != null)
         {
-            componentInParent.SelectComparedClothing(comparedPickup);
+            slot.SelectComparedClothing(comparedPickup);
         }
     }
 
