@@ -32,7 +32,7 @@ public partial class ClothingPanel : MonoBehaviour {
         Depopulate();
     }
 
-    // Was empty; filled as CharacterPanel.Populate does for heads: one entry a clothing item of the prefab factory.
+    // One entry a clothing item of the prefab factory, as CharacterPanel.Populate does for heads.
     IEnumerator Populate() {
         var entries = PrefabFactory.Instance.clothingEntries;
         totalIndices = entries.Length;

@@ -22,14 +22,14 @@ public partial class ClothingPickup : WorldPickup
 		{
 			usedType = ofType;
 		}
-		var usePrefabId = PrefabFactory.Instance.GetClothingDescriptor(PrefabFactory.Instance.RandomArmorPrefabId(usedRarity, usedType, true, true));
+		var descriptorJson = PrefabFactory.Instance.GetClothingDescriptor(PrefabFactory.Instance.RandomArmorPrefabId(usedRarity, usedType, true, true));
 		
 		var newPickup = PickupPool.Instance.NewClothingPickup();
 		if (newPickup != null)
 		{
-			if (!string.IsNullOrEmpty(usePrefabId))
+			if (!string.IsNullOrEmpty(descriptorJson))
 			{
-				newPickup.photonView.RPC("SetUp", PhotonTargets.All, usePrefabId);
+				newPickup.photonView.RPC("SetUp", PhotonTargets.All, descriptorJson);
 				newPickup.isHidden = false;
 			}
 		}
@@ -48,10 +48,10 @@ public partial class ClothingPickup : WorldPickup
 			{
 				var usedRarity = Util.WeightedChoice(new float[] { 2.0f, 1.5f, 1.0f }, new Rarity[] { Rarity.COMMON, Rarity.UNCOMMON, Rarity.RARE });
 				var usedType = Clothing.RandomArmorType(true);
-				var newPickup = PrefabFactory.Instance.CreateClothingPrefab(PrefabFactory.Instance.RandomArmorPrefabId(usedRarity, usedType, true, false)).GetComponent<Clothing>();
-				newPickup.Generate();
-				photonView.RPC("SetUp", PhotonTargets.All, JsonUtility.ToJson(newPickup.comboDescriptor));
-				newPickup.Recycle();
+				var clothing = PrefabFactory.Instance.CreateClothingPrefab(PrefabFactory.Instance.RandomArmorPrefabId(usedRarity, usedType, true, false)).GetComponent<Clothing>();
+				clothing.Generate();
+				photonView.RPC("SetUp", PhotonTargets.All, JsonUtility.ToJson(clothing.comboDescriptor));
+				clothing.Recycle();
 			}
 		}
 	}

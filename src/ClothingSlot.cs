@@ -7,7 +7,7 @@ using static Clothing;
 public partial class ClothingSlot : MonoBehaviour {
     public ClothingPickup currentComparisonPickup;
     public Clothing.ClothingComboDescriptor currentDescriptor;
-    private UnityEngine.Animator[] animator;
+    private UnityEngine.Animator[] animators;
     public Image[] armorStatImages = new Image[0];
     public Image[] speedStatImages = new Image[0];
     public CanvasGroup flash;
@@ -28,7 +28,7 @@ public partial class ClothingSlot : MonoBehaviour {
     /// together.
     /// </summary>
     private void Awake() {
-        animator = GetComponentsInChildren<Animator>();
+        animators = GetComponentsInChildren<Animator>();
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public partial class ClothingSlot : MonoBehaviour {
 
             // Only animate if currently comparing
             if(currentComparisonPickup != null ) {
-                foreach( var anim in animator ) {
+                foreach( var anim in animators ) {
                     anim.SetBool("Active", false );
                 }
             }
@@ -112,7 +112,7 @@ public partial class ClothingSlot : MonoBehaviour {
 
             // Only animate if not already comparing
             if( currentComparisonPickup == null ) {
-                foreach( var anim in animator ) {
+                foreach( var anim in animators ) {
                     anim.SetBool("Active", true );
                 }
             }

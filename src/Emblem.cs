@@ -186,9 +186,9 @@ public partial class Emblem : MonoBehaviour
 		if (achievementDefinitions[0].goal == E_ACH_GOAL.RED_ZONE)
 		{
 			// Minutes wrap at one hour, e.g. 3725 seconds shows as 02:05.
-			TimeSpan mixMatch = TimeSpan.FromSeconds(Mathf.RoundToInt(achievementDefinitions[0].amount));
+			TimeSpan goalTime = TimeSpan.FromSeconds(Mathf.RoundToInt(achievementDefinitions[0].amount));
 			TimeSpan myTime = TimeSpan.FromSeconds(Mathf.RoundToInt(achVal));
-			count = string.Format("{0}:{1}/{2}:{3}", myTime.Minutes.ToString("D2"),myTime.Seconds.ToString("D2"),mixMatch.Minutes.ToString("D2"),mixMatch.Seconds.ToString("D2"));
+			count = string.Format("{0}:{1}/{2}:{3}", myTime.Minutes.ToString("D2"),myTime.Seconds.ToString("D2"),goalTime.Minutes.ToString("D2"),goalTime.Seconds.ToString("D2"));
         }
 		else if (achievementDefinitions[0].goal == E_ACH_GOAL.LEAGUE)
 		{

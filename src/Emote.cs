@@ -58,8 +58,7 @@ public partial class Emote : MonoBehaviour
 	{
 		foreach (Head.UnlockDefinition unlockDefinition in this.unlockDefinitions)
 		{
-			bool unlock = unlockDefinition.UnlockByCount(unlockType, count);
-			if (unlock)
+			if (unlockDefinition.UnlockByCount(unlockType, count))
 			{
 				this.Unlock();
 				return true;
@@ -73,8 +72,7 @@ public partial class Emote : MonoBehaviour
 	{
 		foreach (Head.UnlockDefinition unlockDefinition in this.unlockDefinitions)
 		{
-			bool unlock = unlockDefinition.UnlockByIdentifier(unlockType, identifier);
-			if (unlock)
+			if (unlockDefinition.UnlockByIdentifier(unlockType, identifier))
 			{
 				this.Unlock();
 				return;

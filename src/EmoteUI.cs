@@ -71,15 +71,13 @@ public partial class EmoteUI : MonoBehaviour
 		bool yyy = Purchaser.GGInt == "2" || Purchaser.GGInt == "3";
 		if (yyy)
 		{
-			bool Sta_1 = PlayerPrefs.GetInt("wBiaoQin", 0) == 0;
-			if (Sta_1)
+			if (PlayerPrefs.GetInt("wBiaoQin", 0) == 0)
 			{
 				PlayerPrefs.SetInt("wBiaoQin", 1);
 			}
 			else
 			{
-				bool Sta_2 = PlayerPrefs.GetInt("wBiaoQin", 0) == 1;
-				if (Sta_2)
+				if (PlayerPrefs.GetInt("wBiaoQin", 0) == 1)
 				{
 					androidGGinit();
 					PlayerPrefs.SetInt("wBiaoQin", 0);

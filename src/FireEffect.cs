@@ -336,7 +336,7 @@ public partial class FireEffect : MonoBehaviour
 	{
 		doingAttack = true;
 		doingOneOffAttack = true;
-		nextAttack = (float)(numBursts + 1) * AttackPeriod();
+		nextAttack = (numBursts + 1) * AttackPeriod();
 		for (int i = 0; i < numBursts; i++)
 		{
 			if ((gunDescriptor != null && gunDescriptor.type == Weapon.Type.MELEE) || dino != null)

@@ -89,7 +89,7 @@ public partial class GameController : MonoBehaviour
         numCoins = PlayerPrefs.GetInt("numCoins", 40);
         earnableCoins = PlayerPrefs.GetInt("earnableCoins", earnableCoinsLimit);
         earnableCoinsBonus = PlayerPrefs.GetInt("earnableCoinsBonus", 0);
-            numGems = PlayerPrefs.GetInt("numGems", earnableCoinsLimit);
+            numGems = PlayerPrefs.GetInt("numGems", 100);
         speedLevel = PlayerPrefs.GetInt("speedLevel", 0);
         armorLevel = PlayerPrefs.GetInt("armorLevel", 0);
         ammoLevel = PlayerPrefs.GetInt("ammoLevel", 0);
@@ -455,8 +455,8 @@ public partial class GameController : MonoBehaviour
                     }
                     if (dbResponse.Item.xp != null && !string.IsNullOrEmpty(dbResponse.Item.xp.N))
                     {
-                        int i = int.Parse(dbResponse.Item.xp.N);
-                        PlayerPrefs.SetInt("highScore", i);
+                        int xp = int.Parse(dbResponse.Item.xp.N);
+                        PlayerPrefs.SetInt("highScore", xp);
                     }
                     if (dbResponse.Item.friendId != null && !string.IsNullOrEmpty(dbResponse.Item.friendId.S))
                     {
@@ -504,7 +504,7 @@ public partial class GameController : MonoBehaviour
     public static float arTwistAngle = 0;
 
     public static readonly int[] levelXpSteps = new int[] {
-        0,  earnableCoinsLimit, 105, 115, 125, 140, 165, 200, 250, 325, 
+        0,  100, 105, 115, 125, 140, 165, 200, 250, 325, 
         400, 500, 650, 775, 900, 1200, 1500, 2000
     };
 
@@ -600,7 +600,7 @@ public partial class GameController : MonoBehaviour
         numCoins = PlayerPrefs.GetInt("numCoins", 40);
         earnableCoins = PlayerPrefs.GetInt("earnableCoins", earnableCoinsLimit);
         earnableCoinsBonus = PlayerPrefs.GetInt("earnableCoinsBonus", 0);
-        numGems = PlayerPrefs.GetInt("numGems", earnableCoinsLimit);
+        numGems = PlayerPrefs.GetInt("numGems", 100);
         speedLevel = PlayerPrefs.GetInt("speedLevel", 0);
         armorLevel = PlayerPrefs.GetInt("armorLevel", 0);
         ammoLevel = PlayerPrefs.GetInt("ammoLevel", 0);
@@ -953,9 +953,7 @@ public partial class GameController : MonoBehaviour
         {
             string color_name;
             string country_code;
-            string name = NameGenerator.RandomName(out color_name, out country_code);
-
-            return name;
+            return NameGenerator.RandomName(out color_name, out country_code);
         }
 
         return String.Format("{0} {1}", Localizer.String("gr_138"), UnityEngine.Random.Range(0, 1000).ToString("D3"));
