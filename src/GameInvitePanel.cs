@@ -68,9 +68,8 @@ public partial class GameInvitePanel : MonoBehaviour
 		this.divider_available.SetActive(false);
 		this.divider_unavailable.SetActive(false);
 		this.divider_version.SetActive(false);
-		foreach (object obj in this.contents)
+		foreach (Transform transform in this.contents)
 		{
-			Transform transform = (Transform)obj;
 			// Keeps the prototype and the four dividers, which are reused; every other child is a
 			// generated entry.
 			if (!(transform == this.contents) && !(transform == this.prototypeEntry.transform) && !(transform == this.divider_available.transform) && !(transform == this.divider_unavailable.transform) && !(transform == this.divider_joined.transform) && !(transform == this.divider_version.transform))
@@ -82,37 +81,37 @@ public partial class GameInvitePanel : MonoBehaviour
 		this.friendStatuses.AddRange(statuses.Values);
 		// Sort order: friends in my lobby, then matching version, then invitable, then by name.
 		this.friendStatuses.Sort((NetworkManagerTorrinex.FriendStatus x, NetworkManagerTorrinex.FriendStatus y) => (!LobbyManager.Instance().InMyLobby(x) || LobbyManager.Instance().InMyLobby(y)) ? ((LobbyManager.Instance().InMyLobby(x) || !LobbyManager.Instance().InMyLobby(y)) ? ((!x.VersionMatch() || y.VersionMatch()) ? ((x.VersionMatch() || !y.VersionMatch()) ? ((!x.CanBeInvited() || y.CanBeInvited()) ? ((x.CanBeInvited() || !y.CanBeInvited()) ? string.Compare(x.displayName, y.displayName) : 1) : -1) : 1) : -1) : 1) : -1);
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
+		bool joinedDividerShown = false;
+		bool availableDividerShown = false;
+		bool unavailableDividerShown = false;
+		bool versionDividerShown = false;
 		// Each divider is placed once, at the first friend of its group, just before that friend's
 		// entry since entries are added last.
 		foreach (NetworkManagerTorrinex.FriendStatus friendStatus in this.friendStatuses)
 		{
-			if (!flag && LobbyManager.Instance().InMyLobby(friendStatus))
+			if (!joinedDividerShown && LobbyManager.Instance().InMyLobby(friendStatus))
 			{
 				this.divider_joined.SetActive(true);
 				this.divider_joined.transform.SetAsLastSibling();
-				flag = true;
+				joinedDividerShown = true;
 			}
-			else if (!flag2 && !LobbyManager.Instance().InMyLobby(friendStatus) && friendStatus.CanBeInvited() && friendStatus.VersionMatch())
+			else if (!availableDividerShown && !LobbyManager.Instance().InMyLobby(friendStatus) && friendStatus.CanBeInvited() && friendStatus.VersionMatch())
 			{
 				this.divider_available.SetActive(true);
 				this.divider_available.transform.SetAsLastSibling();
-				flag2 = true;
+				availableDividerShown = true;
 			}
-			else if (!flag3 && !LobbyManager.Instance().InMyLobby(friendStatus) && !friendStatus.CanBeInvited() && friendStatus.VersionMatch())
+			else if (!unavailableDividerShown && !LobbyManager.Instance().InMyLobby(friendStatus) && !friendStatus.CanBeInvited() && friendStatus.VersionMatch())
 			{
 				this.divider_unavailable.SetActive(true);
 				this.divider_unavailable.transform.SetAsLastSibling();
-				flag3 = true;
+				unavailableDividerShown = true;
 			}
-			else if (!flag4 && !LobbyManager.Instance().InMyLobby(friendStatus) && !friendStatus.VersionMatch())
+			else if (!versionDividerShown && !LobbyManager.Instance().InMyLobby(friendStatus) && !friendStatus.VersionMatch())
 			{
 				this.divider_version.SetActive(true);
 				this.divider_version.transform.SetAsLastSibling();
-				flag4 = true;
+				versionDividerShown = true;
 			}
 			// Destroy is deferred, so old entries still exist this frame while new ones are
 			// appended after them.

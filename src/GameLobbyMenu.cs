@@ -161,12 +161,12 @@ public partial class GameLobbyMenu : global::UnityEngine.MonoBehaviour, global::
 				global::UnityEngine.Object.Destroy(transform.gameObject);
 			}
 		}
-		int num = 0;
+		int readyCount = 0;
 		foreach (global::LobbyManager.PlayerInfo playerInfo in list)
 		{
 			if (playerInfo.ready)
 			{
-				num++;
+				readyCount++;
 			}
 			global::GameLobbyPlayerEntry component = global::UnityEngine.Object.Instantiate<global::UnityEngine.GameObject>(prototypeEntry.gameObject, contents).GetComponent<global::GameLobbyPlayerEntry>();
 			component.Populate(playerInfo);
@@ -179,7 +179,7 @@ public partial class GameLobbyMenu : global::UnityEngine.MonoBehaviour, global::
 		// joined in a 4-slot lobby shows "2/4".
 		readyText.text = global::Localizer.String("gr_282", false, new string[]
 		{
-			string.Format("{0}/{1}", num, gameLobby.capacity)
+			string.Format("{0}/{1}", readyCount, gameLobby.capacity)
 		});
 		switch (gameLobby.gameType)
 		{

@@ -1,12 +1,12 @@
 public partial class GrenadeSlot : global::UnityEngine.MonoBehaviour {
 	public GrenadePickup currentComparisonPickup;
-	private UnityEngine.Animator[] animator;
+	private UnityEngine.Animator[] animators;
 	private int lastCount;
 	public global::UnityEngine.Animator radialAnimator;
 	public global::UnityEngine.Animator cooldownAnimator;
 
 	private void Awake() {
-		animator = GetComponentsInChildren<global::UnityEngine.Animator>();
+		animators = GetComponentsInChildren<global::UnityEngine.Animator>();
 	}
 
 	public void Populate(int count) {
@@ -26,14 +26,12 @@ public partial class GrenadeSlot : global::UnityEngine.MonoBehaviour {
 		// With a null pickup, the animators are turned off only if a comparison was showing.
 		if (forPickup == null) {
 			if (currentComparisonPickup != null) {
-				global::UnityEngine.Animator[] array = animator;
-				foreach (global::UnityEngine.Animator anim in array) {
+				foreach (global::UnityEngine.Animator anim in animators) {
 					anim.SetBool("Active", false);
 				}
 			}
 		} else {
-			global::UnityEngine.Animator[] array2 = animator;
-			foreach (global::UnityEngine.Animator anim2 in array2) {
+			foreach (global::UnityEngine.Animator anim2 in animators) {
 				// Sets the flag only where it is not already set, so animators already active keep
 				// their state.
 				if (!anim2.GetBool("Active")) {

@@ -19,13 +19,13 @@ public partial class GroupableObstacle : global::UnityEngine.MonoBehaviour {
 			// so the query uses the world centre and real rotation.
 			global::UnityEngine.Quaternion rotation = collider.transform.rotation;
 			collider.transform.rotation = global::UnityEngine.Quaternion.identity;
-			global::UnityEngine.Bounds bounds = collider.bounds;
+			global::UnityEngine.Bounds unrotatedBounds = collider.bounds;
 			collider.transform.rotation = rotation;
-			global::UnityEngine.Bounds bounds2 = collider.bounds;
+			global::UnityEngine.Bounds worldBounds = collider.bounds;
 			// Half extents are grown by 10%, so a 2-unit box checks 1.1 units from centre and
 			// picks up pieces that just touch.
-			global::UnityEngine.Collider[] array2 = global::UnityEngine.Physics.OverlapBox(bounds2.center, bounds.size * 0.5f * 1.1f, rotation, 1 << global::UnityEngine.LayerMask.NameToLayer("Obstacles"));
-			foreach (global::UnityEngine.Collider other in array2) {
+			global::UnityEngine.Collider[] overlapping = global::UnityEngine.Physics.OverlapBox(worldBounds.center, unrotatedBounds.size * 0.5f * 1.1f, rotation, 1 << global::UnityEngine.LayerMask.NameToLayer("Obstacles"));
+			foreach (global::UnityEngine.Collider other in overlapping) {
 				// Differently rotated neighbours join only when either piece is a corner piece.
 				if (!list.Contains(other) && (!(other.transform.rotation != rotation) || isCornerPiece || (other.GetComponentInParent<global::GroupableObstacle>() != null && other.GetComponentInParent<global::GroupableObstacle>().isCornerPiece))) {
 					list.Add(other);

@@ -123,8 +123,7 @@ public partial class Head : BodyPart {
 			return true;
 		}
 
-		bool isUnlocked = (PlayerPrefs.GetInt(id, 0) == 1) ? true : false;
-		return isUnlocked;
+		return PlayerPrefs.GetInt(id, 0) == 1;
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class HealthSlot : MonoBehaviour {
 	public HealthPickup currentComparisonPickup;
-	private UnityEngine.Animator[] animator;
+	private UnityEngine.Animator[] animators;
 	private int lastCount;
 	public Animator radialAnimator;
 	public Animator cooldownAnimator;
@@ -12,7 +12,7 @@ public partial class HealthSlot : MonoBehaviour {
     {
         // Cached once; animators added under this slot after Awake are never toggled by
         // SetComparison.
-        animator = GetComponentsInChildren<Animator>();
+        animators = GetComponentsInChildren<Animator>();
 	}
 
     public void Populate(int count)
@@ -41,7 +41,7 @@ public partial class HealthSlot : MonoBehaviour {
             // null call.
             if (currentComparisonPickup != null)
             {
-                foreach (Animator anim in animator)
+                foreach (Animator anim in animators)
                 {
                     anim.SetBool("Active", false);
                 }
@@ -49,7 +49,7 @@ public partial class HealthSlot : MonoBehaviour {
         }
         else
         {
-            foreach (Animator anim in animator)
+            foreach (Animator anim in animators)
             {
                 // The Active bool is set only where it is currently false.
                 if (!anim.GetBool("Active"))

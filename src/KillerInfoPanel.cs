@@ -113,9 +113,9 @@ public partial class KillerInfoPanel : MonoBehaviour
 
 				foreach (string id in clothingIDs)
 				{
-					string androidString = PrefabFactory.Instance.GetClothingDescriptor(id);
+					string clothingJson = PrefabFactory.Instance.GetClothingDescriptor(id);
 
-					Clothing.ClothingComboDescriptor armorDescriptor = JsonUtility.FromJson<Clothing.ClothingComboDescriptor>(androidString);
+					Clothing.ClothingComboDescriptor armorDescriptor = JsonUtility.FromJson<Clothing.ClothingComboDescriptor>(clothingJson);
 
 					if (armorDescriptor != null)
 					{

@@ -25,10 +25,10 @@ public class LeaderboardsButton : MonoBehaviour {
 			highestTrophies = 2,
 		};
 
-		string androidString = JsonUtility.ToJson(info);
+		string infoJson = JsonUtility.ToJson(info);
 
-		if (!string.IsNullOrEmpty(androidString))
-			PlayerPrefs.SetString("leagueInfo", androidString);
+		if (!string.IsNullOrEmpty(infoJson))
+			PlayerPrefs.SetString("leagueInfo", infoJson);
 	}
 
 }

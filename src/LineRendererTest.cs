@@ -18,12 +18,12 @@ public partial class LineRendererTest : MonoBehaviour
 		// The loop runs 37 times, so the last point lands on the first and closes the loop.
 		for (int i = 0; i <= 36; ++i)
 		{
-			// Quaternion.Euler takes degrees, so this value is in degrees despite its name; i = 9
+			// Quaternion.Euler takes degrees, so this value is in degrees; i = 9
 			// gives 90.
-			float rads = ((float)i / 36.0f) * 360.0f;
+			float degrees = (i / 36.0f) * 360.0f;
 
 			// rotate vector3 by euler angles
-			points.Add(Quaternion.Euler(0, 0, rads) * Vector3.left);
+			points.Add(Quaternion.Euler(0, 0, degrees) * Vector3.left);
 		}
 
 		// This must equal the 37 points added by the loop above.

@@ -159,25 +159,25 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 				}
 			}
 
-			bool allReady = false;
+			bool anyReady = false;
 			fastMatchmake = true;
 			foreach (PlayerInfo pi in players.Values) {
 				if (pi.ready && !pi.away) {
-					allReady = true;
+					anyReady = true;
 				} else if (!pi.ready && !pi.away) {
 					fastMatchmake = false;
 				}
 
-				if (allReady && !fastMatchmake) {
+				if (anyReady && !fastMatchmake) {
 					break;
 				}
 			}
 
 			if (players.Count == 0 || connecting) {
-				allReady = false;
+				anyReady = false;
 			}
 
-			matchmaking = allReady;
+			matchmaking = anyReady;
 
 			if (msg.setInviteOnly || !inviteOnlySet) {
 				inviteOnly = msg.inviteOnly;
@@ -580,7 +580,7 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 		else
 		{
 			NetworkManagerTorrinex.Instance().Connect_Chat();
-			this.StartCoroutine(Timeout(2f, (Action)(()=>
+			this.StartCoroutine(Timeout(2f, ()=>
             {
                 // Check to see if we've connected...
                 if (NetworkManagerTorrinex.Instance().CanChat())
@@ -595,7 +595,7 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
                     onConnected = null;
                     gameLobbyMenu.OnGameLobbyFailed(Localizer.String("gr_297"));
                 }
-            })));
+            }));
 		}
 	}
 
@@ -683,7 +683,7 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
                 clothingIds[4] = PlayerPrefs.GetString ("selectedClothing_Feet", string.Empty);;
                 currentGameLobby.clothingIds = clothingIds;
 
-                this.StartCoroutine(PeriodicCheck(2f, 0.5f, (Check)(() =>
+                this.StartCoroutine(PeriodicCheck(2f, 0.5f, () =>
                 {
                     if (currentGameLobby == null || currentGameLobby.IsFull ())
                     {
@@ -695,8 +695,8 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
                     }
 
                     return true;
-                }),
-                (Action)(() =>
+                },
+                () =>
                 {
                     if (currentGameLobby != null)
                     {
@@ -718,7 +718,7 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
                     {
                         NetworkManagerTorrinex.Instance().LeaveAllGameLobbies();
                     }
-                })));
+                }));
 
                 return true;
             }
@@ -728,10 +728,10 @@ public partial class LobbyManager : PunBehaviour, IChatClientListener
 
         NetworkManagerTorrinex.Instance().JoinGameLobby(id);
 
-        this.StartCoroutine(Timeout(2f, (Action)(() =>
+        this.StartCoroutine(Timeout(2f, () =>
         {
             NetworkManagerTorrinex.Instance().IsInGameLobby(id);
-        })));
+        }));
     }
 
 	public char FilterGameLobbyIdInput(char inputChar)

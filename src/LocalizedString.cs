@@ -16,11 +16,11 @@ public partial class LocalizedString : MonoBehaviour
 
 		if (legacyLabel != null)
 		{
-			string androidString = Localizer.String (id, allCaps);
+			string localizedText = Localizer.String (id, allCaps);
 
 			// An empty lookup leaves the text set in the editor unchanged.
-			if (!string.IsNullOrEmpty(androidString))
-				legacyLabel.text = androidString;
+			if (!string.IsNullOrEmpty(localizedText))
+				legacyLabel.text = localizedText;
 		}
 		else
 		{
@@ -28,10 +28,10 @@ public partial class LocalizedString : MonoBehaviour
 
 			if (meshProLabel != null)
 			{
-				string androidString = Localizer.String (id, allCaps);
+				string localizedText = Localizer.String (id, allCaps);
 
-				if (!string.IsNullOrEmpty(androidString))
-					meshProLabel.text = androidString;
+				if (!string.IsNullOrEmpty(localizedText))
+					meshProLabel.text = localizedText;
 			}
 		}
 

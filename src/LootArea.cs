@@ -100,14 +100,14 @@ public partial class LootArea : MonoBehaviour
 					NavMeshHit hit;
 					if (NavMeshHandler.SamplePosition(this.transform.position + Quaternion.Euler(0, Random.Range(0.0f, 360.0f), 0) * Vector3.forward * Random.Range(0, radius), out hit, float.PositiveInfinity, E_NAV_GROUP.HUMAN))
 					{
-						var spawnMode = Util.WeightedChoice(new float[] { (float)ServerSideSettings.CurrentSettings().ammoDropRate, (float)ServerSideSettings.CurrentSettings().healthDropRate }, new int[] { 0, 1 });
+						var spawnMode = Util.WeightedChoice(new float[] { ServerSideSettings.CurrentSettings().ammoDropRate, ServerSideSettings.CurrentSettings().healthDropRate }, new int[] { 0, 1 });
 						switch (spawnMode)
 						{
 							case 0:
 								{
-									var type = Util.WeightedChoice(new float[] { (float)ServerSideSettings.CurrentSettings().smgDropRate,
-																				 (float)ServerSideSettings.CurrentSettings().shotgunDropRate,
-																				 (float)ServerSideSettings.CurrentSettings().rifleDropRate },
+									var type = Util.WeightedChoice(new float[] { ServerSideSettings.CurrentSettings().smgDropRate,
+																				 ServerSideSettings.CurrentSettings().shotgunDropRate,
+																				 ServerSideSettings.CurrentSettings().rifleDropRate },
 																   new Weapon.Type[] { Weapon.Type.LIGHT, Weapon.Type.MEDIUM, Weapon.Type.HEAVY });
 									for (int i = 0; i < clipCount; i++)
 									{

@@ -131,8 +131,8 @@ public partial class MatchManager : Photon.PunBehaviour
             return;
         }
 
-        CachedPlayerInfo I = GetCachedPlayerInfo(view.owner, killerAiPhotonViewId);
-        if (I == null)
+        CachedPlayerInfo cachedInfo = GetCachedPlayerInfo(view.owner, killerAiPhotonViewId);
+        if (cachedInfo == null)
         {
             return;
         }
@@ -167,8 +167,8 @@ public partial class MatchManager : Photon.PunBehaviour
 
     protected void TrackKill(PhotonPlayer player, int playerAiPhotonViewId)
     {
-        CachedPlayerInfo I = GetCachedPlayerInfo(player, playerAiPhotonViewId);
-        if (I == null)
+        CachedPlayerInfo cachedInfo = GetCachedPlayerInfo(player, playerAiPhotonViewId);
+        if (cachedInfo == null)
         {
             return;
         }
@@ -1938,7 +1938,7 @@ public partial class MatchManager : Photon.PunBehaviour
             }
 
             int ping = PhotonNetwork.GetPing();
-            photonView.RPC("ReportPing", PhotonTargets.All, PhotonNetwork.player, -1, ping, (int)GameController.performanceRating);
+            photonView.RPC("ReportPing", PhotonTargets.All, PhotonNetwork.player, -1, ping, GameController.performanceRating);
             UIManager.Instance().ShowHidePingWarning(ping);
         }
     }
@@ -1955,21 +1955,21 @@ public partial class MatchManager : Photon.PunBehaviour
         {
             return;
         }
-        ScoreboardEntry myScoreboardEntries = new ScoreboardEntry();
+        ScoreboardEntry deadPlayerEntry = new ScoreboardEntry();
         bool found = false;
 
         foreach (ScoreboardEntry e in scoreboardEntries)
         {
             if (e.player == player && e.aiPhotonViewId == aiPhotonViewId)
             {
-                myScoreboardEntries = e;
+                deadPlayerEntry = e;
                 found = true;
                 break;
             }
         }
         if (found)
         {
-            photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, player, aiPhotonViewId, myScoreboardEntries.team, myScoreboardEntries.kills, myScoreboardEntries.deaths + 1);
+            photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int)ScoreboardOp.UpdateScores, player, aiPhotonViewId, deadPlayerEntry.team, deadPlayerEntry.kills, deadPlayerEntry.deaths + 1);
             PhotonNetwork.SendOutgoingCommands();
         }
     }
@@ -2157,16 +2157,16 @@ public partial class MatchManager : Photon.PunBehaviour
         }
 
         // is master
-        ScoreboardEntry killerEntry = new ScoreboardEntry();
-        bool foundKiller = false;
+        ScoreboardEntry playerEntry = new ScoreboardEntry();
+        bool found = false;
 
         foreach (ScoreboardEntry e in scoreboardEntries)
         {
             if (e.player == player && e.aiPhotonViewId == aiPhotonViewId)
             {
-                killerEntry = e;
-                foundKiller = true;
-                name = killerEntry.name;
+                playerEntry = e;
+                found = true;
+                name = playerEntry.name;
                 break;
             }
         }
@@ -2815,8 +2815,8 @@ public partial class MatchManager : Photon.PunBehaviour
         {
             return;
         }
-        PhotonView hitianView = PhotonView.Find(hitPlayerId);
-        if (hitianView == null)
+        PhotonView hitView = PhotonView.Find(hitPlayerId);
+        if (hitView == null)
         {
             return;
         }
@@ -2827,7 +2827,7 @@ public partial class MatchManager : Photon.PunBehaviour
         }
         NetworkedPlayer hitter;
         NetworkedPlayer hitee;
-        if (NetworkedPlayer.TryGetFromPhotonView(hitianView, out hitee) && NetworkedPlayer.TryGetFromPhotonView(hitterView, out hitter))
+        if (NetworkedPlayer.TryGetFromPhotonView(hitView, out hitee) && NetworkedPlayer.TryGetFromPhotonView(hitterView, out hitter))
         {
             foreach (NetworkedPlayer np in networkedPlayers)
             {

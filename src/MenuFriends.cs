@@ -93,9 +93,9 @@ public partial class MenuFriends : Menu
 		this.instructionsText.SetActive(statusList.Count == 0);
 		// Passing false skips inactive children, so the hidden prototype entry is never destroyed
 		// here.
-		foreach (FriendEntry gameObject in base.GetComponentsInChildren<FriendEntry>(false))
+		foreach (FriendEntry entry in base.GetComponentsInChildren<FriendEntry>(false))
 		{
-			Object.Destroy(gameObject.gameObject);
+			Object.Destroy(entry.gameObject);
 		}
 		foreach (NetworkManagerTorrinex.FriendStatus status in statusList)
 		{
