@@ -67,21 +67,21 @@ public partial class MenuMatchOverMP : Menu
 
     private void StyleForAR(bool ar)
     {
-        global::Util.SetLayerRecursively(((global::UnityEngine.Component)pictureButton).gameObject, global::UnityEngine.LayerMask.NameToLayer((!ar) ? "UI" : "Default"));
-        global::UnityEngine.UI.Button[] buttons = ((global::UnityEngine.Component)pictureButton).GetComponentsInChildren<global::UnityEngine.UI.Button>(true);
+        global::Util.SetLayerRecursively(pictureButton.gameObject, global::UnityEngine.LayerMask.NameToLayer((!ar) ? "UI" : "Default"));
+        global::UnityEngine.UI.Button[] buttons = pictureButton.GetComponentsInChildren<global::UnityEngine.UI.Button>(true);
         for (int i = 0; i < buttons.Length; i++)
         {
-            ((global::UnityEngine.UI.Selectable)buttons[i]).interactable = !ar;
+            buttons[i].interactable = !ar;
         }
-        global::UnityEngine.Renderer[] renderers = ((global::UnityEngine.Component)pictureButton).GetComponentsInChildren<global::UnityEngine.Renderer>(true);
+        global::UnityEngine.Renderer[] renderers = pictureButton.GetComponentsInChildren<global::UnityEngine.Renderer>(true);
         for (int j = 0; j < renderers.Length; j++)
         {
-            ((global::UnityEngine.Renderer)renderers[j]).enabled = !ar;
+            renderers[j].enabled = !ar;
         }
-        global::UnityEngine.UI.Image[] images = ((global::UnityEngine.Component)pictureButton).GetComponentsInChildren<global::UnityEngine.UI.Image>(true);
+        global::UnityEngine.UI.Image[] images = pictureButton.GetComponentsInChildren<global::UnityEngine.UI.Image>(true);
         for (int k = 0; k < images.Length; k++)
         {
-            ((global::UnityEngine.Behaviour)images[k]).enabled = !ar;
+            images[k].enabled = !ar;
         }
         if (resultsPanel_AR != null)
         {
@@ -456,8 +456,7 @@ public partial class MenuMatchOverMP : Menu
             // Trophies and the leaderboard change only for online matches outside AR mode.
             if (!global::ArMatchManager.inArMode && !global::NetworkManagerTorrinex.IsInOfflineMode())
             {
-                global::League league = global::TrophyRoadManager.league;
-                global::League newLeague = league;
+                global::League newLeague;
                 int trophies = global::TrophyRoadManager.trophies;
                 int change = 0;
                 // UpdateTrophies supplies the new league, the trophy total and the signed change.
@@ -504,13 +503,11 @@ public partial class MenuMatchOverMP : Menu
         base.OpenMenu();
         // The prize total is reset on every open, before DoResultsMenu adds this match's xpCoins.
         numPrizeCoins = 0;
-        Button[] array = playAgainButtons;
-        for (int i = 0; i < array.Length; i++)
+        foreach (Button button in playAgainButtons)
         {
-            Button button = array[i];
             if (button != null)
             {
-                ((global::UnityEngine.Behaviour)button).enabled = true;
+                button.enabled = true;
             }
         }
         dmAnimator.SetTrigger("NoTrophy");
@@ -632,11 +629,10 @@ public partial class MenuMatchOverMP : Menu
     {
         dmAnimator.SetTrigger("OfferRewardedAd");
         global::AdController.vidOffered = true;
-        Text text = tripleCoinsText[0];
         // The offer shows three times the current xpCoins, win and level-up bonuses included. For
         // example, 12 coins are shown as 36.
         tripleCoinsText[1].text = (xpCoins * 3).ToString();
-        text.text = (xpCoins * 3).ToString();
+        tripleCoinsText[0].text = (xpCoins * 3).ToString();
     }
 
     public void FinishedRewardedVideo()

@@ -92,7 +92,7 @@ public partial class Milestone : MonoBehaviour
 		{
 			Dictionary<string, object> dict = new Dictionary<string, object> 
 			{
-				{ "trophies", (object)trophies},
+				{ "trophies", trophies},
 			};
 
 			AnalyticsManager.CustomEvent ("ReachedMilestone", dict);
@@ -157,8 +157,8 @@ public partial class Milestone : MonoBehaviour
 
 		Dictionary<string, object> dict = new Dictionary<string, object> 
 		{
-			{ "trophies", (object)trophies},
-			{ "prizeType", (object)prizeType.ToString() },
+			{ "trophies", trophies},
+			{ "prizeType", prizeType.ToString() },
 		};
 
 		AnalyticsManager.CustomEvent ("ClaimedMilestone", dict);

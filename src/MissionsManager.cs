@@ -575,8 +575,7 @@ public partial class MissionsManager : MonoBehaviour {
 		long endDateRaw;
 		// Falls back to 6 hours per slot index from now when no readable end time is stored.
 		if (PlayerPrefs.HasKey(keyEnd) && long.TryParse(PlayerPrefs.GetString(keyEnd), out endDateRaw)) {
-			DateTime parsed = DateTime.FromFileTime (endDateRaw);
-			next = parsed;
+			next = DateTime.FromFileTime (endDateRaw);
 		}
 		DateTime endDate = next.AddHours(23);
 

@@ -99,8 +99,7 @@ public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientLi
             {
                 return true; //its just i a lobby, and joinable should be false anyway
             }
-            bool versionMatch = string.Equals(gameVersion, NetworkManagerTorrinex.Instance().GameVersion());
-            return versionMatch;
+            return string.Equals(gameVersion, NetworkManagerTorrinex.Instance().GameVersion());
         }
     }
 
@@ -1169,7 +1168,7 @@ public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientLi
             // With maxPlayers 1 no one else can enter even if the room were open.
             roomOptions.maxPlayers = 1;
             ExitGames.Client.Photon.Hashtable roomProps = new ExitGames.Client.Photon.Hashtable();
-            roomProps.Add("map", 6);
+            roomProps.Add("map", (int)Level.TUTORIAL);
             string s = JsonUtility.ToJson(ServerSideSettings.settings); // pass our local dynamic settings to the server, as it may have not picked them up (may have been overriden with settings forced by host)
             roomProps.Add("settings", s);
             roomProps.Add("creator", PhotonNetwork.playerName);
@@ -1477,32 +1476,32 @@ public partial class NetworkManagerTorrinex : Photon.PunBehaviour, IChatClientLi
         DebugCanvas.LogFormat("Joined room '{0}'", PhotonNetwork.room.Name);
 
         // Determine level
-        ExitGames.Client.Photon.Hashtable v;
+        ExitGames.Client.Photon.Hashtable roomProps;
         // In offline mode the properties saved at room creation are used, since the offline room
         // does not hold custom properties.
         if (IsInOfflineMode())
         {
-            v = offlineCustomProperties;
+            roomProps = offlineCustomProperties;
         }
         else
         {
-            v = PhotonNetwork.room.customProperties;
+            roomProps = PhotonNetwork.room.customProperties;
         }
-        if (v != null && v.ContainsKey("map")) // Load the level where everyone will play together
+        if (roomProps != null && roomProps.ContainsKey("map")) // Load the level where everyone will play together
         {
             // Incoming messages stay paused while the level loads so they do not reach objects
             // that do not exist yet; LoadLevelAsync unpauses two frames after loading.
             PauseMessageQueue(); // Message queue will be unpaused in NetworkSceneManager once all photonviews are loaded
-            if (v.ContainsKey("settings"))
+            if (roomProps.ContainsKey("settings"))
             {
-                ServerSideSettings.ParseRoomSettings((string)v["settings"]);
+                ServerSideSettings.ParseRoomSettings((string)roomProps["settings"]);
             }
-            Level l = (Level)((int)(v["map"]));
-            if (l == Level.AR)
+            Level level = (Level)((int)(roomProps["map"]));
+            if (level == Level.AR)
             {
-                l = Level.MAP1; // This can happen if the person in charge doesnt have <3 matches under their belt. So just drop them on the first map
+                level = Level.MAP1; // This can happen if the person in charge doesnt have <3 matches under their belt. So just drop them on the first map
             }
-            StartCoroutine(LoadLevelAsync(l));
+            StartCoroutine(LoadLevelAsync(level));
         }
         else
         {

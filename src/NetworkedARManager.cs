@@ -386,7 +386,7 @@ public partial class NetworkedARManager : PunBehaviour
         RoomOptions roomOptions = new RoomOptions();
         roomOptions.IsOpen = true;
         roomOptions.IsVisible = true;
-        roomOptions.MaxPlayers = (byte)10;
+        roomOptions.MaxPlayers = 10;
 
         TypedLobby typedLobby = new TypedLobby("testLobby", LobbyType.Default);
 

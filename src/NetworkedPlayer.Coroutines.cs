@@ -32,7 +32,7 @@ public partial class NetworkedPlayer : PunBehaviour
     /// <summary>
     /// local player mounting a dino
     /// </summary>
-    IEnumerator MountingDino(RangedAttackHandler dino, float shootAimWidth)
+    IEnumerator MountingDino(RangedAttackHandler dino, float duration)
     {
         // _mounting is shared with DismountingDino, so a mount and a dismount can never run at the
         // same time on this player.
@@ -80,15 +80,15 @@ public partial class NetworkedPlayer : PunBehaviour
         if (this == myPlayer)
             UIManager.Instance().SetDinoPrompt(null);
 
-        // this whole block maps the player from origin to dino over shootAimWidth seconds
+        // this whole block maps the player from origin to dino over duration seconds
         float startTime = Time.time;
-        float endTime = startTime + shootAimWidth;
+        float endTime = startTime + duration;
         Vector3 startPos = transform.position;
         Vector3 playerEndPosition = dino.transform.position;
         Quaternion startBodyRot = body.bodyPivot.rotation;
         Quaternion playerEndRotation = dino.transform.rotation;
-        float dismountLegHeight = 0;
-        float checkHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
+        float startLegHeight = 0;
+        float saddleHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
         while (Time.time < endTime)
         {
             // Clearing _mounting on abort lets a later mount or dismount start again.
@@ -99,16 +99,16 @@ public partial class NetworkedPlayer : PunBehaviour
             }
 
             // Re-read every frame because the saddle moves with the mount animation.
-            checkHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
+            saddleHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
 
-            // InverseLerp clamps to 0..1, so t goes from 0 to 1 over shootAimWidth. For example,
+            // InverseLerp clamps to 0..1, so t goes from 0 to 1 over duration. For example,
             // with a width of 0.5, t is 0.5 at 0.25 s.
             transform.position = Vector3.Lerp(startPos, playerEndPosition, Mathf.InverseLerp(startTime, endTime, Time.time));
             bodyRotation = Quaternion.Slerp(startBodyRot, playerEndRotation, Mathf.InverseLerp(startTime, endTime, Time.time));
             body.bodyPivot.rotation = bodyRotation;
             body.legsPivot.rotation = body.bodyPivot.rotation;
             // Body height ramps from ground (0) up to the saddle plus saddleOffset.
-            body.transform.position = new Vector3(body.transform.position.x, Mathf.Lerp(dismountLegHeight, checkHeight, Mathf.InverseLerp(startTime, endTime, Time.time)), body.transform.position.z);
+            body.transform.position = new Vector3(body.transform.position.x, Mathf.Lerp(startLegHeight, saddleHeight, Mathf.InverseLerp(startTime, endTime, Time.time)), body.transform.position.z);
             ForcePlacement();
 
             // Undoes the drag from the moving parent, so the dino stays where it stood while the
@@ -119,12 +119,12 @@ public partial class NetworkedPlayer : PunBehaviour
             yield return null;
         }
 
-        checkHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
+        saddleHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
 
         transform.position = playerEndPosition;
         bodyRotation = playerEndRotation;
         body.bodyPivot.rotation = bodyRotation;
-        body.transform.position = new Vector3(body.transform.position.x, checkHeight, body.transform.position.z);
+        body.transform.position = new Vector3(body.transform.position.x, saddleHeight, body.transform.position.z);
 
         baseDinoObj.transform.position = dinoPositionOverride;
         baseDinoObj.transform.rotation = dinoRotationOverride;
@@ -132,11 +132,11 @@ public partial class NetworkedPlayer : PunBehaviour
         yield return Util.WaitForSeconds(0.1f, 0.1f);
 
         _mounting = false;
-        checkHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
+        saddleHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
         // The root goes back to ground level and only the body sits at saddle height. Zeroing
         // localPosition then puts the dino directly under the player.
         transform.position = new Vector3(transform.position.x, 0, transform.position.z);
-        body.transform.position = new Vector3(body.transform.position.x, checkHeight, body.transform.position.z);
+        body.transform.position = new Vector3(body.transform.position.x, saddleHeight, body.transform.position.z);
         baseDinoObj.transform.localPosition = Vector3.zero;
 
         AnimTransition(AnimationState.IDLE, true);
@@ -281,7 +281,7 @@ public partial class NetworkedPlayer : PunBehaviour
         yield break;
     }
 
-    IEnumerator DismountingDino(Vector3 playerPosition, Quaternion playerRotation, Vector3 dismountPosition, Quaternion dismountRotation, float shootAimWidth, float dinoHealth)
+    IEnumerator DismountingDino(Vector3 playerPosition, Quaternion playerRotation, Vector3 dismountPosition, Quaternion dismountRotation, float duration, float dinoHealth)
     {
         if (_mounting || body == null || body.bodyPivot == null)
             yield break;
@@ -332,7 +332,7 @@ public partial class NetworkedPlayer : PunBehaviour
         }
 
         float startTime = Time.time;
-        float endTime = startTime + shootAimWidth;
+        float endTime = startTime + duration;
         Vector3 dinoPositionOverride = baseDinoObj.transform.position;
         Quaternion dinoRotationOverride = baseDinoObj.transform.rotation;
 

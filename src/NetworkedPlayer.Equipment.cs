@@ -235,9 +235,9 @@ public partial class NetworkedPlayer : PunBehaviour
             Transform rightArm = transform.Find("rig/hips/spine/spine.1/spine.2/spine.3/arm.left/arm.left.001");
             Transform right = rightArm.transform.Find("wrist.right");
             this.leftHand = right;
-            GameObject clothingPart = catalog.GetCorrectObject(descriptor);
-            if (clothingPart.GetComponent<WeaponModel>().GetForwardFacingTransform() != null) {
-                this.forward = clothingPart.GetComponent<WeaponModel>().GetForwardFacingTransform().gameObject;
+            GameObject gunPrefab = catalog.GetCorrectObject(descriptor);
+            if (gunPrefab.GetComponent<WeaponModel>().GetForwardFacingTransform() != null) {
+                this.forward = gunPrefab.GetComponent<WeaponModel>().GetForwardFacingTransform().gameObject;
             }
         }
 

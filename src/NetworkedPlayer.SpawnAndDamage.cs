@@ -94,7 +94,7 @@ public partial class NetworkedPlayer : PunBehaviour
         else
         {
             // Fake trophies and level for AI
-            trophies = TrophyRoadManager.FakeTrophies(info.headId, (int)info.emblemId, (int)info.emoteType);
+            trophies = TrophyRoadManager.FakeTrophies(info.headId, info.emblemId, info.emoteType);
             level = Mathf.RoundToInt(Mathf.Lerp(1, 5, Mathf.InverseLerp(0f, 100f, (float)trophies)));
         }
 
@@ -872,11 +872,11 @@ public partial class NetworkedPlayer : PunBehaviour
             {
                 if (IsFemale())
                 {
-                    SoundManager.PlaySoundAt((GameSound)(UnityEngine.Random.Range(0, 2) == 0 ? (int)GameSound.Gameplay_Player_PainFemale_1 : (int)GameSound.Gameplay_Player_PainFemale_2), transform.position);
+                    SoundManager.PlaySoundAt(UnityEngine.Random.Range(0, 2) == 0 ? GameSound.Gameplay_Player_PainFemale_1 : GameSound.Gameplay_Player_PainFemale_2, transform.position);
                 }
                 else
                 {
-                    SoundManager.PlaySoundAt((GameSound)(UnityEngine.Random.Range(0, 2) == 0 ? (int)GameSound.Gameplay_Player_Pain_1 : (int)GameSound.Gameplay_Player_Pain_2), transform.position);
+                    SoundManager.PlaySoundAt(UnityEngine.Random.Range(0, 2) == 0 ? GameSound.Gameplay_Player_Pain_1 : GameSound.Gameplay_Player_Pain_2, transform.position);
                 }
 
                 nextHurtSound = Time.time + UnityEngine.Random.Range(0.5f, 1.5f);

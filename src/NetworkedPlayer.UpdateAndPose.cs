@@ -433,7 +433,7 @@ public partial class NetworkedPlayer : PunBehaviour {
         if (teamId != _ps_teamId) { MatchManager.Instance().NetworkedPlayerJoinedTeam(this); _ps_teamId = teamId; }
     }
 
-    private float NextFootstepTime {
+    private float FootstepCheckPeriod {
         get {
             return isVisible ? footstepPeriod : 2f;
         }
@@ -441,7 +441,7 @@ public partial class NetworkedPlayer : PunBehaviour {
     protected void UpdateFootstepSurface(bool isAi=false) {
         if (isAi || !isVisible) {
             // When invisible or AI, checks are throttled by the footstep period.
-            if (Time.time < NextFootstepTime) return;
+            if (Time.time < FootstepCheckPeriod) return;
         }
         if (ArMatchManager.inArMode) return;
         if (body == null || isDead || FootstepController.Instance == null)
@@ -832,12 +832,12 @@ public partial class NetworkedPlayer : PunBehaviour {
 
 		// Angle to the left (negative) or right (positive) of the forwards vector
 		// NOTE: assuming consistent handedness
-		float angleAmount = Mathf.Sign(Vector3.Dot(movement, sideways));
-		float angleMinusSign = angleAmount * absAngle;
+		float angleSign = Mathf.Sign(Vector3.Dot(movement, sideways));
+		float signedAngle = angleSign * absAngle;
 
 		// Within ±45° the legs face the movement direction; outside, strafing walks apply only
 		// while aiming and not aiming up, otherwise the player just runs.
-		if(angleMinusSign >= -45f && angleMinusSign < 45f) {
+		if(signedAngle >= -45f && signedAngle < 45f) {
 			if(ShouldBeAiming() && !aimingUp) {
 				AnimTransition(AnimationState.WALK_FORWARD);
 			}
@@ -848,17 +848,17 @@ public partial class NetworkedPlayer : PunBehaviour {
 		}
 		else {
 			if(ShouldBeAiming() && !aimingUp) {
-				if(angleMinusSign >= 45f && angleMinusSign <= 135f) { // right
+				if(signedAngle >= 45f && signedAngle <= 135f) { // right
 					AnimTransition(AnimationState.WALK_RIGHT);
 					// Legs are rotated 90° from the movement so the sideways walk animation lines
 					// up with the motion.
 					return Quaternion.Euler(new Vector3(0f, -90f, 0f)) * movement;
 				}
-				else if(angleMinusSign > 135f || angleMinusSign < -135f) { // backwards
+				else if(signedAngle > 135f || signedAngle < -135f) { // backwards
 					AnimTransition(AnimationState.WALK_BACKWARD);
 					return -movement;
 				}
-				else if(angleMinusSign < -45f && angleMinusSign >= -135) { // left
+				else if(signedAngle < -45f && signedAngle >= -135) { // left
 					AnimTransition(AnimationState.WALK_LEFT);
 					return Quaternion.Euler(new Vector3(0f, 90f, 0f)) * movement;
 				}

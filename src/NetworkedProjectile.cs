@@ -23,9 +23,7 @@ public partial class NetworkedProjectile : Photon.MonoBehaviour
         GameObject obj = PhotonNetwork.Instantiate(
             "Prefabs/NetworkedProjectile", new Vector3(0, -2, 0), Quaternion.identity, 0);
 
-        NetworkedProjectile comp = obj.GetComponent<NetworkedProjectile>();
-
-        return comp;
+        return obj.GetComponent<NetworkedProjectile>();
     }
 
     public void Fire(Vector3 position, Quaternion rotation, double fireTime)

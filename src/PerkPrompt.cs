@@ -44,11 +44,11 @@ public partial class PerkPrompt : UnityEngine.MonoBehaviour
     public void TryShowPerk(bool inDeathMenu = false)
     {
         inDM = inDeathMenu;
-        bool flag;
+        bool promptShown;
 
         if(offerInt <= 0 && AdController.Instance().IsRewardedVideoAvailable())
         {
-            flag = PresentStartBonusPrompt();
+            promptShown = PresentStartBonusPrompt();
             // After an offer, the countdown restarts at 1 to 3, so at least one more call skips
             // the prompt.
             offerInt = Random.Range(1, 4);
@@ -56,11 +56,11 @@ public partial class PerkPrompt : UnityEngine.MonoBehaviour
         else
         {
             offerInt--;
-            flag = false;
+            promptShown = false;
         }
 
         // When the prompt is shown, starting the game is left to the video, gem or skip handlers.
-        if(!flag)
+        if(!promptShown)
         { 
             StartGame();
         }

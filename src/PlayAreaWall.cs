@@ -499,22 +499,22 @@ public partial class PlayAreaWall : Photon.MonoBehaviour
                 if (stage != lastStage || (stage == 0 && MatchManager.isInTutorial))
                 {
                     stage_static = stage;
-                    int convertedStage = stage;
+                    int stageIndex = stage;
 
                     // Tutorial stages are offset by 2 into the stages and safeLines arrays.
                     // SafeZoneTextureScale uses the same offset.
                     if (MatchManager.isInTutorial)
-                        convertedStage += 2;
+                        stageIndex += 2;
 
                     // If we do cheats that increase our stage past the last stage, and then we turn off our cheats, the game crashes. Keep this code!
-                    if (convertedStage < 0)
-                        convertedStage = 0;
-                    else if (convertedStage >= stages.Length)
-                        convertedStage = stages.Length - 1;
+                    if (stageIndex < 0)
+                        stageIndex = 0;
+                    else if (stageIndex >= stages.Length)
+                        stageIndex = stages.Length - 1;
 
                     for (int i = 0; i < stages.Length; i++)
                     {
-                        if (i == convertedStage)
+                        if (i == stageIndex)
                         {
                             stages[i].SetActive(true);
                         }
@@ -523,16 +523,16 @@ public partial class PlayAreaWall : Photon.MonoBehaviour
                             stages[i].SetActive(false);
                         }
                     }
-                    int convertedStage2 = stage;
+                    int safeLineIndex = stage;
 
                     if (MatchManager.isInTutorial)
-                        convertedStage2 += 2;
+                        safeLineIndex += 2;
 
                     // If we do cheats that increase our stage past the last stage, and then we turn off our cheats, the game crashes. Keep this code!
-                    if (convertedStage2 < 0)
-                        convertedStage2 = 0;
-                    else if (convertedStage2 >= safeLines.Length)
-                        convertedStage2 = safeLines.Length - 1;
+                    if (safeLineIndex < 0)
+                        safeLineIndex = 0;
+                    else if (safeLineIndex >= safeLines.Length)
+                        safeLineIndex = safeLines.Length - 1;
 
                     // The safe zone counts as active only if a safe line exists at the converted
                     // index.
@@ -542,7 +542,7 @@ public partial class PlayAreaWall : Photon.MonoBehaviour
                     SafeAreaLine safeLine = null;
                     for (int i = 0; i < safeLines.Length; i++)
                     {
-                        if (i == convertedStage2)
+                        if (i == safeLineIndex)
                         {
                             safeLine = safeLines[i];
                             safeLines[i].gameObject.SetActive(true);
