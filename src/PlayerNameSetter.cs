@@ -32,13 +32,13 @@ public partial class PlayerNameSetter : MonoBehaviour
         if (!PlayerPrefs.HasKey("setPlayerName") && isActiveAndEnabled)
             StartCoroutine(WaitForAuthentication());
 
-        var names = PlayerPrefs.GetString("playerName");
+        var savedName = PlayerPrefs.GetString("playerName");
 
         // A saved name longer than the input field allows is dropped for a random name.
-        if (names.Length > inputField.characterLimit)
-            names = GameController.RandomName();
+        if (savedName.Length > inputField.characterLimit)
+            savedName = GameController.RandomName();
 
-        OnValueEntered(names);
+        OnValueEntered(savedName);
     }
 
     private IEnumerator WaitForAuthentication()

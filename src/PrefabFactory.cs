@@ -315,7 +315,7 @@ public partial class PrefabFactory : MonoBehaviour {
 
         // Walks rarity slots 0, 1 and 2, so every armor rarity list must have at least three
         // entries or this throws.
-        for (int i=0;i<3;i++)
+        for (int i=0;i<(int)Rarity.COUNT;i++)
         {
             result.AddRange(organizedEntries.armorList[(int)forType].rarityList[i].ids);
         }

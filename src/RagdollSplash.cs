@@ -22,9 +22,9 @@ public partial class RagdollSplash : MonoBehaviour
 			// always plays.
 			if (PlayAreaWall.ArCullTest(base.transform.position))
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.splashEffect, base.transform.position, Quaternion.identity);
+				GameObject splash = UnityEngine.Object.Instantiate<GameObject>(this.splashEffect, base.transform.position, Quaternion.identity);
 				// The effect is cleaned up after three seconds.
-				UnityEngine.Object.Destroy(gameObject, 3f);
+				UnityEngine.Object.Destroy(splash, 3f);
 			}
 			this.splashed = true;
 			SoundManager.PlaySoundAt(GameSound.Gameplay_Water_Splash, base.transform.position, 1f);

@@ -18,13 +18,13 @@ public partial class RegionPanel : MonoBehaviour
 	/// </summary>
 	public void ChangeRegion(int _region)
 	{
-		E_REGION e_REGION = (E_REGION)_region;
+		E_REGION region = (E_REGION)_region;
 		// The network manager is only asked to switch when the region really differs.
-		if (e_REGION != NetworkManagerTorrinex.serverRegion)
+		if (region != NetworkManagerTorrinex.serverRegion)
 		{
-			NetworkManagerTorrinex.Instance().ChangeRegion(e_REGION);
+			NetworkManagerTorrinex.Instance().ChangeRegion(region);
 		}
-		this.SetRegion(e_REGION);
+		this.SetRegion(region);
 	}
 
 	/// <summary>

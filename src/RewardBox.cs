@@ -5,7 +5,7 @@ public partial class RewardBox : MonoBehaviour {
     private int prizeNum;
     private bool startMenu;
     private bool opening;
-    private int num;
+    private int coinReward;
     public UnityEngine.UI.Image fillTimer;
     public GameObject availableText;
     public Animator anim;
@@ -81,8 +81,8 @@ public partial class RewardBox : MonoBehaviour {
         coinAmount.SetTrigger("Open");
         SoundManager.PlaySound2D(GameSound.Menu_DailyPrize);
         // The integer overload excludes the upper bound, so the grant is 20 to 32 coins.
-        num = Random.Range(20, 33);
-        coinPrizeText.text = "+" + num.ToString();
+        coinReward = Random.Range(20, 33);
+        coinPrizeText.text = "+" + coinReward.ToString();
         opening = true;
 
         StartCoroutine(GiveCoins());
@@ -92,7 +92,7 @@ public partial class RewardBox : MonoBehaviour {
         // Waits for the open animation before crediting the coins.
         yield return new WaitForSeconds(1.75f);
 
-        GameController.GetCoins(num);
+        GameController.GetCoins(coinReward);
 
         // prizeNum is saved with the coins so the growing cooldown survives restarts.
         prizeNum++;

@@ -8,10 +8,10 @@ public class ScrollRectButtonFix : MonoBehaviour
 {
 	private void Start()
 	{
-		ScrollRect[] componentsInChildren = base.GetComponentsInChildren<ScrollRect>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		ScrollRect[] scrollRects = base.GetComponentsInChildren<ScrollRect>(true);
+		for (int i = 0; i < scrollRects.Length; i++)
 		{
-			foreach (Button button in componentsInChildren[i].GetComponentsInChildren<Button>(true))
+			foreach (Button button in scrollRects[i].GetComponentsInChildren<Button>(true))
 			{
 				button.transition = Selectable.Transition.None;
 			}

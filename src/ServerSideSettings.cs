@@ -650,8 +650,7 @@ public partial class ServerSideSettings : MonoBehaviour {
 				// cannot serialize DateTime.
 				n.date = n._date.ToFileTime();
 			}
-			string serialized = JsonUtility.ToJson(this, true);
-			return serialized;
+			return JsonUtility.ToJson(this, true);
 		}
 
 		public static Social FromJson(string json) {

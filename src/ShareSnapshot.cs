@@ -76,11 +76,11 @@ public partial class ShareSnapshot : Snapshot {
     /// </summary>
     public void MakeHighestSnapshot() {
         ShareInfo info;
-        string ihs;
+        string shareInfoJson;
         if(PlayerPrefs.HasKey("highScoreInfo")) {
-            ihs = PlayerPrefs.GetString("highScoreInfo");
-            if(!string.IsNullOrEmpty(ihs)) {
-                info = JsonUtility.FromJson<ShareInfo>(ihs);
+            shareInfoJson = PlayerPrefs.GetString("highScoreInfo");
+            if(!string.IsNullOrEmpty(shareInfoJson)) {
+                info = JsonUtility.FromJson<ShareInfo>(shareInfoJson);
                 if(info != null) {
                     highestRank = info.rank;
                     makeSnapshot(info.headId, info.armor, info.guns, info.rank);
@@ -95,9 +95,9 @@ public partial class ShareSnapshot : Snapshot {
         info.armor = new Clothing.ClothingComboDescriptor[]{};
         info.guns = new Weapon.WeaponDescriptor[]{Weapon.defaultDescriptor};
 
-        ihs = JsonUtility.ToJson(info);
-        if(!string.IsNullOrEmpty(ihs)) {
-            PlayerPrefs.SetString("highScoreInfo", ihs);
+        shareInfoJson = JsonUtility.ToJson(info);
+        if(!string.IsNullOrEmpty(shareInfoJson)) {
+            PlayerPrefs.SetString("highScoreInfo", shareInfoJson);
         }
 
         MakeSnapshot(info.headId, info.armor, info.guns, info.rank);
@@ -139,13 +139,13 @@ public partial class ShareSnapshot : Snapshot {
                 if(o != null && o.clothingParts != null) {
                     // Only the first part of each clothing combo gets true for RigClothing; later
                     // parts get false.
-                    bool bfs = true;
+                    bool firstPart = true;
                     foreach(Clothing.ClothingDescriptor c in o.clothingParts) {
                         Clothing co = PrefabFactory.Instance.CreateClothingPrefab(c.id).GetComponent<Clothing>();
                         if(co != null) {
                             co.type = o.type;
-                            body.RigClothing(co, bfs);
-                            bfs = false;
+                            body.RigClothing(co, firstPart);
+                            firstPart = false;
                         }
                     }
                 }

@@ -13,15 +13,15 @@ public partial class SinColor : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		Text[] components = base.GetComponents<Text>();
-		for (int i = 0; i < components.Length; i++)
+		Text[] texts = base.GetComponents<Text>();
+		for (int i = 0; i < texts.Length; i++)
 		{
-			components[i].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
+			texts[i].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
 		}
-		Image[] components2 = base.GetComponents<Image>();
-		for (int j = 0; j < components2.Length; j++)
+		Image[] images = base.GetComponents<Image>();
+		for (int j = 0; j < images.Length; j++)
 		{
-			components2[j].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
+			images[j].color = Color.Lerp(this.colorA, this.colorB, (Mathf.Sin(this.speed * Time.time) + 1f) * 0.5f);
 		}
 	}
 

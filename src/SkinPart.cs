@@ -10,20 +10,20 @@ public class SkinPart : MonoBehaviour
 	public Material Colorize(Color color)
 	{
 		Material material = null;
-		MeshRenderer[] componentsInChildren = base.GetComponentsInChildren<MeshRenderer>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		MeshRenderer[] renderers = base.GetComponentsInChildren<MeshRenderer>(true);
+		for (int i = 0; i < renderers.Length; i++)
 		{
 			if (material != null)
 			{
 				// Reading .material makes a copy; it is destroyed before sharing to avoid a leak.
-				UnityEngine.Object.Destroy(componentsInChildren[i].material);
-				componentsInChildren[i].sharedMaterial = material;
+				UnityEngine.Object.Destroy(renderers[i].material);
+				renderers[i].sharedMaterial = material;
 			}
 			else
 			{
-				material = PrefabFactory.Instance.SkinMaterial(color, componentsInChildren[i].material);
-				UnityEngine.Object.Destroy(componentsInChildren[i].material);
-				componentsInChildren[i].sharedMaterial = material;
+				material = PrefabFactory.Instance.SkinMaterial(color, renderers[i].material);
+				UnityEngine.Object.Destroy(renderers[i].material);
+				renderers[i].sharedMaterial = material;
 			}
 		}
 		// Returns null when the part has no mesh renderers.
@@ -35,11 +35,11 @@ public class SkinPart : MonoBehaviour
 	/// </summary>
 	public void ShareMaterial(Material sharedMaterial)
 	{
-		MeshRenderer[] componentsInChildren = base.GetComponentsInChildren<MeshRenderer>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		MeshRenderer[] renderers = base.GetComponentsInChildren<MeshRenderer>(true);
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			UnityEngine.Object.Destroy(componentsInChildren[i].material);
-			componentsInChildren[i].sharedMaterial = sharedMaterial;
+			UnityEngine.Object.Destroy(renderers[i].material);
+			renderers[i].sharedMaterial = sharedMaterial;
 		}
 	}
 

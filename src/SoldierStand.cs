@@ -37,11 +37,11 @@ public partial class SoldierStand : MonoBehaviour
                 clothing.Recycle();
             }
         }
-        foreach (Transform transform in this.bodyParent)
+        foreach (Transform child in this.bodyParent)
         {
-            if (transform != this.bodyParent)
+            if (child != this.bodyParent)
             {
-                UnityEngine.Object.Destroy(transform.gameObject);
+                UnityEngine.Object.Destroy(child.gameObject);
             }
         }
         Head head = Head.Create(Head.SelectedHeadId());

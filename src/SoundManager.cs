@@ -63,16 +63,16 @@ public partial class SoundManager : MonoBehaviour
     /// </summary>
     private float Attenuate(Vector3 listenerPos, Vector3 soundPos)
     {
-        float num = Vector2.Distance(new Vector2(listenerPos.x, listenerPos.z), new Vector2(soundPos.x, soundPos.z));
-        if (num < attenuationFalloffStart)
+        float distance = Vector2.Distance(new Vector2(listenerPos.x, listenerPos.z), new Vector2(soundPos.x, soundPos.z));
+        if (distance < attenuationFalloffStart)
         {
             return 1f;
         }
-        if (num > attenuationFalloffEnd)
+        if (distance > attenuationFalloffEnd)
         {
             return 0f;
         }
-        return attenuationFalloffCurve.Evaluate(Mathf.InverseLerp(attenuationFalloffStart, attenuationFalloffEnd, num));
+        return attenuationFalloffCurve.Evaluate(Mathf.InverseLerp(attenuationFalloffStart, attenuationFalloffEnd, distance));
     }
     public void PlayMenuSound(bool forward)
     {

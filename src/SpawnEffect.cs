@@ -14,7 +14,6 @@ public partial class SpawnEffect : MonoBehaviour
 
 	private void Update()
 	{
-		Transform transform = base.transform;
 		transform.position += velocity * Time.deltaTime;
 	}
 }

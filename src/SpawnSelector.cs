@@ -63,9 +63,9 @@ public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEvent
 		AdController.Instance().HideBannerAd();
 	}
 
-	public void SetMainMarkerColor(Color Color, string myName)
+	public void SetMainMarkerColor(Color color, string playerName)
 	{
-		this.marker.GetComponent<SpawnMarker>().Colorize(Color, myName);
+		this.marker.GetComponent<SpawnMarker>().Colorize(color, playerName);
 	}
 
 	public void HideMarker(int index)
@@ -87,10 +87,10 @@ public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEvent
 		{
 			return;
 		}
-		Vector3 vector = Arena.Current().WorldPositionToNormalizedPosition(worldPosition);
+		Vector3 normalizedPos = Arena.Current().WorldPositionToNormalizedPosition(worldPosition);
 		this.markers[index].Colorize(color, playerName);
 		// Maps 0..1 map coordinates onto the UI area between origin, right and top.
-		this.markers[index].GetComponent<RectTransform>().localPosition = this.origin.localPosition + Vector3.Lerp(Vector3.zero, this.right.localPosition - this.origin.localPosition, vector.x) + Vector3.Lerp(Vector3.zero, this.top.localPosition - this.origin.localPosition, vector.y);
+		this.markers[index].GetComponent<RectTransform>().localPosition = this.origin.localPosition + Vector3.Lerp(Vector3.zero, this.right.localPosition - this.origin.localPosition, normalizedPos.x) + Vector3.Lerp(Vector3.zero, this.top.localPosition - this.origin.localPosition, normalizedPos.y);
 		// The tap animation plays only when the player's position changed.
 		if (this.markerPositions[index] != worldPosition)
 		{
@@ -113,11 +113,11 @@ public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEvent
 
 	private void SetSpawn(Vector2 normalizedPosition)
 	{
-		Vector2 vector;
-		// The spawn goes to the nearest walkable point; vector gets its normalized place, which
-		// the marker then glides to.
-		NetworkedPlayer.SetMySpawnPosition(Arena.Current().NormalizedPositionToWalkablePosition(normalizedPosition, out vector, E_NAV_GROUP.SMALL));
-		this.markerTarget = this.origin.localPosition + Vector3.Lerp(Vector3.zero, this.right.localPosition - this.origin.localPosition, vector.x) + Vector3.Lerp(Vector3.zero, this.top.localPosition - this.origin.localPosition, vector.y);
+		Vector2 walkableNormalizedPos;
+		// The spawn goes to the nearest walkable point; walkableNormalizedPos gets its normalized
+		// place, which the marker then glides to.
+		NetworkedPlayer.SetMySpawnPosition(Arena.Current().NormalizedPositionToWalkablePosition(normalizedPosition, out walkableNormalizedPos, E_NAV_GROUP.SMALL));
+		this.markerTarget = this.origin.localPosition + Vector3.Lerp(Vector3.zero, this.right.localPosition - this.origin.localPosition, walkableNormalizedPos.x) + Vector3.Lerp(Vector3.zero, this.top.localPosition - this.origin.localPosition, walkableNormalizedPos.y);
 		// The marker first jumps to the tapped point, then Update moves it onto the walkable
 		// target.
 		this.marker.localPosition = this.origin.localPosition + Vector3.Lerp(Vector3.zero, this.right.localPosition - this.origin.localPosition, normalizedPosition.x) + Vector3.Lerp(Vector3.zero, this.top.localPosition - this.origin.localPosition, normalizedPosition.y);
@@ -129,12 +129,12 @@ public partial class SpawnSelector : MonoBehaviour, IPointerClickHandler, IEvent
 
 	private Vector2 NormalizedPosition(Vector2 screenPoint)
 	{
-		Vector2 vector = new Vector2(this.origin.position.x, this.origin.position.y);
-		Vector2 vector2 = new Vector2(this.top.position.x, this.top.position.y);
-		Vector2 vector3 = new Vector2(this.right.position.x, this.right.position.y);
+		Vector2 originPos = new Vector2(this.origin.position.x, this.origin.position.y);
+		Vector2 topPos = new Vector2(this.top.position.x, this.top.position.y);
+		Vector2 rightPos = new Vector2(this.right.position.x, this.right.position.y);
 		// Projections use magnitude, so points before origin still give positive values; results
 		// are not clamped to 0..1.
-		return new Vector2(Vector3.Project(screenPoint - vector, vector3 - vector).magnitude / Vector3.Distance(vector, vector3), Vector3.Project(screenPoint - vector, vector2 - vector).magnitude / Vector3.Distance(vector, vector2));
+		return new Vector2(Vector3.Project(screenPoint - originPos, rightPos - originPos).magnitude / Vector3.Distance(originPos, rightPos), Vector3.Project(screenPoint - originPos, topPos - originPos).magnitude / Vector3.Distance(originPos, topPos));
 	}
 
 	private void Update()
