@@ -29,7 +29,7 @@ public partial class TorrinexTimer : MonoBehaviour
 	public void SetNewPrizeTime(float mins)
 	{
 		// The deadline is stored as an absolute time, so it survives restarts.
-		this.prizeTime = UnbiasedTime.Instance.Now().AddMinutes((double)mins);
+		this.prizeTime = UnbiasedTime.Instance.Now().AddMinutes(mins);
 		this.WriteTimestamp("prizeTime", this.prizeTime);
 	}
 
@@ -59,7 +59,7 @@ public partial class TorrinexTimer : MonoBehaviour
 
 	public void SetNewRewardedAdsTime(float mins)
 	{
-		this.rewardedVidsTime = UnbiasedTime.Instance.Now().AddMinutes((double)mins);
+		this.rewardedVidsTime = UnbiasedTime.Instance.Now().AddMinutes(mins);
 		this.WriteTimestamp("rewardedVidsTime", this.rewardedVidsTime);
 	}
 
@@ -97,7 +97,7 @@ public partial class TorrinexTimer : MonoBehaviour
 
 	public void SetNewSOTime(float mins)
 	{
-		this.specialOfferTime = UnbiasedTime.Instance.Now().AddMinutes((double)mins);
+		this.specialOfferTime = UnbiasedTime.Instance.Now().AddMinutes(mins);
 		this.WriteTimestamp("specialOfferTime", this.specialOfferTime);
 	}
 

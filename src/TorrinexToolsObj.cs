@@ -8,7 +8,7 @@ public partial class TorrinexToolsObj : MonoBehaviour
     private TorrinexToolsObj.UnlocalizedTextEntry[] unlocalizedTexts;
 
     /// <summary>
-     /// Stashes the unlocalized string in our ngui label. That way we can access it for Localizer.UpdateAllLabels()
+     /// Stashes the unlocalized string in our UI label. That way we can access it for Localizer.UpdateAllLabels()
      /// </summary>
     public void SetUnlocalizedTexts(List<GameObject> texts)
     {
@@ -20,12 +20,12 @@ public partial class TorrinexToolsObj : MonoBehaviour
         {
             UnlocalizedTextEntry entry = new UnlocalizedTextEntry(textGO);
 
-            Text nguiText = textGO.GetComponent<Text>();
+            Text uiText = textGO.GetComponent<Text>();
             TMP_Text tmpText = textGO.GetComponent<TMP_Text>();
 
-            if (nguiText != null)
+            if (uiText != null)
             {
-                entry.textValue = nguiText.text;
+                entry.textValue = uiText.text;
             }
             else if (tmpText != null)
             {

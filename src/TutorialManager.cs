@@ -346,10 +346,10 @@ public partial class TutorialManager : MatchManager {
 			prompt6.SetActive(false);
 			// Read before SetDoneTutorial so a first-time player (false here) is sent into a real
 			// match, while a repeat run returns to the menu.
-			bool wasFirstTutorial = GameController.HasDoneTutorial();
+			bool hadDoneTutorial = GameController.HasDoneTutorial();
 			GameController.SetDoneTutorial();
 			MissionsManager.Instance().ProgressMissions(MissionGoal.PLAY_TUTORIAL, 1);
-			QuitTutorial(!wasFirstTutorial);
+			QuitTutorial(!hadDoneTutorial);
 			break;
 		}
 	}

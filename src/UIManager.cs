@@ -482,8 +482,6 @@ public partial class UIManager : Photon.PunBehaviour {
     }
     
     public void UpdateCountdownTimer(float time, float totalTime) {
-        // diff is computed but not used below.
-        float diff = (lastTime - time);
         // A fall in the remaining time marks matchmaking progress; lastMatchmakingChange records
         // when that last happened.
         if (time < lastTime) {
@@ -735,8 +733,6 @@ public partial class UIManager : Photon.PunBehaviour {
             total = scores.Count;
             remaining = scores.Count;
         }
-
-        string prev = playerCountRemaining.text;
 
         playerCountRemaining.text = Localizer.String("gr_53", true, remaining.ToString());
 

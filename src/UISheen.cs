@@ -3,14 +3,14 @@ using System.Collections;
 using UnityEngine.AI;
 
 public partial class UISheen : MonoBehaviour {
-    private float startTime;
+    private float firstWaitOffset;
     public Animator anim;
 
 
     void OnEnable() {
         // A random offset of 1 to 3 seconds is added only to the first wait, so sheens on several
         // buttons start out of step.
-        startTime = Random.Range(1f, 3f);
+        firstWaitOffset = Random.Range(1f, 3f);
         anim.SetBool("Swipe", true);
     }
 
@@ -30,10 +30,10 @@ public partial class UISheen : MonoBehaviour {
     IEnumerator WaitTimer() {
         anim.SetBool("Swipe", false);
 
-        // Each later wait is 2 to 5 seconds, since startTime is zeroed after the first.
-        yield return Util.WaitForSeconds(Random.Range(2f + startTime, 5f + startTime));
+        // Each later wait is 2 to 5 seconds, since firstWaitOffset is zeroed after the first.
+        yield return Util.WaitForSeconds(Random.Range(2f + firstWaitOffset, 5f + firstWaitOffset));
 
-        startTime = 0;
+        firstWaitOffset = 0;
         anim.SetBool("Swipe", true);
     }
 }

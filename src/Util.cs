@@ -365,7 +365,7 @@ public static class Util
         // dropped. At most 60 go, and never more than half of those tracked. Use counts are never
         // reset.
         if ( wfsCount%1000 == 0 ) {
-            if ( _timeInterval.Count >= 60 ) {
+            if ( _timeInterval.Count >= cleanupSize ) {
                 var wfs = _timeInterval[seconds];
                 List<float> secondsHistory = new List<float>( _intervalUses.Keys );
                 secondsHistory.Sort( (a, b) => _intervalUses[a].CompareTo(_intervalUses[b]) );
@@ -388,7 +388,7 @@ public static class Util
             yield break;
         }
         // Measured in scaled Time.time, so the timeout stretches with timeScale and stalls at 0.
-        float timeout = Time.time + 5.0f;
+        float timeout = Time.time + wwwTimeout;
 		while ( !www.isDone ) {
 			if ( Time.time >= timeout ) {
 				if ( fail != null ) {

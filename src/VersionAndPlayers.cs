@@ -67,9 +67,8 @@ public partial class VersionAndPlayers : MonoBehaviour
                 }
                 break;
             case 3:
-                var textColor = text.color;
                 // Lerp never reaches zero, so below 0.05 alpha it snaps to fully clear.
-                if (textColor.a > 0.05f)
+                if (text.color.a > 0.05f)
                 {
                     text.color = Color.Lerp(text.color, textClearColor, 5f * Time.deltaTime);
                 }

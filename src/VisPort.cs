@@ -6,7 +6,7 @@ public partial class VisPort : MonoBehaviour
     private float sizeParam;
     private float tmpAngle;
     private bool offScreen;
-    private float dist;
+    private float sqrDist;
     private UnityEngine.Quaternion angleTarget;
     private bool prevHidden;
     public UnityEngine.Vector3 straight;
@@ -55,9 +55,9 @@ public partial class VisPort : MonoBehaviour
 
         // This is the squared distance on the XZ plane, so height is ignored and maxSqrDist must
         // be squared too.
-        dist = Vector2.SqrMagnitude(new Vector2(NetworkedPlayer.observerTransform.position.x - visShape.transform.position.x, NetworkedPlayer.observerTransform.position.z - visShape.transform.position.z));
+        sqrDist = Vector2.SqrMagnitude(new Vector2(NetworkedPlayer.observerTransform.position.x - visShape.transform.position.x, NetworkedPlayer.observerTransform.position.z - visShape.transform.position.z));
 
-        if (dist > maxSqrDist)
+        if (sqrDist > maxSqrDist)
         {
             hidden = true;
             offScreen = true;
@@ -77,7 +77,7 @@ public partial class VisPort : MonoBehaviour
                 hidden = true;
             }
             else
-                sizeParam *= (1.0f - Mathf.Sqrt(dist) / 10.0f);
+                sizeParam *= (1.0f - Mathf.Sqrt(sqrDist) / 10.0f);
         }
 
         if (!hidden)

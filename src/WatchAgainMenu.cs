@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public partial class WatchAgainMenu : MonoBehaviour
 {
-    private int price;
+    private int gemsEarned;
     private int adNum;
     public GameObject[] freeGemsButtons;
     public GameObject watchAgainBG;
@@ -15,7 +15,7 @@ public partial class WatchAgainMenu : MonoBehaviour
     void Start()
     {
         adNum = 0;
-        price = 0;
+        gemsEarned = 0;
     }
     public void Toggle()
     {
@@ -41,11 +41,11 @@ public partial class WatchAgainMenu : MonoBehaviour
     public void FinishedRewardedVideo()
     {
         watchAgainBG.SetActive(true);
-        // adNum and price rise together; price is the gem count paid out on accept.
+        // adNum and gemsEarned rise together; gemsEarned is the gem count paid out on accept.
         adNum++;
-        price++;
+        gemsEarned++;
         closeButton.SetActive(false);
-        priceText.text = price.ToString();
+        priceText.text = gemsEarned.ToString();
         frameEarned.gameObject.SetActive(true);
 
         // With adNum never below 1 after the increment, the cooldown and hiding of free-gem
@@ -59,12 +59,12 @@ public partial class WatchAgainMenu : MonoBehaviour
     }
     public void AcceptRewardedGems()
     {
-        CurrencyUI.Instance().GiveRewardedGems(price, 0, 0f);
+        CurrencyUI.Instance().GiveRewardedGems(gemsEarned, 0, 0f);
         // Counters are cleared only after at least one gem was earned, so dismissing with zero
         // keeps the frame index.
-        if (price >= 1) {
+        if (gemsEarned >= 1) {
             adNum = 0;
-            price = 0;
+            gemsEarned = 0;
         }
         Dismiss();
     }

@@ -162,13 +162,13 @@ public partial class WeaponPickup : WorldPickup {
 					if (!anyAmmoFoundNearby) {
 						int quantity = Util.WeightedChoice (new float[] { 1f, 4f, 1f }, new int[] { 0, 1, 2 });
 						for (int i = 0; i < quantity; ++i) {
-							UnityEngine.AI.NavMeshHit nMH;
-							Vector3 ofs = transform.position + Quaternion.Euler (0, Random.Range (0f, 360f), 0) * Vector3.forward * Random.Range (0.7f, 1.5f);
+							UnityEngine.AI.NavMeshHit hit;
+							Vector3 dropPos = transform.position + Quaternion.Euler (0, Random.Range (0f, 360f), 0) * Vector3.forward * Random.Range (0.7f, 1.5f);
 							AmmoPickup ammo = AmmoPickup.Create (type, false);
-							if (UnityEngine.AI.NavMesh.Raycast (transform.position, ofs, out nMH, -1)) {
+							if (UnityEngine.AI.NavMesh.Raycast (transform.position, dropPos, out hit, UnityEngine.AI.NavMesh.AllAreas)) {
 								continue;
 							} else {
-								ammo.Drop (ofs + Vector3.up * 0.25f, Quaternion.Euler (Vector3.up * Random.Range (0f, 360f)), false);
+								ammo.Drop (dropPos + Vector3.up * 0.25f, Quaternion.Euler (Vector3.up * Random.Range (0f, 360f)), false);
 							}
 						}
 					}
@@ -348,12 +348,12 @@ public partial class WeaponPickup : WorldPickup {
 
 	public override void RecoverSetup () {
 		if (photonView.isMine && !isSetUp) {
-			Rarity type = Util.WeightedChoice (new float[] {
+			Rarity rarity = Util.WeightedChoice (new float[] {
 				4f, 2f, 1f
 			}, new Rarity[] {
 				Rarity.COMMON, Rarity.UNCOMMON, Rarity.RARE
 			});
-			string descriptor = PrefabFactory.Instance.GetWeaponDescriptor (type);
+			string descriptor = PrefabFactory.Instance.GetWeaponDescriptor (rarity);
 			photonView.RPC ("SetUp", PhotonTargets.All, descriptor, false);
 
 			Vector3 setPos = NonZeroScenePosition ();

@@ -10,7 +10,7 @@ public partial class WeaponSlot : MonoBehaviour
 	private Weapon.WeaponDescriptor currentDescriptor;
 	public GameObject ammoStripMaskObj;
 	private Job dryFireJob;
-	private UnityEngine.Animator[] animator;
+	private UnityEngine.Animator[] animators;
 	public Image dryFire;
 	public Image[] damageStatImages = new Image[0];
 	public Image[] rateOfFireStatImages = new Image[0];
@@ -32,7 +32,7 @@ public partial class WeaponSlot : MonoBehaviour
 
 	void Awake()
 	{
-		animator = GetComponentsInChildren<Animator>();
+		animators = GetComponentsInChildren<Animator>();
 
 		if (ammoStripMaskObj != null)
 		{
@@ -114,7 +114,7 @@ public partial class WeaponSlot : MonoBehaviour
 			// The Active animation turns on only when moving from no comparison to one.
 			if (currentComparisonPickup == null)
             {
-	            foreach (Animator anim in animator)
+	            foreach (Animator anim in animators)
 	            {
 		            anim.SetBool("Active", true);
 	            }
@@ -153,7 +153,7 @@ public partial class WeaponSlot : MonoBehaviour
         }
         else
         {
-	        foreach (Animator anim in animator)
+	        foreach (Animator anim in animators)
 	        {
 		        anim.SetBool("Active", false);
 	        }
@@ -239,13 +239,9 @@ public partial class WeaponSlot : MonoBehaviour
 
 		ammoText.text = $"{ammo}";
 
-		float a = (float)ammo;
-		float b = (float)capacity;
-		float c = (float)bonusCapacity;
-
         // Fill is ammo over capacity plus bonus; 15 of 20+10 gives 0.5, and zero capacity gives 0.
         if (currentAmmo != null)
-            currentAmmo.fillAmount = Mathf.InverseLerp(0, b+c, a);
+            currentAmmo.fillAmount = Mathf.InverseLerp(0, capacity + bonusCapacity, ammo);
 
 	}
 

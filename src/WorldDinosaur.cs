@@ -380,10 +380,10 @@ public partial class WorldDinosaur : PunBehaviour, IWorldPickup {
 
         PhotonView view = PhotonView.Find(mounterId);
         if (view != null) {
-            NetworkedPlayer host;
-            if (NetworkedPlayer.TryGetFromPhotonView( view, out host ) && host != null) {
+            NetworkedPlayer mounter;
+            if (NetworkedPlayer.TryGetFromPhotonView( view, out mounter ) && mounter != null) {
                 // success
-                host.photonView.RPC( "MountDino", PhotonTargets.All, photonView.viewID );
+                mounter.photonView.RPC( "MountDino", PhotonTargets.All, photonView.viewID );
                 riderId = mounterId;
                 lastMountTime = Time.time;
             }

@@ -106,8 +106,7 @@ public partial class WorldPickup : Photon.PunBehaviour, IWorldPickup {
 		} else {
 			// This object is controlled by us, so lots of lerping can be introduced by network loop.
 			// We'll force the y position to zero before it's picked up by the network to correct this.
-			Vector3 zeroCheck = transform.position;
-			if (zeroCheck.y != 0) {
+			if (transform.position.y != 0) {
 				transform.position = new Vector3 (transform.position.x, 0f, transform.position.z);
 			}
 		}
@@ -124,8 +123,8 @@ public partial class WorldPickup : Photon.PunBehaviour, IWorldPickup {
 		if (visualParent == null) {
 			visualParent = transform;
 		}
-		foreach (LaserPointer form in visualParent.GetComponentsInChildren<LaserPointer> ()) {
-			form.gameObject.SetActive (true);
+		foreach (LaserPointer laser in visualParent.GetComponentsInChildren<LaserPointer> ()) {
+			laser.gameObject.SetActive (true);
 		}
 		foreach (Collider collider in visualParent.GetComponentsInChildren<Collider> ()) {
 			if (!collider.isTrigger) {
@@ -147,8 +146,8 @@ public partial class WorldPickup : Photon.PunBehaviour, IWorldPickup {
 		if (visualParent == null) {
 			visualParent = transform;
 		}
-		foreach (LaserPointer form in visualParent.GetComponentsInChildren<LaserPointer> ()) {
-			form.gameObject.SetActive (false);
+		foreach (LaserPointer laser in visualParent.GetComponentsInChildren<LaserPointer> ()) {
+			laser.gameObject.SetActive (false);
 		}
 		foreach (Collider collider in visualParent.GetComponentsInChildren<Collider> ()) {
 			if (!collider.isTrigger) {
