@@ -323,13 +323,7 @@ public partial class NetworkedPlayer : PunBehaviour
         if (IsOnDino()) startLegHeight = baseDinoObj.saddleTransform.position.y + baseDinoObj.saddleOffset;
 
         // Just in case we're dying...
-        if (baseDinoObj == null)
-        {
-            SetDino(null);
-            fireEffect.SetDino(null);
-            _mounting = false;
-            yield break;
-        }
+        if (baseDinoObj == null) yield break;
 
         float startTime = Time.time;
         float endTime = startTime + duration;
