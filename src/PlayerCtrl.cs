@@ -13,9 +13,9 @@ public partial class PlayerCtrl : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// Both axes are negated and there is no deltaTime, so the movement is per frame and in
-		// local space.
-		_tranform.Translate (damping * new Vector3 (
+		// Both axes are negated; the movement is per second, scaled by deltaTime, and in local
+		// space.
+		_tranform.Translate (damping * Time.deltaTime * new Vector3 (
 				-Input.GetAxis ("Horizontal"),
 			0,
 				-Input.GetAxis ("Vertical")

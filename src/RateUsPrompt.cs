@@ -28,9 +28,10 @@ public partial class RateUsPrompt : MonoBehaviour
 			if((this.gameLaunchesRateUs + 2) % 5 == 0 && !PlayerPrefs.HasKey("DidRateUs"))
 			{
 				this.prompt.SetActive(true);
+				return;
 			}
 		}
-		// This runs after the check above, so the prompt always ends hidden.
+		// Every other launch, or once the player has rated, the prompt stays hidden.
 		this.prompt.SetActive(false);
 	}
 

@@ -35,7 +35,12 @@ public class SocialTests : GameTest
         RateUsPrompt rate = Object.FindObjectOfType<RateUsPrompt>();
         Assert.Equal(2, PlayerPrefs.GetInt("gameLaunchesRateUs"));
         Assert.False(rate.prompt.activeSelf);
+        // The third launch shows the prompt; No hides it and remembers nothing.
+        BootStart();
+        rate = Object.FindObjectOfType<RateUsPrompt>();
+        Assert.True(rate.prompt.activeSelf);
         rate.PressedNo();
+        Assert.False(rate.prompt.activeSelf);
         Assert.False(PlayerPrefs.HasKey("DidRateUs"));
         string log = Output.Of(() => rate.PressedYes());
         Assert.Equal(1, PlayerPrefs.GetInt("DidRateUs"));
